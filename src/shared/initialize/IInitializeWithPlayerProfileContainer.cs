@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+namespace shared.initialize
+{
+    [Serializable]
+    public class IInitializeWithPlayerProfileContainer : IUnifiedContainer<IInitializeWithPlayerProfile>
+    {
+        
+    }
+}
