@@ -13,10 +13,7 @@ using input;
 using input.ai;
 using minigame;
 using minigame.common;
-using UnityEngine.Rendering;
-using UnityEngine.UI.Extensions;
 using UnityEngine.EventSystems;
-using RSG;
 using Rewired;
 using board.monster;
 

@@ -2,9 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using core;
-using core.Loading;
 using Rewired;
-using UI.Screens;
 using input.ai;
 using board.monster;
 
@@ -137,7 +135,7 @@ namespace board {
         /// searches half the time and otherwise picks at random but still replans for the whole
         /// team; any other type picks at random and routes only the new monster.
         /// </summary>
-        public void PromptForMonsterDraft(IList<MonsterInstanceData> draftableMonsters, int numMovesThisTurn, int numMovesLeftInGame) {
+        public void PromptForMonsterDraft(IList<MonsterInstanceData> draftableMonsters, int numMovesThisTurn = 10, int numMovesLeftInGame = 10) {
             if (myPlayer.PlayerProfile.inputSourceType == player.PlayerProfile.PlayerType.AI_Hard) {
                 pathingInProgress = new PathingProgress(draftableMonsters, numMovesThisTurn, numMovesLeftInGame);
             } else if (myPlayer.PlayerProfile.inputSourceType == player.PlayerProfile.PlayerType.AI_Medium) {

@@ -60,7 +60,7 @@ namespace board
         public string GetCurrentMinigame() { return Minigames[CurrentTurn - 1]; }
         public bool IsGameOver() { return CurrentTurn > TurnTotal; }
 
-        public void SetMinigameState(bool isOn, bool shouldClearAllState)
+        public void SetMinigameState(bool isOn, bool shouldClearAllState = false)
         {
             GameState = isOn ? GameState | minigameBit_c : GameState & ~minigameBit_c;
 

@@ -153,9 +153,10 @@ namespace board {
       for (int i = 0; i < boardStored.LocationNames.Count; i++) {
         GameObject locationNameText = ResourceLoader.Instantiate(
             "Board/Location/ground/LocationNameCanvas_",
-            isResourcePath: false,
-            position: boardStored.LocationNames[i].Position.ToVec3(),
-            rotation: Quaternion.Euler(boardStored.LocationNames[i].Rotation.ToVec3())
+            false,
+            null,
+            boardStored.LocationNames[i].Position.ToVec3(),
+            Quaternion.Euler(boardStored.LocationNames[i].Rotation.ToVec3())
         );
         locationNameText.GetComponentInChildren<UnityEngine.UI.Text>().text = boardStored.LocationNames[i].Name;
         locationNameText.name = locationNameText.name.Replace("(Clone)", string.Empty) + boardStored.LocationNames[i].Name;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using shared.animation;
 using ui;
 using player;
 using core;

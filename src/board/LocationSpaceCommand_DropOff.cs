@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using core;
-using monster = board.monster.core;
-using location = board.location;
 
 namespace board {
 public class LocationSpaceCommand_DropOff : SpaceCommandBase {

@@ -4,8 +4,7 @@ using core;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using core.Callbacks;
-using monster = board.monster.core;
+using static core.Callbacks;
 using board.monster;
 using player;
 using shared;
@@ -45,7 +44,7 @@ namespace board {
 			onPlayerScoreIncrease = onScoreIncrease;
 		}
 
-		public void Initialize(PlayerProfile myPlayerProfile, PlayerData myPlayer, int myPlayerMinigameRank) {
+		public void Initialize(PlayerProfile myPlayerProfile, PlayerData myPlayer, int myPlayerMinigameRank = 0) {
 			this.myPlayer = myPlayer;
 
 			turnOrderOutput.IsMasculine = myPlayerProfile.IsMasculine;

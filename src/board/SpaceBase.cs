@@ -2,13 +2,8 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using core;
-using core.Callbacks;
-using resource = core.resource;
-using monster = board.monster.core;
-using condition = core.condition;
-using location = board.location;
+using static core.Callbacks;
 using player;
-using names = core.names;
 using board;
 
 namespace board {

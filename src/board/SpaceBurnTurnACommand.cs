@@ -1,7 +1,6 @@
 using UnityEngine;
 using core;
-using core.Callbacks;
-using monster = board.monster.core;
+using static core.Callbacks;
 using player;
 
 namespace board {

@@ -1,10 +1,6 @@
 using core;
-using core.Callbacks;
-using resource = core.resource;
-using monster = board.monster.core;
-using condition = core.condition;
+using static core.Callbacks;
 using player;
-using names = core.names;
 
 namespace board {
 /// <summary>

@@ -1,14 +1,9 @@
 using UnityEngine;
 using core;
-using core.Callbacks;
+using static core.Callbacks;
 using shared;
 using System;
-using resource = core.resource;
-using monster = board.monster.core;
-using condition = core.condition;
-using core.events.board;
 using player;
-using names = core.names;
 
 namespace board {
 public class SpaceExitCommand : SpaceCommandBase {

@@ -4,15 +4,10 @@ using System;
 using core;
 using System.Collections.Generic;
 using shared;
-using core.Callbacks;
-using resource = core.resource;
-using monster = board.monster.core;
-using condition = core.condition;
+using static core.Callbacks;
 using ui;
 using board.monster;
-using location = board.location;
 using player;
-using names = core.names;
 
 namespace board {
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Rewired;
-using Rewired.ControllerExtensions;
 
 namespace input {
 	public static class InputTypeExtensions {

@@ -1,5 +1,4 @@
 using core;
-using core.input;
 using shared;
 using System;
 using System.Collections;

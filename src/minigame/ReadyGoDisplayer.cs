@@ -1,12 +1,6 @@
 using UnityEngine;
 using core;
-using core.Callbacks;
-using core.Commands;
-using core.Yaml;
-using core.Logging;
-using core.Exceptions;
-using core.Extensions;
-using core.DataStructures;
+using static core.Callbacks;
 using shared;
 
 namespace minigame
@@ -24,7 +18,7 @@ namespace minigame
 		private const string readyGoPrefabPath_c = "Minigame/Shared/ReadyGo";
 		public ReadyGoDisplayer(OnReadyGo doWhenGoAppears, RectTransform readyGoParent, string readyText="Ready...", int readyFontSize=30, string goText="GO!", int goFontSize=42, bool shouldUseAlternate=false)
 		{
-			readyGoObject = ResourceLoader.Instantiate(readyGoPrefabPath_c, shouldAttachToGrid: false, parent: readyGoParent, customObjectSetup: null);
+			readyGoObject = ResourceLoader.Instantiate(readyGoPrefabPath_c, false, readyGoParent);
 			new DoThingsAfterTimes(() => {
 				// The object may already be destroyed by the time the sequence ends; then neither
 				// the callback nor the exit runs.

@@ -4,14 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using core;
-using core.Callbacks;
-using core.Commands;
-using core.Yaml;
-using core.Logging;
-using core.Exceptions;
-using core.Extensions;
-using core.DataStructures;
-using core.Extensions.SystemExtensions;
+using static core.Callbacks;
 using ui;
 using UnityEngine;
 

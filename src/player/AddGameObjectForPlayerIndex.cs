@@ -1,9 +1,7 @@
 using UnityEngine;
-using core.Logging;
 using core;
 using shared;
 using shared.initialize;
-using core.DataStructures;
 
 namespace player {
 	/*
@@ -42,7 +40,7 @@ namespace player {
 			string fullPath = playerProfile.ResourcesPath+"/"+gameObjectName;
 			// Falls back to zero offset when the array is missing or too short for this index.
 			Vector3 offsetThisPlayer = offsetsPerPlayer!=null && offsetsPerPlayer.Length>playerIndex ? offsetsPerPlayer[playerIndex] : Vector3.zero;
-			GameObject prefab = ResourceLoader.Instantiate(fullPath, shouldAttachToGrid:true, parent:transform, localPosition:offsetThisPlayer);
+			GameObject prefab = ResourceLoader.Instantiate(fullPath, true, transform, offsetThisPlayer);
 			hasBeenInitialized = true;
 
 			if(shouldInitializeChildren) {

@@ -1,14 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using core.Yaml;
 using core;
-using core.Callbacks;
-using core.Colorful;
-using core.DataStructures;
-using core.Extensions;
-using core.Logging;
-using core.Timer;
+using static core.Callbacks;
 
 namespace player {
 	/// <summary>

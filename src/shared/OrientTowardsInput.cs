@@ -6,7 +6,6 @@ using core.command;
 using time;
 using core;
 using input;
-using core.extensions;
 using shared.move;
 
 namespace shared

@@ -45,7 +45,7 @@ namespace shared
         /// <param name="shouldCache">If true, assets are cached and  if unchecked, assets are loaded new every time</param>
         /// <returns>Loaded asset</returns>
         /// <exception cref="System.ArgumentException">Raised if an invalid path is given</exception>
-        public static T Get<T>(string resourcePath, bool shouldCache) where T : UnityEngine.Object
+        public static T Get<T>(string resourcePath, bool shouldCache = false) where T : UnityEngine.Object
         {
             UnityEngine.Object foundResource;
 
@@ -158,7 +158,7 @@ namespace shared
             }
         }
 
-        public static GameObject Instantiate(string prefabPath, bool shouldCache, IDoOnGameObject doOnSpawnedObject = null)
+        public static GameObject Instantiate(string prefabPath, bool shouldCache = false, IDoOnGameObject doOnSpawnedObject = null)
         {
             GameObject spawnedObject = MonoBehaviour.Instantiate(Get<GameObject>(prefabPath, shouldCache));
 
@@ -171,7 +171,7 @@ namespace shared
         }
 
         public static GameObject Instantiate(string prefabPath, bool shouldCache, UnityEngine.Transform parent,
-                                             bool shouldPreserveWorldPosition, IDoOnGameObject doOnSpawnedObject = null)
+                                             bool shouldPreserveWorldPosition = false, IDoOnGameObject doOnSpawnedObject = null)
         {
             GameObject clone = Instantiate(prefabPath, shouldCache, doOnSpawnedObject);
             clone.transform.SetParent(parent, shouldPreserveWorldPosition);
@@ -179,7 +179,7 @@ namespace shared
         }
 
         public static GameObject Instantiate(string prefabPath, bool shouldCache, UnityEngine.Transform parent,
-                                             Vector3? position, Quaternion? rotation,
+                                             Vector3? position, Quaternion? rotation = null,
                                              IDoOnGameObject doOnSpawnedObject = null)
         {
             // With a parent, the position and rotation below are local to it; without one, local
@@ -200,7 +200,7 @@ namespace shared
         }
 
         public static GameObject Clone(GameObject baseObject, UnityEngine.Transform parent,
-                                       bool shouldPreserveWorldPosition, IDoOnGameObject doOnSpawnedObject = null)
+                                       bool shouldPreserveWorldPosition = false, IDoOnGameObject doOnSpawnedObject = null)
         {
             GameObject clone = MonoBehaviour.Instantiate(baseObject);
             clone.transform.SetParent(parent, shouldPreserveWorldPosition);

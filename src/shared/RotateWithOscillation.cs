@@ -4,7 +4,6 @@ using UnityEngine;
 
 using core;
 using time;
-using core.extensions;
 
 namespace shared
 {

@@ -33,7 +33,7 @@ namespace ui
         private const float timeUntilRepeatAllowed_c = 0.6f;
         private bool canPause;
 
-        public void Initialize(Vector2 positiveDirection, CommandStack selectInputStack, CommandStack<float> directionInputStack, ContentsList<T> contents, Callbacks.VoidT<T> howToDisplay, Callbacks.VoidT<T> onSelection, bool canPause)
+        public void Initialize(Vector2 positiveDirection, CommandStack selectInputStack, CommandStack<float> directionInputStack, ContentsList<T> contents, Callbacks.VoidT<T> howToDisplay, Callbacks.VoidT<T> onSelection, bool canPause = false)
         {
             // Copies the list so the caller's later changes do not affect the selector.
             this.contents = contents.Contents != null ? new List<T>(contents.Contents) : new List<T>();

@@ -1,6 +1,5 @@
 using UnityEngine;
 using core;
-using system;
 using objectWithComponent = shared.objectWith;
 
 namespace ui

@@ -86,7 +86,7 @@ namespace ui {
         private bool hasBeenDisposed = true;
 
         public void Initialize(PlayerProfile controllingPlayer, Select onSelection, SelectableBase initiallyOverElement,
-                               bool canCancel, Callbacks.Void onCancelled, bool canPause, params string[] paramsForSelectedElement) {
+                               bool canCancel = false, Callbacks.Void onCancelled = null, bool canPause = false, params string[] paramsForSelectedElement) {
             // Re-initializing first removes the commands registered for any earlier player.
             Dispose();
 
@@ -139,7 +139,7 @@ namespace ui {
         }
 
         public void Initialize(MenuCursor parentCursor, Select onSelection, SelectableBase initiallyOverElement,
-                               bool canCancel, Callbacks.Void onCancelled, bool canPause, params string[] paramsForSelectedElement) {
+                               bool canCancel = false, Callbacks.Void onCancelled = null, bool canPause = false, params string[] paramsForSelectedElement) {
             this.Initialize( parentCursor.controllingPlayer, onSelection, initiallyOverElement, canCancel, onCancelled, canPause, paramsForSelectedElement );
             this.parentMenu = parentCursor;
         }

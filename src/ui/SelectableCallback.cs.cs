@@ -17,7 +17,7 @@ namespace ui
 		private string[] additionalParams;
 
 
-		public void Initialize(OnSelectCallback onSelect, OnHighlightChange onHighlight, OnHighlightChange onUnhighlight, Callbacks.Void onDisable, params string[] additionalParams)
+		public void Initialize(OnSelectCallback onSelect, OnHighlightChange onHighlight = null, OnHighlightChange onUnhighlight = null, Callbacks.Void onDisable = null, params string[] additionalParams)
 		{
 			this.onSelect = onSelect;
 			this.onHighlight = onHighlight;

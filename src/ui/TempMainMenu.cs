@@ -1,6 +1,7 @@
 using core;
 using player;
-using shared.Save;
+using shared;
+using static shared.Save;
 using System;
 using System.Collections.Generic;
 using System.Linq;

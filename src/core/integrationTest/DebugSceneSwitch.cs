@@ -1,4 +1,4 @@
-using core.Callbacks;
+using static core.Callbacks;
 using time;
 using UnityEngine;
 

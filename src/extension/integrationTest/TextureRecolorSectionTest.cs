@@ -1,4 +1,3 @@
-using time;
 using UnityEngine;
 
 namespace extension.integrationTest

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using core.Callbacks;
+using static core.Callbacks;
 using UnityEngine;
 using core;
 

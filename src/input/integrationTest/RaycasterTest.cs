@@ -1,5 +1,4 @@
 using shared.objectWith;
-using time;
 using UnityEngine;
 
 namespace input.integrationTest

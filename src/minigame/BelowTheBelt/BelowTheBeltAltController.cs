@@ -13,12 +13,7 @@ using UI;
 using UnityEngine;
 using UnityEngine.UI;
 using core;
-using core.extension;
 using Callbacks;
-using enumerable.extension;
-using object_.extension;
-using string_.extension;
-using vector.extension;
 using ui;
 using TMPro;
 

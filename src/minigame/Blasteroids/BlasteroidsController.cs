@@ -1,5 +1,5 @@
 using core;
-using core.Callbacks;
+using static core.Callbacks;
 using input;
 using input.ai;
 using minigame.common;

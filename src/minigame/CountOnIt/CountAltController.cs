@@ -1,5 +1,5 @@
 using audio;
-using core.Callbacks;
+using static core.Callbacks;
 using input;
 using shared;
 using shared.initialize;

@@ -1,5 +1,5 @@
 using core.command;
-using core.Callbacks;
+using static core.Callbacks;
 using player;
 using shared;
 using System.Collections;

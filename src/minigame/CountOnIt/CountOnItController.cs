@@ -1,6 +1,6 @@
 using core;
 using shared;
-using core.Callbacks;
+using static core.Callbacks;
 using player;
 using ui;
 using Rewired;

@@ -6,7 +6,7 @@ using ui;
 using UnityEngine;
 using core;
 using UnityEngine.UI;
-using core.Callbacks;
+using static core.Callbacks;
 
 namespace minigame.Lootenanny
 {

@@ -11,7 +11,7 @@ using System.Linq;
 using UnityEngine.UI;
 using core;
 using minigame.shared;
-using core.Callbacks;
+using static core.Callbacks;
 
 namespace minigame.Lootenanny
 {

@@ -9,7 +9,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using core.Callbacks;
+using static core.Callbacks;
 using UnityEngine.UI;
 using core;
 using audio;

@@ -11,7 +11,6 @@ using System.Collections;
 using System.Collections.Generic;
 using time;
 using ui;
-using ui.shared.select;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;

@@ -3,7 +3,7 @@ using shared;
 using System;
 using System.Collections.Generic;
 using ui;
-using ui.TextPopOutThenFade;
+using static ui.TextPopOutThenFade;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using shared;
 using core;
-using ui.TextPopOutThenFade;
+using static ui.TextPopOutThenFade;
 
 namespace minigame.Lumbersmack
 {

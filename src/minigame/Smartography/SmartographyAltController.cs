@@ -6,13 +6,11 @@ using ui;
 
 using player;
 using audio;
-using ui.header;
-using ui.results;
 using UnityEngine.UI;
 using TMPro;
 
 using core;
-using core.Callbacks;
+using static core.Callbacks;
 using shared;
 
 namespace minigame.Smartography {

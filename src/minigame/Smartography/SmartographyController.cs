@@ -10,13 +10,12 @@ namespace minigame.Smartography
     using input.ai;
     using player;
     using ui;
-    using ui.TextPopOutThenFade;
+    using static ui.TextPopOutThenFade;
     using shared;
     using core;
 #if UNITY_EDITOR
     using core.Unity;
 #endif
-    using core.Extensions;
     using shared.objectWith;
     using audio;
     using input.ai.state;

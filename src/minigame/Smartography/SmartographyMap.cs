@@ -11,7 +11,6 @@ namespace minigame.Smartography
 #if UNITY_EDITOR
     using core.Unity;
 #endif
-    using core.Extensions;
     using shared;
     using Random = core.Random;
 

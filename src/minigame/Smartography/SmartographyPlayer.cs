@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 
 using core;
-using core.Callbacks;
+using static core.Callbacks;
 using shared;
 using shared.move;
 using shared.initialize;

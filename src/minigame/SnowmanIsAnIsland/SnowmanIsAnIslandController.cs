@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using core.Callbacks;
+using static core.Callbacks;
 using audio;
 using player;
 using shared;

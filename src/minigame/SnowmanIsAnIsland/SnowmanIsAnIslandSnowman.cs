@@ -8,7 +8,7 @@ using UnityEngine;
 
 using audio;
 using core;
-using core.Callbacks;
+using static core.Callbacks;
 using core.InputSystem;
 using core.InputSystem.Base;
 using core.InputSystem.UI;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using core.Callbacks;
+using static core.Callbacks;
 
 namespace minigame.common {
 	/// <summary>

@@ -1,6 +1,6 @@
 using System.Collections;
 using UnityEngine;
-using core.Callbacks;
+using static core.Callbacks;
 
 namespace minigame.common {
 	/*

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using core.Callbacks;
+using static core.Callbacks;
 using shared;
 using ui;
 using player;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using core;
 using shared;
-using core.Observers;
 
 namespace minigame.common {
 	/// <summary>

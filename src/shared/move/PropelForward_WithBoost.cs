@@ -1,5 +1,5 @@
 using System;
-using core.Callbacks;
+using static core.Callbacks;
 using core.command;
 using input;
 using player;

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using core.Callbacks;
+using static core.Callbacks;
 using player;
 using core.command;
 using time;

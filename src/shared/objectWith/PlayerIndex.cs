@@ -1,5 +1,5 @@
 using UnityEngine;
-using core.Callbacks;
+using static core.Callbacks;
 
 namespace shared.objectWith
 {	

@@ -4,10 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using core.command;
-using core.json;
-using platform;
 
-using ui.setupMenu;
 
 namespace ui.mainMenu
 {	
@@ -130,7 +127,7 @@ namespace ui.mainMenu
 				// in over 0.8 seconds while the scrolling material's alpha eases from 0 to 0.75.
 				StartCoroutine( shared.Coroutines.DoIn(0.6f, () =>
 				{
-					StartCoroutineSequence(
+					this.StartCoroutineSequence(
 						shared.Coroutines.DoIn(0.5f, () => { }),
 						shared.Coroutines.LerpCanvasAlpha(menuBGMonsterSpawnerGroup, 1, false, 0.8f)
 						);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using core.unityDotNet;
 
 namespace ui.mainMenu
 {

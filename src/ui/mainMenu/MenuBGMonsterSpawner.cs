@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using shared;
 using core;
-using core.unityDotNet;
 
 namespace ui.mainMenu
 {

@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
-using ui.Interact;
 using core;
 using shared;
-using core.unityDotNet;
 using System.Collections.Generic;
 
 namespace ui.mainMenu

@@ -5,7 +5,6 @@ using shared;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using shared.dialog;
 using audio;
 using board;
 using System.Collections.Generic;

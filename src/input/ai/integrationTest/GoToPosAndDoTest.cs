@@ -1,6 +1,5 @@
 using minigame.integrationTest;
 using player;
-using time;
 using UnityEngine;
 
 namespace input.ai.integrationTest

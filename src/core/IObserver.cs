@@ -1,0 +1,7 @@
+namespace core
+{
+    public interface IObserver
+    {
+        void Alert(IObservable observee, string additionalInfo);
+    }
+}

@@ -1,0 +1,7 @@
+namespace input
+{
+    public interface IBHit
+    {
+        bool IsBButtonHit();
+    }
+}

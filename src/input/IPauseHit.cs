@@ -1,0 +1,7 @@
+namespace input
+{
+    public interface IPauseHit
+    {
+        bool IsPauseButtonHit();
+    }
+}

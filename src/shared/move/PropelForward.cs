@@ -1,0 +1,151 @@
+using core.command;
+using player;
+using shared.objectWith;
+using UnityEngine;
+
+namespace shared.move
+{
+    /// <summary>
+    /// Pushes a Rigidbody along its own forward axis. Vertical stick input (0 to 1; backward input
+    /// counts as 0) sets the speed input, which decays toward 0 at inputDecayRate per second when
+    /// there is none. Velocity along the forward axis eases toward speed input × maxSpeed; velocity
+    /// across it (sliding, falling) is left alone.
+    /// </summary>
+    public class PropelForward : MovementComponentBase, INormalizedFloat
+    {
+        [SerializeField, Tooltip("Defaults to a Rigidbody on this object if unassigned.")]
+        protected Rigidbody myRigidbody;
+
+        [SerializeField, Tooltip("The direction of travel, relative to this object's rotation.")]
+        private Vector3 localForward = Vector3.forward;
+
+        [SerializeField, Tooltip("Speed at full input, in units per second.")]
+        private float maxSpeed = 10f;
+
+        [SerializeField, Tooltip("Seconds from rest to full speed; 0 or less changes speed at once.")]
+        private float timeToMaxSpeed = 0.5f;
+
+        [SerializeField, Tooltip("How fast, per second, speed input falls back when there is no input.")]
+        protected float inputDecayRate = 1f;
+
+        protected PlayerProfile playerProfile;
+
+        /// <summary>
+        /// 0 to 1: how hard to push, as a fraction of maxSpeed.
+        /// </summary>
+        protected float normalizedSpeedInput;
+
+        private float maxNormalizedSpeed = 1f;
+        private bool hasInputThisStep;
+        private ICommand<float> inputCommand;
+
+        /// <summary>
+        /// The speed input in effect (after SetMaxSpeed's cap), 0 to 1.
+        /// </summary>
+        public float NormalizedValue
+        {
+            get { return Mathf.Min(normalizedSpeedInput, maxNormalizedSpeed); }
+        }
+
+        public override void Initialize(PlayerProfile playerProfile)
+        {
+            base.Initialize(playerProfile);
+            this.playerProfile = playerProfile;
+            if (myRigidbody == null)
+            {
+                myRigidbody = gameObject.GetComponentOrThrow<Rigidbody>();
+            }
+            inputCommand = new ExecuteWithArgsPausable<float>(1, OnVerticalInput);
+        }
+
+        public override void EnableMovement()
+        {
+            base.EnableMovement();
+            playerProfile.OnVerticalInput.Add(inputCommand);
+        }
+
+        public override void DisableMovement()
+        {
+            base.DisableMovement();
+            playerProfile.OnVerticalInput.Remove(inputCommand);
+            normalizedSpeedInput = 0f;
+        }
+
+        /// <summary>
+        /// Caps the speed input at this fraction of maxSpeed (1 lifts the cap).
+        /// </summary>
+        public void SetMaxSpeed(float normalizedMaxSpeed)
+        {
+            maxNormalizedSpeed = normalizedMaxSpeed;
+        }
+
+        public void FixedUpdate()
+        {
+            if (!IsMovementEnabled || myRigidbody == null || time.Time.IsPaused())
+            {
+                return;
+            }
+
+            OnFixedUpdate();
+            hasInputThisStep = false;
+
+            Vector3 forward = WorldForward();
+            float forwardSpeed = Vector3.Dot(myRigidbody.velocity, forward);
+            float maxChange = timeToMaxSpeed > 0f ? maxSpeed / timeToMaxSpeed * time.Time.fixedDeltaTime : float.MaxValue;
+            float newForwardSpeed = MoveTowards(forwardSpeed, TargetSpeed(), maxChange);
+            myRigidbody.velocity += forward * (newForwardSpeed - forwardSpeed);
+        }
+
+        /// <summary>
+        /// Runs each physics step before velocity is applied; by default lets the speed input decay
+        /// when the player gave none since the last step.
+        /// </summary>
+        protected virtual void OnFixedUpdate()
+        {
+            if (!hasInputThisStep)
+            {
+                normalizedSpeedInput = StepTowards(normalizedSpeedInput, 0f, inputDecayRate);
+            }
+        }
+
+        /// <summary>
+        /// current moved toward target by at most ratePerSecond over one physics step.
+        /// </summary>
+        protected float StepTowards(float current, float target, float ratePerSecond)
+        {
+            return MoveTowards(current, target, ratePerSecond * time.Time.fixedDeltaTime);
+        }
+
+        /// <summary>
+        /// Jumps the forward velocity this fraction of the way to the current target speed at once
+        /// (1 reaches it outright).
+        /// </summary>
+        protected void ForceVelocity(float fraction)
+        {
+            Vector3 forward = WorldForward();
+            float forwardSpeed = Vector3.Dot(myRigidbody.velocity, forward);
+            myRigidbody.velocity += forward * ((TargetSpeed() - forwardSpeed) * fraction);
+        }
+
+        private static float MoveTowards(float current, float target, float maxDelta)
+        {
+            return Mathf.Abs(target - current) <= maxDelta ? target : current + Mathf.Sign(target - current) * maxDelta;
+        }
+
+        private float TargetSpeed()
+        {
+            return NormalizedValue * maxSpeed;
+        }
+
+        private Vector3 WorldForward()
+        {
+            return (myRigidbody.rotation * localForward).normalized;
+        }
+
+        private void OnVerticalInput(params float[] input)
+        {
+            normalizedSpeedInput = Mathf.Clamp01(input[0]);
+            hasInputThisStep = true;
+        }
+    }
+}

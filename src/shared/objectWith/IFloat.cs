@@ -1,0 +1,10 @@
+namespace shared.objectWith
+{
+    /// <summary>
+    /// Something that exposes a float value.
+    /// </summary>
+    public interface IFloat
+    {
+        float Value { get; }
+    }
+}

@@ -1,0 +1,53 @@
+// Stand-in for Unity's UnityEngine.AnimatorStateInfo: the state an Animator layer was asked to play and how far into it it is.
+namespace UnityEngine
+{
+    public struct AnimatorStateInfo
+    {
+        private readonly int m_ShortNameHash;
+        private readonly int m_FullPathHash;
+        private readonly float m_NormalizedTime;
+        private readonly float m_Speed;
+
+        internal AnimatorStateInfo(int shortNameHash, int fullPathHash, float normalizedTime, float speed)
+        {
+            m_ShortNameHash = shortNameHash;
+            m_FullPathHash = fullPathHash;
+            m_NormalizedTime = normalizedTime;
+            m_Speed = speed;
+        }
+
+        public int shortNameHash
+        {
+            get { return m_ShortNameHash; }
+        }
+
+        public int fullPathHash
+        {
+            get { return m_FullPathHash; }
+        }
+
+        /// <summary>Loops done plus the part of the current one (states here last one second).</summary>
+        public float normalizedTime
+        {
+            get { return m_NormalizedTime; }
+        }
+
+        /// <summary>Seconds of one loop; the states here have no clip, and Unity gives such a state one second.</summary>
+        public float length
+        {
+            get { return 1f; }
+        }
+
+        public float speed
+        {
+            get { return m_Speed; }
+        }
+
+        /// <summary>True for the state's own name or its "Layer.State" path.</summary>
+        public bool IsName(string name)
+        {
+            int hash = Animator.StringToHash(name);
+            return hash == m_ShortNameHash || hash == m_FullPathHash;
+        }
+    }
+}

@@ -1,0 +1,117 @@
+// Stand-in for Unity's UnityEngine.Random: a seedable xorshift128 generator.
+using System;
+
+namespace UnityEngine
+{
+    public static class Random
+    {
+        /// <summary>The generator's whole state; save and restore it to replay a sequence.</summary>
+        [Serializable]
+        public struct State
+        {
+            internal uint s0;
+            internal uint s1;
+            internal uint s2;
+            internal uint s3;
+        }
+
+        private static State current = Seeded(Environment.TickCount);
+
+        public static State state
+        {
+            get => current;
+            set => current = value;
+        }
+
+        public static void InitState(int seed)
+        {
+            current = Seeded(seed);
+        }
+
+        private static State Seeded(int seed)
+        {
+            State s = new State();
+            s.s0 = (uint)seed;
+            s.s1 = s.s0 * 1812433253u + 1u;
+            s.s2 = s.s1 * 1812433253u + 1u;
+            s.s3 = s.s2 * 1812433253u + 1u;
+            return s;
+        }
+
+        private static uint Next()
+        {
+            uint t = current.s0 ^ (current.s0 << 11);
+            current.s0 = current.s1;
+            current.s1 = current.s2;
+            current.s2 = current.s3;
+            current.s3 = current.s3 ^ (current.s3 >> 19) ^ t ^ (t >> 8);
+            return current.s3;
+        }
+
+        /// <summary>A float in [0, 1], both ends included.</summary>
+        public static float value
+        {
+            get => (Next() & 0x7FFFFFu) / 8388607f;
+        }
+
+        /// <summary>A float in [min, max], both ends included.</summary>
+        public static float Range(float min, float max)
+        {
+            return min + (max - min) * value;
+        }
+
+        /// <summary>An int in [min, max); min when they are equal; in (max, min] when max is below min.</summary>
+        public static int Range(int min, int max)
+        {
+            if (min < max)
+            {
+                return (int)(min + Next() % (long)((long)max - min));
+            }
+            if (min > max)
+            {
+                return (int)(min - Next() % (long)((long)min - max));
+            }
+            return min;
+        }
+
+        public static Vector2 insideUnitCircle
+        {
+            get
+            {
+                float angle = value * 2f * Mathf.PI;
+                float radius = Mathf.Sqrt(value);
+                return new Vector2(Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius);
+            }
+        }
+
+        public static Vector3 onUnitSphere
+        {
+            get
+            {
+                float z = Range(-1f, 1f);
+                float angle = value * 2f * Mathf.PI;
+                float r = Mathf.Sqrt(Math.Max(0f, 1f - z * z));
+                return new Vector3(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r, z);
+            }
+        }
+
+        public static Vector3 insideUnitSphere
+        {
+            get => onUnitSphere * (float)Math.Cbrt(value);
+        }
+
+        /// <summary>A uniformly distributed random rotation.</summary>
+        public static Quaternion rotation
+        {
+            get
+            {
+                float u1 = value;
+                float u2 = value * 2f * Mathf.PI;
+                float u3 = value * 2f * Mathf.PI;
+                float a = Mathf.Sqrt(1f - u1);
+                float b = Mathf.Sqrt(u1);
+                return new Quaternion(a * Mathf.Sin(u2), a * Mathf.Cos(u2), b * Mathf.Sin(u3), b * Mathf.Cos(u3));
+            }
+        }
+    }
+}

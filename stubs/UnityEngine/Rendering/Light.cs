@@ -1,0 +1,7 @@
+// Stand-in for Unity's UnityEngine.Light: a Behaviour that lights nothing.
+namespace UnityEngine
+{
+    public class Light : Behaviour
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for Unity's UnityEngine.UI.HorizontalOrVerticalLayoutGroup: the base of the row and column layouts.
+namespace UnityEngine.UI
+{
+    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+    {
+    }
+}
