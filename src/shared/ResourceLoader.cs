@@ -45,7 +45,9 @@ namespace shared
         /// <param name="shouldCache">If true, assets are cached and  if unchecked, assets are loaded new every time</param>
         /// <returns>Loaded asset</returns>
         /// <exception cref="System.ArgumentException">Raised if an invalid path is given</exception>
-        public static T Get<T>(string resourcePath, bool shouldCache = false) where T : UnityEngine.Object
+        /// <remarks>Without shouldCache the cache is used: the code reads assets it put there by hand
+        /// (InsertManually, such as the INPUTCONFIG_ icons) in this form.</remarks>
+        public static T Get<T>(string resourcePath, bool shouldCache = true) where T : UnityEngine.Object
         {
             UnityEngine.Object foundResource;
 
