@@ -32,6 +32,11 @@ namespace core
             return min + (float)Instance.NextDouble() * (max - min);
         }
 
+        public static double Range(double min, double max)
+        {
+            return min + Instance.NextDouble() * (max - min);
+        }
+
         public static Vector3 RangeVector(Vector3 min, Vector3 max)
         {
             return new Vector3(Range(min.x, max.x), Range(min.y, max.y), Range(min.z, max.z));

@@ -97,7 +97,7 @@ namespace shared
         targetPastPositions.Add(new PastVector(target.position));
       }
       //Look at the target
-      myCameraContainer.GetComponentInChildren<Camera>().transform.LookAt(target);
+      myCameraContainer.GetComponentInChildren<UnityEngine.Camera>().transform.LookAt(target);
     }
 
     public void OnRespawn(global::minigame.BobsledRunGame.BobsledRunCheckpoint respawnAt)

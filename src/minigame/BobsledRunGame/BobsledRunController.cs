@@ -8,7 +8,6 @@ using audio;
 using minigame.common;
 using shared.initialize;
 using shared.move;
-using shared.variables;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -92,7 +91,7 @@ namespace minigame.BobsledRunGame
                 checkpointManager.RegisterForRespawnAlert(player.GetComponentInChildrenOrThrow<CameraDriftyTrack>(), p);
 
                 //create the progress icon
-                var iconObject = ResourceLoader.Instantiate(playerProgressIconResourcesPath, true, playerProgressOutput.transform, worldPositionStays: false);
+                var iconObject = ResourceLoader.Instantiate(playerProgressIconResourcesPath, true, playerProgressOutput.transform, shouldPreserveWorldPosition: false);
                 var icon = iconObject.GetComponentOrThrow<RectTransform>();
                 // Spreads the icons evenly from the top (p = 0) to the bottom (p = Count - 1).
                 // With 3 players the vertical anchors are 1, 0.5 and 0. With a single player this
@@ -234,17 +233,17 @@ namespace minigame.BobsledRunGame
                     sfxCameraWhoosh.Stop(false, 0.5f);
                 }),
                 Coroutines.DoIn(0.6f, () => ShowInstructions(
-                    instructionFolder: "BobsledRunGame",
-                    name: "BobsledRun_name",
+                    minigameResourcesDirName: "BobsledRunGame",
+                    nameKey: "BobsledRun_name",
                     gifType: MinigameInstructionDisplayer.GifDisplayType.Single,
-                    usesTimer: true,
-                    instruction1: "BobsledRun_instructions1",
-                    instruction2: "BobsledRun_instructions2",
-                    onHide: () =>
+                    isSplitscreen: true,
+                    instructions1Key: "BobsledRun_instructions1",
+                    instructions2Key: "BobsledRun_instructions2",
+                    onInstructionsCompleted: () =>
                     {
                         // Riders are told the game is about to start as soon as the instructions
                         // are hidden, while the ready/go countdown is running.
-                        new ReadyGoDisplayer(StartMinigame, mainCanvas.GetComponent<RectTransform>(), useArrows: false);
+                        new ReadyGoDisplayer(StartMinigame, mainCanvas.GetComponent<RectTransform>(), shouldUseAlternate: false);
                         for (int i = 0; i < players.Count; i++)
                         {
                             players[i].OnGameAboutToStart();

@@ -3,9 +3,7 @@ namespace minigame.BobsledRunGame
 	using core;
 	using rand = core.Random;
 	using input;
-	using presentation;
 	using shared;
-	using input.games;
 	using common;
 	using System.Collections;
 	using System.Collections.Generic;
@@ -279,9 +277,9 @@ namespace minigame.BobsledRunGame
 						time => "<mspace=1.4em>" + ui.TimerDisplay.Time_FiveDigits(time) + "</mspace>");
 			}
 
-			// A fresh ranker each round; it calls OnAllPlayersFinishRound once every player is
-			// done or its delay after the first finisher ends.
-			this.roundRanker = new RankByFinish(this.players.Count, runDelayAfterFirstCompletes: true, onAllPlayersFinished: this.OnAllPlayersFinishRound);
+			// A fresh ranker each round; it calls OnAllPlayersFinishRound once every player but
+			// the last has finished.
+			this.roundRanker = new RankByFinish(this.players.Count, true, 0.05f, this.OnAllPlayersFinishRound);
 		}
 
 		private void OnPlayerFinishRound(int playerIndex)

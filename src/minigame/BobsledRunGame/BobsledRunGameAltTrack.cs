@@ -65,7 +65,7 @@ namespace minigame.BobsledRunGame
 				tracker.Reset(-1);
 			}
 
-			this.finishLine.Initialize(this.OnPlayerCrossFinishLine);
+			this.finishLine.Initialize(this.OnPlayerCrossFinishLine, false);
 
 			for (int i = 0; i < this.initialAINodes.Length; i++)
 			{

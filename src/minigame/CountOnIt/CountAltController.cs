@@ -1,6 +1,7 @@
 using audio;
 using static core.Callbacks;
 using input;
+using player;
 using shared;
 using shared.initialize;
 using System.Collections;

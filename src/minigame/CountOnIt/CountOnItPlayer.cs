@@ -5,7 +5,6 @@ using minigame.common;
 using shared;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Animations;
 
 namespace minigame.CountOnIt
 {

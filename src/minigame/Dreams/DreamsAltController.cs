@@ -1,5 +1,4 @@
 using core;
-using criteria;
 using minigame.common;
 using player;
 using shared;

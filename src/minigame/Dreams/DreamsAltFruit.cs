@@ -95,7 +95,7 @@ namespace minigame.Dreams
                     choppedBody.angularVelocity = Random.RangeVector(new Vector3(-2f, -2f, -2f), new Vector3(2f, 2f, 2f));
                     // Each piece waits 0.4 s, then shrinks to zero over 0.2 s and is deactivated.
                     this.StartCoroutineSequence(
-                        Coroutines.DoIn(0.4f, delegate(Callbacks.Void d) { /*dummy*/ }),
+                        Coroutines.DoIn(0.4f, delegate { /*dummy*/ }),
                         Coroutines.LerpScale(choppedBody.transform, Vector3.zero, 0.2f, CoroutineLerps.Linear, delegate { choppedBody.gameObject.SetActive(false); }));
                 }
                 // The whole fruit is moved 10 units along z, out of the play area, rather than

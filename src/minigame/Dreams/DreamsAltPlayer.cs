@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using core;
 using core.command;
-using core.animation;
 using shared;
 using shared.initialize;
 using audio;
 using player;
-using player.animation;
-using animation;
 using input;
 using UnityEngine.UI;
 
