@@ -116,7 +116,8 @@ namespace player
 
         /// <summary>
         /// A seat with no saved data or character. The profile reads its input every frame,
-        /// paused or not (pausable commands skip themselves); Dispose stops that.
+        /// paused or not (pausable commands skip themselves), before the input sources update, so
+        /// a press a source was given since its last update is read; Dispose stops that.
         /// </summary>
         public PlayerProfile(int playerIndex)
         {
@@ -132,7 +133,7 @@ namespace player
             OnVertAndHorizInput = new CommandStack<float>();
             OnHorizontalInput = new CommandStack<float>();
             OnVerticalInput = new CommandStack<float>();
-            Game.Instance.Updater.RegisterForUpdateNoPause(ReadInput);
+            Game.Instance.Updater.RegisterForUpdateNoPausePriority(ReadInput);
         }
 
         public static PlayerProfile Create(PlayerData playerData, CharacterDataLoader.CharacterData characterData = default(CharacterDataLoader.CharacterData))
@@ -247,7 +248,7 @@ namespace player
             if (!isDisposed)
             {
                 isDisposed = true;
-                Game.Instance.Updater.UnregisterForUpdateNoPause(ReadInput);
+                Game.Instance.Updater.UnregisterForUpdateNoPausePriority(ReadInput);
             }
         }
 
