@@ -23,6 +23,29 @@ namespace shared
             return string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", color.r, color.g, color.b, color.a);
         }
 
+        private static readonly Color[] roygbvPastels_c =
+        {
+            new Color32(255, 179, 186, 255),
+            new Color32(255, 223, 186, 255),
+            new Color32(255, 255, 186, 255),
+            new Color32(186, 255, 201, 255),
+            new Color32(186, 225, 255, 255),
+            new Color32(221, 196, 255, 255),
+        };
+
+        /// <summary>
+        /// A pastel red, orange, yellow, green, blue or violet for index 0 to 5; any other index
+        /// (e.g. -1) gives one of the six at random.
+        /// </summary>
+        public static Color GetROYGBVPastel(int index)
+        {
+            if (index < 0 || index >= roygbvPastels_c.Length)
+            {
+                index = core.Random.Range(0, roygbvPastels_c.Length);
+            }
+            return roygbvPastels_c[index];
+        }
+
         private static byte ReadByte(string hex, int start)
         {
             return byte.Parse(hex.Substring(start, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture);

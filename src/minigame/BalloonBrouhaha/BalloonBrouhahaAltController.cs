@@ -32,7 +32,7 @@ namespace minigame.BalloonBrouhaha {
 			for (int i = 0; i < currentPlayers.Count; i++) {
 				// Players are spaced 12 units apart starting at x = -18, e.g. player 2 sits at -6.
 				Vector3 position = new Vector3(-18 + (12 * i), 0, 0);
-				GameObject newObject = ResourceLoader.Instantiate("Minigame/BalloonBrouhaha_alt/Player", isGuaranteed: false, transform, position);
+				GameObject newObject = ResourceLoader.Instantiate("Minigame/BalloonBrouhaha_alt/Player", false, transform, position);
 				BalloonBrouhahaAltPlayer newPlayer = newObject.GetComponentOrThrow<BalloonBrouhahaAltPlayer>();
 				// The balloon is shifted by the same x offset so it lines up with its player.
 				newPlayer.BalloonObject.transform.position = newPlayer.BalloonObject.transform.position.AddTo(x: position.x);
@@ -80,7 +80,7 @@ namespace minigame.BalloonBrouhaha {
 					"BalloonBrouhaha_alt_instructions1", "BalloonBrouhaha_alt_instructions2", () => {
 						new ReadyGoDisplayer(
 							StartMinigame,
-							mainCanvas.GetComponent<RectTransform>(), "Ready...", readyFontSize: 30, "GO!", goFontSize: 42, isNeonTheme: false);
+							mainCanvas.GetComponent<RectTransform>(), "Ready...", readyFontSize: 30, "GO!", goFontSize: 42, shouldUseAlternate: false);
 					});
 			}));
 		}

@@ -103,11 +103,8 @@ namespace minigame.BalloonBrouhaha
                                         , 30
                                         , "GO!"
                                         , 42
-                                        , play_sound: false
                                     );
                                 }
-                                , skipDisplayer: false
-                                , showAvatarImages: false
                                 );
             }));
         }

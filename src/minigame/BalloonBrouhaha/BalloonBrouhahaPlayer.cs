@@ -1,7 +1,6 @@
 using System;
 using core;
 using player;
-using UnityEngine.Assertions;
 using System.Collections;
 using System.Collections.Generic;
 using core.command;

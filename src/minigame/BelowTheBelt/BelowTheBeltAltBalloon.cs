@@ -1,7 +1,6 @@
 namespace minigame.BelowTheBelt {
 // A balloon for Below The Belt. (Probably only) on the max-speed conveyor.
 using shared;
-using shared.animCond;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

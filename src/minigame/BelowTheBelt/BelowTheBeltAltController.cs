@@ -3,17 +3,13 @@ using input.ai;
 using minigame.common;
 using player;
 using shared;
-using shared.callback;
 using shared.move;
-using shared.objectWith;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using UI;
 using UnityEngine;
 using UnityEngine.UI;
 using core;
-using Callbacks;
 using ui;
 using TMPro;
 
@@ -898,12 +894,12 @@ namespace minigame.BelowTheBelt
 
                 if (groundTransform != null)
                 {
-                    states.Add(new GoToPosAndDoThing(null, myPlayer.transform, groundTransform, acceptableRadius: 0.5f, thingToDo: s =>
+                    states.Add(new GoToPosAndDoThing(null, myPlayer.transform, groundTransform, null, 0.5f, s =>
                     {
                         // Set vertical velocity to 0
                         myPlayer.MyRigidbody.velocity = myPlayer.MyRigidbody.velocity.MultiplyBy(0, 1, 0);
                     }, 
-                    axesToFilter: Vector3.right, doThingOn: Vector3.up, stopCondition: () => myPlayer.IsOnGround(), maxTimeInState: float.MaxValue)
+                    1, Vector3.right, Vector3.up, () => myPlayer.IsOnGround(), float.MaxValue)
                     {
                         FilterAxes = Vector3.right,
                     });
