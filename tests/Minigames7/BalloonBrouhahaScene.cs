@@ -1,0 +1,76 @@
+using minigame.BalloonBrouhaha;
+using player;
+using UnityEngine;
+
+namespace Tests.Minigames7
+{
+    /// <summary>
+    /// The Balloon Brouhaha scene: its controller with the camera framing transforms, and the
+    /// player prefab (balloon, two pumps with a character model each, box renderers, sounds).
+    /// </summary>
+    public abstract class BalloonBrouhahaScene : Minigame7Scene
+    {
+        protected BalloonBrouhahaController Enter(params PlayerProfile.PlayerType[] types)
+        {
+            CreateBoardGame(types);
+            RegisterCharacterModels("BalloonBrouhahaModel");
+            RegisterPlayer();
+            RegisterInstructionVideos("BalloonBrouhaha");
+            EnterScene("Scenes/Minigame/BalloonBrouhaha", () =>
+            {
+                BalloonBrouhahaController controller = BuildController<BalloonBrouhahaController>("BalloonBrouhaha");
+                Set(controller, "mainCamera", controller.GetComponentInChildren<Camera>());
+                Set(controller, "mainCameraInitial", Child(controller.transform, "Initial").transform);
+                Transform target = Child(controller.transform, "Target").transform;
+                target.position = new Vector3(0f, 10f, -20f);
+                Set(controller, "mainCameraTarget", target);
+            });
+            return Object.FindObjectOfType<BalloonBrouhahaController>();
+        }
+
+        static void RegisterPlayer()
+        {
+            GameObject root = Host.NewPrefab("Minigame/BalloonBrouhaha/Player");
+            BalloonBrouhahaPlayer player = root.AddComponent<BalloonBrouhahaPlayer>();
+            GameObject balloon = Child(root.transform, "Balloon");
+            Set(player, "balloonAnimator", balloon.AddComponent<Animator>());
+            Set(player, "balloonFaceAnimator", balloon.AddComponent<PlayerFaceAnimator>());
+            Child<SkinnedMeshRenderer>(balloon.transform, "Mesh");
+            foreach (string pump in new[] { "A", "B" })
+            {
+                GameObject container = Child(root.transform, "Pump" + pump);
+                Set(player, "pump" + pump + "Animator", container.AddComponent<Animator>());
+                MeshRenderer box = Child<MeshRenderer>(container.transform, "Box");
+                box.sharedMaterial = new Material();
+                Set(player, "pump" + pump + "BoxRenderer", box);
+                AddGameObjectForPlayerIndex model = Child<AddGameObjectForPlayerIndex>(container.transform, "Model");
+                Set(model, "gameObjectName", "BalloonBrouhahaModel");
+                Set(player, "pumpSfxPlayer" + pump + "Down", Audio(root.transform, pump + "Down"));
+                Set(player, "pumpSfxPlayer" + pump + "Up", Audio(root.transform, pump + "Up"));
+            }
+            Set(player, "balloonBurstSfx", Audio(root.transform, "Burst"));
+        }
+
+        /// <summary>
+        /// A human working both pumps through the keyboard as a player would: holds a pump's key
+        /// until the pump is fully down, lets go until it is up again.
+        /// </summary>
+        protected static void PumpLikeAHuman(BalloonBrouhahaPlayer player, int playerIndex)
+        {
+            PumpKey(AKeys[playerIndex], player.GetPumpACurrentValueNormalized());
+            PumpKey(BKeys[playerIndex], player.GetPumpBCurrentValueNormalized());
+        }
+
+        static void PumpKey(KeyCode key, float pump)
+        {
+            if (pump >= 0.99f)
+            {
+                Host.SetKey(key, false);
+            }
+            else if (pump <= 0.01f)
+            {
+                Host.SetKey(key, true);
+            }
+        }
+    }
+}
