@@ -1,4 +1,6 @@
 using minigame.BalloonBrouhaha;
+using minigame.common;
+using UnityEngine.UI;
 using player;
 using UnityEngine;
 
@@ -26,6 +28,61 @@ namespace Tests.Minigames7
                 Set(controller, "mainCameraTarget", target);
             });
             return Object.FindObjectOfType<BalloonBrouhahaController>();
+        }
+
+        protected BalloonBrouhahaAltController EnterAlt(params PlayerProfile.PlayerType[] types)
+        {
+            CreateBoardGame(types);
+            RegisterCharacterModels("BalloonBrouhahaModel");
+            RegisterAltPlayer();
+            RegisterInstructionVideos("BalloonBrouhaha_alt");
+            EnterScene("Scenes/Minigame/BalloonBrouhaha_alt", () =>
+            {
+                BalloonBrouhahaAltController controller = BuildController<BalloonBrouhahaAltController>("BalloonBrouhaha_alt");
+                Set(controller, "mainCamera", controller.GetComponentInChildren<Camera>());
+                Set(controller, "mainCameraInitial", Child(controller.transform, "Initial").transform);
+                Set(controller, "mainCameraTarget", Child(controller.transform, "Target").transform);
+            });
+            return Object.FindObjectOfType<BalloonBrouhahaAltController>();
+        }
+
+        static void RegisterAltPlayer()
+        {
+            GameObject root = Host.NewPrefab("Minigame/BalloonBrouhaha_alt/Player");
+            BalloonBrouhahaAltPlayer player = root.AddComponent<BalloonBrouhahaAltPlayer>();
+            GameObject balloon = Child(root.transform, "Balloon");
+            Set(player, "balloonAnimator", balloon.AddComponent<Animator>());
+            Set(player, "balloonFaceAnimator", balloon.AddComponent<PlayerFaceAnimator>());
+            GameObject pump = Child(root.transform, "Pump");
+            Set(player, "pumpAnimator", pump.AddComponent<Animator>());
+            Set(Child<AddGameObjectForPlayerIndex>(pump.transform, "Model"), "gameObjectName", "BalloonBrouhahaModel");
+            Canvas canvas = Child<Canvas>(root.transform, "Inputs");
+            Child<GridLayoutGroup>(canvas.transform, "Grid");
+            Set(player, "inputsCanvas", canvas);
+            // One row per input of the longest sequence (16), holding its first and second input.
+            RawImage[] firsts = new RawImage[16];
+            RawImage[] seconds = new RawImage[16];
+            for (int i = 0; i < firsts.Length; i++)
+            {
+                GameObject row = Child(canvas.transform, "Row" + i);
+                firsts[i] = Child<RawImage>(row.transform, "First");
+                firsts[i].gameObject.AddComponent<ui.InputOutput>();
+                seconds[i] = Child<RawImage>(row.transform, "Second");
+                seconds[i].gameObject.AddComponent<ui.InputOutput>();
+            }
+            Set(player, "inputsOutputsFirst", firsts);
+            Set(player, "inputsOutputsSecond", seconds);
+            Set(player, "sfxCharacterVoice", Audio(root.transform, "Voice"));
+            Set(player, "sequenceOccurrencesOutput", Child<Text>(canvas.transform, "Occurrences"));
+            GameObject cursor = Child(canvas.transform, "Cursor");
+            Set(Child<GoodBadTag>(cursor.transform, "Good"), "isGood", true);
+            Child<GoodBadTag>(cursor.transform, "Bad");
+            Set(player, "cursorObject", cursor);
+            Set(player, "sfxPenalty", Audio(root.transform, "Penalty"));
+            Set(player, "balloonBurstSfx", Audio(root.transform, "Burst"));
+            Set(player, "pumpDownSfx", Child<audio.AudioPlayerPartial>(root.transform, "Down"));
+            Set(player, "pumpDownSfxLonger", Child<audio.AudioPlayerPartial>(root.transform, "DownLonger"));
+            Set(player, "pumpUpSfx", Audio(root.transform, "Up"));
         }
 
         static void RegisterPlayer()

@@ -41,5 +41,16 @@ namespace Tests.Minigames7
 
             Assert.Equal(new[] { 1, 1, 3, 4 }, rankings);
         }
+
+        [Fact]
+        public void AltBalloonsBurstInOrderOfTheAIsSpeedAndTheIdleOneIsLast()
+        {
+            BalloonBrouhahaAltController controller = EnterAlt(Human, AI_Easy, AI_Hard, AI_Medium);
+            SkipInstructions(15f);
+
+            List<int> rankings = RunUntilRanked(150f);
+
+            Assert.Equal(new[] { 4, 3, 1, 2 }, rankings);
+        }
     }
 }
