@@ -14,13 +14,16 @@ namespace player
     /// </summary>
     public class PlayerProfile : IDisposable
     {
+        /// <summary>
+        /// Menus count on this order: None first, then Human, then the AIs from easiest to hardest.
+        /// </summary>
         public enum PlayerType
         {
+            None,
             Human,
             AI_Easy,
             AI_Medium,
-            AI_Hard,
-            None
+            AI_Hard
         }
 
         private PlayerData playerData;
