@@ -14,13 +14,17 @@ namespace player
     /// </summary>
     public class PlayerProfile : IDisposable
     {
+        /// <summary>
+        /// Human is 1 and the AI levels follow it in order: menus map input codes 0 to 3 onto 1 to
+        /// 4 and index lists by the value minus 1.
+        /// </summary>
         public enum PlayerType
         {
-            Human,
+            None = 0,
+            Human = 1,
             AI_Easy,
             AI_Medium,
-            AI_Hard,
-            None
+            AI_Hard
         }
 
         private PlayerData playerData;
