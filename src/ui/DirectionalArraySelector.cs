@@ -66,7 +66,8 @@ namespace ui
 
         public void Dispose()
         {
-            if (hasBeenDisposed == false)
+            // A selector never initialized has no input to give back (the finalizer still runs for it).
+            if (hasBeenDisposed == false && selectInputStack != null)
             {
                 DisableInput();
                 hasBeenDisposed = true;
