@@ -15,12 +15,13 @@ namespace player
     public class PlayerProfile : IDisposable
     {
         /// <summary>
-        /// Menus count on this order: None first, then Human, then the AIs from easiest to hardest.
+        /// Human is 1 and the AI levels follow it in order: menus map input codes 0 to 3 onto 1 to
+        /// 4 and index lists by the value minus 1.
         /// </summary>
         public enum PlayerType
         {
-            None,
-            Human,
+            None = 0,
+            Human = 1,
             AI_Easy,
             AI_Medium,
             AI_Hard
@@ -119,8 +120,7 @@ namespace player
 
         /// <summary>
         /// A seat with no saved data or character. The profile reads its input every frame,
-        /// paused or not (pausable commands skip themselves), before the input sources update, so
-        /// a press a source was given since its last update is read; Dispose stops that.
+        /// paused or not (pausable commands skip themselves); Dispose stops that.
         /// </summary>
         public PlayerProfile(int playerIndex)
         {
@@ -136,7 +136,7 @@ namespace player
             OnVertAndHorizInput = new CommandStack<float>();
             OnHorizontalInput = new CommandStack<float>();
             OnVerticalInput = new CommandStack<float>();
-            Game.Instance.Updater.RegisterForUpdateNoPausePriority(ReadInput);
+            Game.Instance.Updater.RegisterForUpdateNoPause(ReadInput);
         }
 
         public static PlayerProfile Create(PlayerData playerData, CharacterDataLoader.CharacterData characterData = default(CharacterDataLoader.CharacterData))
@@ -251,7 +251,7 @@ namespace player
             if (!isDisposed)
             {
                 isDisposed = true;
-                Game.Instance.Updater.UnregisterForUpdateNoPausePriority(ReadInput);
+                Game.Instance.Updater.UnregisterForUpdateNoPause(ReadInput);
             }
         }
 
