@@ -23,6 +23,15 @@ namespace shared
             return string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", color.r, color.g, color.b, color.a);
         }
 
+        /// <summary>
+        /// Adds to each channel, clamped to 0..255 (as Color32's AddTo extension; this form is named
+        /// through the class).
+        /// </summary>
+        public static Color32 AddTo(Color32 color, int r, int g, int b, int a = 0)
+        {
+            return ColorArithmeticExtensions.AddTo(color, r, g, b, a);
+        }
+
         private static byte ReadByte(string hex, int start)
         {
             return byte.Parse(hex.Substring(start, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture);

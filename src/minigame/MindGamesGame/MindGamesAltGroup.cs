@@ -48,7 +48,7 @@ namespace minigame.MindGamesGame
             // The caller must make sure the group has at least one cupcake.
             int targetCupcake = core.Random.Range(0, displayedCupcakes.Count);
             original = displayedCupcakes[targetCupcake];
-            return ResourceLoader.Clone(displayedCupcakes[targetCupcake]);
+            return ResourceLoader.Clone(displayedCupcakes[targetCupcake], null);
         }
     }
 }

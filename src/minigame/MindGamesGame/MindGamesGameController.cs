@@ -243,8 +243,7 @@ namespace minigame.MindGamesGame
                     // The minigame only starts once the instructions are dismissed and the
                     // ready-go countdown ends.
                     new ReadyGoDisplayer(StartMinigame, mainCanvas.GetComponent<RectTransform>(), "Get ready...", 30, "Get ready...", 30, false);
-                },
-                        shouldPansAppear: false);
+                });
         }
 
         protected override void StartMinigame()

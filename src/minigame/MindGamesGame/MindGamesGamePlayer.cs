@@ -90,7 +90,7 @@ namespace minigame.MindGamesGame
 
             if (shouldTurnAround)
             {
-                StartCoroutine(characterAnimatorController.TurnAround(false));
+                StartCoroutine(characterAnimatorController.TurnAround(false, null));
             }
         }
 
@@ -155,7 +155,7 @@ namespace minigame.MindGamesGame
             {
                 if (shouldTurnAround)
                 {
-                    StartCoroutine(characterAnimatorController.TurnAround(false));
+                    StartCoroutine(characterAnimatorController.TurnAround(false, null));
                 }
             });
         }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using player;
 using System.Collections.Generic;
-using player.input;
+using input;
 using core;
 
 namespace minigame.QueasyBake
@@ -104,9 +104,9 @@ namespace minigame.QueasyBake
 					// Go to an end and shoot until that end is clear, then move on to the next.
 					else if (aiType == PlayerProfile.PlayerType.AI_Medium)
 					{
-						// Shoots three times in four when the cells directly ahead score as Fail,
+						// Shoots three times in four when the cake directly ahead is clear,
 						// and never twice in a row.
-						if (myController.IsImmediateCakeClear(myPlayerIndex, myPlayerState.faceDir, myPlayerState.currSpace) == QueasyBakeCake.ScoreBand.Fail && numJustShots == 0 && core.Random.Range(0, 4) != 0)
+						if (myController.IsImmediateCakeClear(myPlayerIndex, myPlayerState.faceDir, myPlayerState.currSpace) == QueasyBakeAltController.CakeClearReturn.Clear && numJustShots == 0 && core.Random.Range(0, 4) != 0)
 						{
 							isAButtonHit = true;
 							numJustShots++;

@@ -1,5 +1,5 @@
 using core.command;
-using core.Util;
+using static core.Util;
 using shared;
 using UnityEngine;
 using core;

@@ -207,8 +207,8 @@ namespace minigame.QueasyBake {
                 UpdateDisplayPixels(displayPixels, displayColorPerBand[(int)redrawBand], redrawBand);
                 ((cakeBreakdownTexture.mainTexture as Texture2D)).SetPixels32(displayPixels);
                 (cakeBreakdownTexture.mainTexture as Texture2D).Apply();
-                GameObject textObj = ResourceLoader.Instantiate(scoreTextResource_c, unloads: true,
-                        parent: scoreBreakdownTextContainer, unscaled: false);
+                GameObject textObj = ResourceLoader.Instantiate(scoreTextResource_c, shouldCache: false,
+                        parent: scoreBreakdownTextContainer, shouldPreserveWorldPosition: false);
                 textObj.GetComponent<Text>().text = GetOutputStringForBand(redrawBand, displayColorPerBand[(int)redrawBand], scoreBreakdown);
                 yield return new WaitForSeconds(.9f);
             }

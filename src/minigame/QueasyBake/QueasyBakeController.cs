@@ -188,7 +188,7 @@ namespace minigame.QueasyBake
 
 			SetCameras(true);
 
-			StartCoroutineSequence(Coroutines.DoIn(0.01f, delegate {}), RunIntro());
+			this.StartCoroutineSequence(Coroutines.DoIn(0.01f, delegate {}), RunIntro());
 		}
 
 
@@ -219,7 +219,7 @@ namespace minigame.QueasyBake
 				animators[i].SetTrigger("QueasyBake");
 			}
 
-			StartCoroutineSequence(
+			this.StartCoroutineSequence(
 				Coroutines.DoIn(1.2f, delegate {}),
 				Coroutines.LerpArbitrary<float>(delegate(float lerpVal) { screenFadeCover.color = new Color(1f, 1f, 1f, lerpVal); }, 0f, 1f, true, 0.7f, CoroutineLerps.Linear, delegate { SetCameras(false); }),
 				Coroutines.DoIn(0.6f, delegate {}),
@@ -233,7 +233,7 @@ namespace minigame.QueasyBake
 
 		void ShowTargetColor()
 		{
-			pauseHandler.SuspendPause();
+			pauseHandler.SuspendPause(true);
 
 			sfxDisplayTarget.Play();
 

@@ -71,7 +71,7 @@ namespace minigame.Smartography
             // The slots are the real target, the decoys and a final delay.
             State[] ret = new State[numFakeTargets + 2];
             // Slot 0 is the real target, where the player presses A and then does nothing.
-            ret[0] = new GoToPosAndDoThing(() => new DoNothing(), thisPlayer, actualTarget, null, 0.25f, (GoToPosAndDoThing currentState) => currentState.PressA(), data.moveSpeedNormalized, Vector2.right, Vector2.up) { ShouldNotCleanInputOnExit = true };
+            ret[0] = new GoToPosAndDoThing(() => new DoNothing(), thisPlayer, actualTarget, null, 0.25f, (GoToPosAndDoThing currentState) => currentState.PressA(), data.moveSpeedNormalized, Vector2.right, Vector2.up, null) { ShouldNotCleanInputOnExit = true };
             // The first decoy is checked against the real target's side, because each decoy is
             // compared with the previous position.
             Vector3 prevPos = actualTarget.position;
@@ -115,7 +115,7 @@ namespace minigame.Smartography
                 ret[i] = new GoToPosAndDoThing(() => delayState, thisPlayer, null, randPos, 0.25f, (GoToPosAndDoThing currentState) =>
                 {
                     if (Random.Range(0f, 1f) < data.aButtonChance) currentState.PressA();
-                }, data.moveSpeedNormalized, Vector2.right, Vector2.up) { ShouldNotCleanInputOnExit = true };
+                }, data.moveSpeedNormalized, Vector2.right, Vector2.up, null) { ShouldNotCleanInputOnExit = true };
             }
             // i equals numFakeTargets + 1 here, which fills the last slot with a final pause.
             ret[i] = new RandomDelay(data.delayTimeMin, data.delayTimeMax);

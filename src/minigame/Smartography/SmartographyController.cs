@@ -16,9 +16,7 @@ namespace minigame.Smartography
 #if UNITY_EDITOR
     using core.Unity;
 #endif
-    using shared.objectWith;
     using audio;
-    using input.ai.state;
     using shared.initialize;
     using Callbacks = core.Callbacks;
     using Random = core.Random;

@@ -12,6 +12,7 @@ namespace minigame.Smartography
     using core.Unity;
 #endif
     using shared;
+    using shared.move;
     using Random = core.Random;
 
     public class SmartographyMap : MonoBehaviour, IInteractable

@@ -145,6 +145,12 @@ namespace UnityEngine
             return default(T);
         }
 
+        public bool TryGetComponent<T>(out T component)
+        {
+            component = GetComponent<T>();
+            return component != null;
+        }
+
         public Component GetComponent(Type type)
         {
             foreach (Component c in components)

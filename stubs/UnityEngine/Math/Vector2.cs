@@ -50,6 +50,11 @@ namespace UnityEngine
         public float magnitude => (float)Math.Sqrt(x * x + y * y);
         public float sqrMagnitude => x * x + y * y;
 
+        public float SqrMagnitude()
+        {
+            return sqrMagnitude;
+        }
+
         public Vector2 normalized
         {
             get
