@@ -46,6 +46,15 @@ namespace shared
             return roygbvPastels_c[index];
         }
 
+        /// <summary>
+        /// Adds to each channel, clamped to 0..255 (as Color32's AddTo extension; this form is named
+        /// through the class).
+        /// </summary>
+        public static Color32 AddTo(Color32 color, int r, int g, int b, int a = 0)
+        {
+            return ColorArithmeticExtensions.AddTo(color, r, g, b, a);
+        }
+
         private static byte ReadByte(string hex, int start)
         {
             return byte.Parse(hex.Substring(start, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
