@@ -59,5 +59,73 @@ namespace Tests.MinigameFrame
             Assert.False(boardData.IsInMinigame());
             Assert.Empty(Host.Exceptions);
         }
+    
+
+        /// <summary>
+        /// Plays the minigame up to its results menu and lets the menu's intro animation end.
+        /// </summary>
+        private TestMinigameController PlayToResultsMenu(Mode mode)
+        {
+            TestMinigameController controller = Enter(mode);
+            ReadyAllPlayers();
+            RunUntil(() => controller.HasStarted, 2f, "the ready-go");
+            controller.rankingsToDeclare = new[] { 1, 2, 3, 4 };
+            controller.Finish();
+            RunUntil(() => Object.FindObjectOfType<PostMinigame_MenuController>() != null, 8f, "the results menu");
+            shared.AnimatorAlerter introEnd = Get<shared.AnimatorAlerter>(Object.FindObjectOfType<PostMinigame_MenuController>(), "resultsMenuIntroEndAlerter");
+            RunUntil(() => Get<System.Collections.Generic.List<core.IObserver>>(introEnd, "observers").Count > 0, 8f, "the results intro");
+            AnimationEvent(introEnd, "Intro finished");
+            RunFor(0.2f);
+            return controller;
+        }
+
+        [Theory]
+        [InlineData(Mode.Freeplay, MinigameController.NextSceneState.Repeat)]
+        [InlineData(Mode.Freeplay, MinigameController.NextSceneState.Continue)]
+        [InlineData(Mode.Freeplay, MinigameController.NextSceneState.MainMenu)]
+        [InlineData(Mode.Sequence, MinigameController.NextSceneState.Repeat)]
+        [InlineData(Mode.Sequence, MinigameController.NextSceneState.Continue)]
+        [InlineData(Mode.Sequence, MinigameController.NextSceneState.MainMenu)]
+        public void InFreeplayAndSequencesTheResultsMenuChoiceDecidesTheNextScene(Mode mode, MinigameController.NextSceneState choice)
+        {
+            TestMinigameController controller = PlayToResultsMenu(mode);
+            board.BoardData boardData = game.Save.saveData.Board;
+
+            // The menu's cursor starts on Continue; Repeat is above it, MainMenu below.
+            if (choice != MinigameController.NextSceneState.Continue)
+            {
+                Press(choice == MinigameController.NextSceneState.Repeat ? UpKeys[0] : DownKeys[0]);
+            }
+            Press(AKeys[0]);
+
+            if (choice == MinigameController.NextSceneState.Repeat)
+            {
+                RunUntil(() => controller == null, 5f, "the scene to be left");
+                Assert.Equal("Assets/" + "Scenes/Minigame/Test.unity", ActiveScene());
+                Assert.NotNull(Object.FindObjectOfType<MinigameInstructionDisplayer>());
+            }
+            else if (mode == Mode.Freeplay)
+            {
+                string expected = choice == MinigameController.NextSceneState.Continue ? "Scenes/Board/MinigameFreeplay" : "Scenes/Board/MainMenu";
+                RunUntil(() => ActiveScene() == "Assets/" + expected + ".unity", 5f, expected);
+                Assert.Equal(choice == MinigameController.NextSceneState.Continue, game.Save.saveData.Board.IsInMinigameOnly());
+                Assert.Equal(1d, game.Save.saveData.Flags["CompletedMinigame_FishBowl"]);
+            }
+            else if (choice == MinigameController.NextSceneState.Continue)
+            {
+                // The sequence is drawn on first use and goes on to its second minigame.
+                RunUntil(() => boardData.CurrentTurn == 2, 5f, "the next turn");
+                Assert.Equal(game.Save.saveData.MinigameList.Minigames.Count(m => m.SelectionWeight > 0), boardData.Minigames.Count);
+                Assert.Equal("Assets/Scenes/Minigame/" + board.MinigameSelector.GetSceneName(boardData.Minigames[1]) + ".unity", ActiveScene());
+                Assert.Equal(new[] { 3, 2, 1, 0 }, boardData.Players.Select(p => p.Score));
+            }
+            else
+            {
+                RunUntil(() => ActiveScene() == "Assets/Scenes/Board/MainMenu.unity", 5f, "the main menu");
+                Assert.Equal(1, boardData.CurrentTurn);
+            }
+            Assert.False(boardData.IsInMinigame());
+            Assert.Empty(Host.Exceptions);
+        }
     }
 }

@@ -51,11 +51,11 @@ namespace Tests.MinigameFrame
 
         /// <summary>
         /// The game object with the base save, its board set to the mode, standing in the mode's
-        /// origin scene, and every frame prefab registered.
+        /// origin scene (reached from the main menu), and every frame prefab registered.
         /// </summary>
         protected Game CreateMinigameGame(Mode mode)
         {
-            SceneManager.LoadScene(OriginScene(mode));
+            SceneManager.LoadScene("Scenes/Board/MainMenu");
             game = CreateGame();
             Frames(1);
             board.BoardData boardData = game.Save.saveData.Board;
@@ -70,6 +70,10 @@ namespace Tests.MinigameFrame
             else
             {
                 boardData.SetInitialMinigameSequenceState();
+            }
+            if (mode != Mode.Sequence)
+            {
+                game.SceneChanger.DoSceneChange(OriginScene(mode));
             }
             RegisterFramePrefabs();
             return game;
