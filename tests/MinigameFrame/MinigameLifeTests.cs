@@ -64,9 +64,13 @@ namespace Tests.MinigameFrame
         /// <summary>
         /// Plays the minigame up to its results menu and lets the menu's intro animation end.
         /// </summary>
-        private TestMinigameController PlayToResultsMenu(Mode mode)
+        private TestMinigameController PlayToResultsMenu(Mode mode, System.Action beforeFinish = null)
         {
             TestMinigameController controller = Enter(mode);
+            if (beforeFinish != null)
+            {
+                beforeFinish();
+            }
             ReadyAllPlayers();
             RunUntil(() => controller.HasStarted, 2f, "the ready-go");
             controller.rankingsToDeclare = new[] { 1, 2, 3, 4 };
@@ -127,5 +131,27 @@ namespace Tests.MinigameFrame
             Assert.False(boardData.IsInMinigame());
             Assert.Empty(Host.Exceptions);
         }
-    }
+    
+        [Fact]
+        public void AfterTheSequencesLastTurnTheLeaderIsShownAndAnyChoiceEndsTheSequence()
+        {
+            PlayToResultsMenu(Mode.Sequence, () =>
+            {
+                game.Save.saveData.Board.TurnTotal = 3;
+                game.Save.saveData.Board.CurrentTurn = 3;
+            });
+            PostMinigameSequenceMenuController menu = Object.FindObjectOfType<PostMinigameSequenceMenuController>();
+            Assert.True(Get<IntegerMenu>(menu, "winnerMenu").gameObject.activeSelf);
+            Assert.False(Get<IntegerMenu>(menu, "normalMenu").gameObject.activeSelf);
+            string winner = Get<TextPlus>(menu, "winnerNameOutput").text;
+            Assert.StartsWith("WinnerPrefix<color=#", winner);
+            Assert.EndsWith(">" + game.CurrentPlayers[0].CharacterName + "</color>WinnerSuffixSingular", winner);
+
+            Press(AKeys[0]);
+
+            RunUntil(() => ActiveScene() == "Assets/Scenes/Board/MainMenu.unity", 5f, "the main menu");
+            Assert.False(game.Save.saveData.Board.IsInMinigameSequence());
+            Assert.Empty(Host.Exceptions);
+        }
+}
 }
