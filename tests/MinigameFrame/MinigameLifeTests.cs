@@ -11,9 +11,14 @@ namespace Tests.MinigameFrame
     {
         private const string ScenePath = "Scenes/Minigame/Test";
 
-        private TestMinigameController Enter(Mode mode)
+        private TestMinigameController Enter(Mode mode, int computerPlayer = -1)
         {
             CreateMinigameGame(mode);
+            if (computerPlayer >= 0)
+            {
+                game.Save.saveData.Board.Players[computerPlayer].InputType = player.PlayerProfile.PlayerType.AI_Medium;
+                game.ReloadCurrentPlayers();
+            }
             RegisterInstructionVideos("FishBowl");
             EnterScene(ScenePath, () => BuildController<TestMinigameController>("Minigame"));
             return Object.FindObjectOfType<TestMinigameController>();
@@ -22,7 +27,8 @@ namespace Tests.MinigameFrame
         [Fact]
         public void OnTheBoardAMinigameRunsFromInstructionsToRankingsAndBackToTheBoard()
         {
-            TestMinigameController controller = Enter(Mode.Board);
+            TestMinigameController controller = Enter(Mode.Board, computerPlayer: 3);
+            Assert.IsType<input.ai.WaitThenA>(game.CurrentPlayers[3].inputSource);
             MinigameInstructionDisplayer instructions = Object.FindObjectOfType<MinigameInstructionDisplayer>();
             Assert.Equal("FishBowl_name", Get<Text>(instructions, "minigameNameText").text);
             Assert.False(controller.HasStarted);
@@ -30,6 +36,8 @@ namespace Tests.MinigameFrame
             ReadyAllPlayers();
             Assert.False(controller.HasStarted);
             RunUntil(() => controller.HasStarted, 2f, "the ready-go");
+            TestAIInput ai = Assert.IsType<TestAIInput>(game.CurrentPlayers[3].inputSource);
+            Assert.Equal(1, ai.starts);
             Assert.True(Get<audio.AudioPlayer>(controller, "musicPlayer").IsPlaying);
             RunFor(1f);
             Assert.InRange(controller.Lifetime, 0.9f, 1.1f);
@@ -38,6 +46,7 @@ namespace Tests.MinigameFrame
             controller.Finish();
             controller.Finish();
             Assert.Equal(1, controller.endAlerts);
+            Assert.Equal(1, ai.ends);
             Assert.False(Get<audio.AudioPlayer>(controller, "musicPlayer").IsPlaying);
             float lifetime = controller.Lifetime;
             RunFor(2.1f);

@@ -7,8 +7,8 @@ using UnityEngine;
 namespace Tests.MinigameFrame
 {
     /// <summary>
-    /// The least a minigame adds to the frame: its intro shows the instructions (FishBowl's data)
-    /// and then the ready-go; computer players get a TestAIInput that wants the minigame state;
+    /// The least a minigame adds to the frame: its intro, once the scene is entered, shows the
+    /// instructions (FishBowl's data) and then the ready-go; computer players get a TestAIInput that wants the minigame state;
     /// the rankings declared are the ones the test sets.
     /// </summary>
     public class TestMinigameController : MinigameController
@@ -38,9 +38,9 @@ namespace Tests.MinigameFrame
             FinishMinigame();
         }
 
-        protected override void Initialize(IList<PlayerProfile> currentPlayers)
+        public override void OnSceneEnter()
         {
-            base.Initialize(currentPlayers);
+            base.OnSceneEnter();
             DoIntro();
         }
 
