@@ -147,7 +147,7 @@ namespace Tests.MinigameFrame
             controller.Finish();
             RunFor(2.5f);
 
-            Assert.IsType<ArgumentException>(Host.Exceptions.Single());
+            Assert.IsType<ArgumentException>(TakeFrameError());
             Assert.Empty(controller.winners);
             Assert.Equal(new[] { 1, 1, 1, 1 }, game.Save.saveData.Board.GetMinigameRankings());
             Assert.False(game.Save.saveData.Flags.ContainsKey("CompletedMinigame_FishBowl"));
