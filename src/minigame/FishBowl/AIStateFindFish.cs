@@ -3,7 +3,6 @@ using core.command;
 using input;
 using input.ai;
 using player;
-using player.input;
 using shared;
 using shared.objectWith;
 using System;

@@ -4,7 +4,6 @@ using core;
 using shared;
 using shared.objectWith;
 using time;
-using getComponent;
 
 namespace minigame.FishBowl {
 

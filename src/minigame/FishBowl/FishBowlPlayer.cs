@@ -1,16 +1,13 @@
 using input;
 using player;
 using shared;
-using shared.collision;
 using shared.move;
 using shared.objectWith;
 using core.command;
 using minigame.common;
 using UnityEngine;
-using UnityEngine.Profiling;
 using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
-using getComponent;
 using core;
 
 namespace minigame.FishBowl {

@@ -1,6 +1,6 @@
 using System;
 using core;
-using core.Util;
+using static core.Util;
 using System.Collections.Generic;
 
 namespace minigame.Lootenanny {

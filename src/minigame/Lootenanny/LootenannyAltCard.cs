@@ -1,6 +1,5 @@
 using shared;
 using shared.move;
-using shared.visual;
 using player;
 using ui;
 using UnityEngine;

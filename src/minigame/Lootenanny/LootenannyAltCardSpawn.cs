@@ -1,7 +1,5 @@
 using shared;
-using shared.ai;
 using shared.move;
-using shared.visual;
 using player;
 using ui;
 using UnityEngine;
@@ -10,7 +8,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.UI;
 using core;
-using minigame.shared;
 using static core.Callbacks;
 
 namespace minigame.Lootenanny

@@ -1,7 +1,4 @@
 using shared;
-using shared.ai;
-using shared.feel;
-using shared.visual;
 using minigame;
 using player;
 using ui;
@@ -13,7 +10,6 @@ using static core.Callbacks;
 using UnityEngine.UI;
 using core;
 using audio;
-using core.YamlObjects;
 using input;
 using input.ai;
 using shared.move;
@@ -174,7 +170,7 @@ namespace minigame.Lootenanny
         {
             var pickupper = introPlayer.GetComponentInChildren<Pickupper>();
             var stateRelease = new RandomDelay(0.8f, 0.8f);
-            var stateMove = new GoToPosAndDoThing(null, pickupper.transform, null, (Vector3?)introTargetCard.transform.position);
+            var stateMove = new GoToPosAndDoThing(null, pickupper.transform, null, (Vector3?)introTargetCard.transform.position, 0.2f, null, 1f, Vector3.right, Vector3.up, null);
             var statePress = new PressButtonsOverTime(null, new PressButtonsOverTime.InputState(0.4f, true), new PressButtonsOverTime.InputState(0.2f));
             var stateDoNothing = new DoNothing();
             // The scripted intro waits, presses the grab button, moves to the target card and then

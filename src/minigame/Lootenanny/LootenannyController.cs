@@ -47,7 +47,7 @@ namespace minigame.Lootenanny
         [SerializeField]
         private AudioPlayer sfxIntroCameraOut;
         [SerializeField]
-        private Camera introCamera;
+        private UnityEngine.Camera introCamera;
 
         private IInputSource introInputSource; // owned directly by the class; this is if instructions are shown mid-game, and the InterposerInput will throw before the AI source is disposed
 

@@ -1,8 +1,5 @@
 using minigame.common;
 using player;
-using player.ui.UnityUI;
-using PowerTools;
-using sfx;
 using shared;
 using shared.initialize;
 using shared.move;
@@ -12,7 +9,6 @@ using System.Collections.Generic;
 using time;
 using ui;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 
 using cam = UnityEngine.Camera;

@@ -1,10 +1,8 @@
 using core.command;
 using player;
-using PowerTools;
 using shared;
 using System;
 using System.Collections.Generic;
-using UltimateFracturing;
 using UnityEngine;
 
 namespace minigame.Lumbersmack
@@ -28,7 +26,7 @@ namespace minigame.Lumbersmack
 
             // The smack command is created once, so the same instance can be added and later
             // removed from the A-button list.
-            smackCommand = new ExecuteCommandPausable(new ExecuteCommand.DoOnInput[] { DoSmack });
+            smackCommand = new ExecuteCommandPausable(DoSmack);
             smackAnimatorAlerter = this.characterAnimator.gameObject.GetComponentInChildren<AnimatorAlerter>();
             
             this.onInputGiven = onInputGiven;

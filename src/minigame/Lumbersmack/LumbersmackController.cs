@@ -1,6 +1,7 @@
 using UnityEngine;
 using minigame.common;
 using shared.initialize;
+using player;
 using core;
 using UnityEngine.UI;
 using core.command;

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace minigame.Lumbersmack
 {
-using dogogdfo = doOnGameObject;
+using dogogdfo = shared.doOnGameObject;
 
 public class LumbersmackLogSpawnerContainer : MonoBehaviour
 {
