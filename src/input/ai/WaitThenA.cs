@@ -3,8 +3,8 @@ using player;
 namespace input.ai {
 	/// <summary>
 	/// Stands in for a computer player's input for a while (such as on an instructions screen):
-	/// gives nothing for waitTime seconds, including while the game is paused, then presses A once
-	/// (held for one update) and gives nothing after. Disposing it gives the player back the source
+	/// gives nothing for waitTime seconds, including while the game is paused, then presses A and
+	/// holds it (a ready button fills only while A is held). Disposing it gives the player back the source
 	/// it wrapped, if this is still the player's source.
 	/// </summary>
 	public class WaitThenA : InputSourceWithStatesBase {
@@ -23,11 +23,6 @@ namespace input.ai {
 
 		protected override void OnUpdate(float dt) {
 			isAButtonPrev = isAButtonHit;
-			if(isAButtonHit) {
-				isAButtonHit = false;
-				return;
-			}
-
 			if(hasPressed) {
 				return;
 			}
