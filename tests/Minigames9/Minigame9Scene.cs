@@ -133,7 +133,7 @@ namespace Tests.Minigames9
             List<MinigameInstructionReadyButton> buttons = new List<MinigameInstructionReadyButton>();
             for (int i = 0; i < 4; i++)
             {
-                GameObject button = Child(root.transform, "Ready" + i);
+                GameObject button = Child(Child(root.transform, "Panel" + i).transform, "Ready");
                 MinigameInstructionReadyButton ready = button.AddComponent<MinigameInstructionReadyButton>();
                 Set(ready, "holdMeterFill", Child<Image>(button.transform, "Fill"));
                 Set(ready, "text", Child<TextPlus>(button.transform, "Text"));

@@ -79,7 +79,7 @@ namespace minigame.Lootenanny
 
         /// <summary>
         /// Turned numTimesRotated quarters; placed on grid at (gridRow, gridCol) if a grid is given,
-        /// otherwise slid over to slot.
+        /// otherwise slid over to slot (an item given itself as slot stays where it is).
         /// </summary>
         public void Initialize(LootenannyItemCanvas itemCanvas, int numTimesRotated, int gridRow, int gridCol, Transform slot, LootenannyGrid grid)
         {
@@ -96,7 +96,10 @@ namespace minigame.Lootenanny
             }
             else if (slot != null)
             {
-                transform.SetParent(slot, true);
+                if (slot != transform)
+                {
+                    transform.SetParent(slot, true);
+                }
                 StartCoroutine(Coroutines.LerpPosition(transform, slot.position, true, 0.4f));
             }
         }

@@ -16,7 +16,11 @@ namespace shared.move
 
         private PlayerProfile playerProfile;
         private ICommand pickupCommand;
-        private List<PickupableBase> inReach = new List<PickupableBase>();
+        /// <summary>
+        /// The touching objects that belong to a pickupable (an object of several colliders is in
+        /// reach while any of them touches).
+        /// </summary>
+        private List<GameObject> inReach = new List<GameObject>();
         private PickupableBase heldObject;
         private Transform heldObjectOriginalParent;
 
@@ -65,20 +69,15 @@ namespace shared.move
 
         private void AddInReach(GameObject other)
         {
-            PickupableBase pickupable = other.GetComponentInParent<PickupableBase>();
-            if (pickupable != null && !inReach.Contains(pickupable))
+            if (other.GetComponentInParent<PickupableBase>() != null && !inReach.Contains(other))
             {
-                inReach.Add(pickupable);
+                inReach.Add(other);
             }
         }
 
         private void RemoveInReach(GameObject other)
         {
-            PickupableBase pickupable = other.GetComponentInParent<PickupableBase>();
-            if (pickupable != null)
-            {
-                inReach.Remove(pickupable);
-            }
+            inReach.Remove(other);
         }
 
         /// <summary>
@@ -102,8 +101,13 @@ namespace shared.move
             inReach.RemoveAll(p => p == null);
             PickupableBase nearest = null;
             float nearestDistance = float.MaxValue;
-            foreach (PickupableBase candidate in inReach)
+            foreach (GameObject touching in inReach)
             {
+                PickupableBase candidate = touching.GetComponentInParent<PickupableBase>();
+                if (candidate == null)
+                {
+                    continue;
+                }
                 float distance = (candidate.transform.position - holdPoint.position).sqrMagnitude;
                 if (!candidate.IsHeld && distance < nearestDistance)
                 {
