@@ -73,22 +73,22 @@ namespace core
         public static void Initialize(string csvResourcePath)
         {
             TextAsset csv = Resources.Load<TextAsset>(csvResourcePath);
-            List<List<string>> rows = csv != null ? ParseCsv(csv.text) : new List<List<string>>();
+            List<shared.CSVLoader.Entry> rows = csv != null ? new shared.CSVLoader().Load(csv) : new List<shared.CSVLoader.Entry>();
             if (rows.Count == 0)
             {
                 Logger.Error(string.Format("TextByLanguage found no languages at \"{0}\".", csvResourcePath));
-                rows.Add(new List<string> { "KEY" });
+                rows.Add(new shared.CSVLoader.Entry(new[] { "KEY" }));
             }
 
-            languageNames_s = rows[0].ToArray();
+            languageNames_s = rows[0].contents;
             textsByKey_s = new Dictionary<string, string[]>();
             keysByFirstChar_s = new Dictionary<char, List<string>>();
             for (int i = 1; i < rows.Count; i++)
             {
-                if (rows[i].Count > 0 && rows[i][0].Length > 0)
+                if (rows[i].contents[0].Length > 0)
                 {
-                    textsByKey_s[rows[i][0]] = rows[i].ToArray();
-                    IndexKey(rows[i][0]);
+                    textsByKey_s[rows[i].contents[0]] = rows[i].contents;
+                    IndexKey(rows[i].contents[0]);
                 }
             }
             foreach (string forcedKey in forcedTexts_s.Keys)
@@ -258,67 +258,6 @@ namespace core
                 currentLanguageIndex = PlayerPrefs.GetInt(languagePrefKey_c, 1);
                 Initialize(defaultLanguageResourcePath_c);
             }
-        }
-
-        private static List<List<string>> ParseCsv(string csv)
-        {
-            List<List<string>> rows = new List<List<string>>();
-            List<string> row = new List<string>();
-            StringBuilder field = new StringBuilder();
-            bool isQuoted = false;
-
-            for (int i = 0; i < csv.Length; i++)
-            {
-                char c = csv[i];
-                if (isQuoted)
-                {
-                    if (c == '"' && i + 1 < csv.Length && csv[i + 1] == '"')
-                    {
-                        field.Append('"');
-                        i++;
-                    }
-                    else if (c == '"')
-                    {
-                        isQuoted = false;
-                    }
-                    else
-                    {
-                        field.Append(c);
-                    }
-                }
-                else if (c == '"')
-                {
-                    isQuoted = true;
-                }
-                else if (c == ',')
-                {
-                    row.Add(field.ToString());
-                    field.Clear();
-                }
-                else if (c == '\n' || c == '\r')
-                {
-                    if (c == '\r' && i + 1 < csv.Length && csv[i + 1] == '\n')
-                    {
-                        i++;
-                    }
-                    row.Add(field.ToString());
-                    field.Clear();
-                    rows.Add(row);
-                    row = new List<string>();
-                }
-                else
-                {
-                    field.Append(c);
-                }
-            }
-
-            if (field.Length > 0 || row.Count > 0)
-            {
-                row.Add(field.ToString());
-                rows.Add(row);
-            }
-            rows.RemoveAll(r => r.Count == 1 && r[0].Length == 0);
-            return rows;
         }
     }
 }
