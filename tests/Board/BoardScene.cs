@@ -378,9 +378,9 @@ namespace Tests.Board
             Set(display, "ambiguityPrompt", prompt);
             Set(display, "condenseStateAnimator", card.AddComponent<Animator>());
             Set(display, "sfxStamped", card.AddComponent<AudioPlayer>());
-            GameObject ender = Rect(content, "Ender");
-            Set(display, "monsterDisplayEnder", ender.AddComponent<MonsterDisplayEnder>());
-            ender.AddComponent<ParticleSystem>();
+            Set(display, "monsterDisplayEnder", card.AddComponent<MonsterDisplayEnder>());
+            card.AddComponent<CardClips>();
+            Rect(content, "Confetti").AddComponent<ParticleSystem>();
 
             GameObject checkbox = Host.NewPrefab("Monster/shared/CheckboxPrefab");
             checkbox.AddComponent<RectTransform>();
