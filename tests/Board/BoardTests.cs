@@ -132,5 +132,22 @@ namespace Tests.Board
             Assert.Equal(4, player.MovesLeft.Value);
             Assert.Empty(Host.Exceptions);
         }
+    
+        [Fact]
+        public void BoardAIPlaysAWholeTurnWithNoInput()
+        {
+            SetUpBoard(2, 5, new[] { 2, 1, 4, 3 }, Human.AI_Easy, Human.AI_Medium, Human.AI_Hard, Human.AI_Hard);
+
+            EnterBoard();
+            Assert.True(RunUntil(() => GameObject.Find("PostBoardMenu(Clone)") != null, 60f));
+
+            Assert.Empty(Host.Exceptions);
+            for (int i = 0; i < 4; i++)
+            {
+                Assert.Equal(1, Data.Players[i].Monsters.Count + Data.Players[i].ScoredMonsters.Count);
+                Assert.Equal(0, Player(i).MovesLeft.Value);
+                Assert.NotEqual(2 + i, Data.Players[i].CurrentSpace);
+            }
+        }
     }
 }
