@@ -23,15 +23,44 @@ namespace Tests.Board
         public const string BoardScenePath = "Scenes/Board/Board";
         public const string MainMenuScenePath = "Scenes/Board/MainMenu";
 
-        protected readonly core.Game game;
+        protected core.Game game;
 
         protected BoardScene()
         {
+            Boot();
+        }
+
+        /// <summary>
+        /// The program starting at the main menu, its save read from the save folder (the base
+        /// save when there is none yet).
+        /// </summary>
+        protected void Boot()
+        {
+            Host.Reset();
+            Rewired.HostInput.Reset(4);
+            ResourceLoader.ClearCache();
             SceneManager.LoadScene(MainMenuScenePath);
             game = CreateGame();
             Frames(1);
             RegisterPrefabs();
             Host.RegisterScene(BoardScenePath, BuildBoardScene);
+            Host.RegisterScene("BoardEnd", BuildBoardEndScene);
+        }
+
+        /// <summary>
+        /// What a minigame on the board does as it ends: it stores the rankings and counts them
+        /// per player, leaves the minigame state, saves and goes back to the board.
+        /// </summary>
+        protected void FinishMinigame(params int[] rankings)
+        {
+            Data.SetMinigameRankings(rankings);
+            for (int i = 0; i < rankings.Length; i++)
+            {
+                Data.Players[i].CountMinigameRanks[rankings[i] - 1]++;
+            }
+            Data.SetMinigameState(false, false);
+            game.Save.RequestSave();
+            game.SceneChanger.ReturnToPreviousScene();
         }
 
         protected BoardData Data
@@ -260,6 +289,91 @@ namespace Tests.Board
             Set(region, "turnOrderOutput", Rect(regionObject, "Rank").AddComponent<TextPlus>());
             return region;
         }
+
+        /// <summary>
+        /// The board end scene: its entry point and what the scene file wires into it, and the
+        /// prefabs it loads.
+        /// </summary>
+        protected virtual void BuildBoardEndScene()
+        {
+            GameObject monster = Host.NewPrefab("Board/End/Monster");
+            Rect(monster, "Image").AddComponent<RawImage>();
+            GameObject entryPrefab = Host.NewPrefab("Board/End/LocationsVisited_entry");
+            BoardEndVisitedLocationEntry entry = entryPrefab.AddComponent<BoardEndVisitedLocationEntry>();
+            Set(entry, "iconOutput", Rect(entryPrefab, "Icon").AddComponent<RawImage>());
+            Set(entry, "countOutput", Enumerable.Range(0, 4).Select(i => Rect(entryPrefab, "Count" + i).AddComponent<TextPlus>()).ToArray());
+
+            GameObject root = new GameObject("BoardEnd");
+            BoardEndController end = root.AddComponent<BoardEndController>();
+            GameObject canvas = Rect(root, "Canvas");
+            Transform[] playerContainers = new Transform[4];
+            AddGameObjectForPlayerIndex[] models = new AddGameObjectForPlayerIndex[4];
+            Collider[] monsterAreas = new Collider[4];
+            Image[] standings = new Image[4];
+            for (int i = 0; i < 4; i++)
+            {
+                GameObject container = new GameObject("Place" + i);
+                container.transform.SetParent(root.transform, false);
+                container.AddComponent<PlayerFaceAnimator>();
+                container.AddComponent<AudioPlayer>();
+                playerContainers[i] = container.transform;
+                GameObject model = new GameObject("Model");
+                model.transform.SetParent(container.transform, false);
+                models[i] = model.AddComponent<AddGameObjectForPlayerIndex>();
+                Set(models[i], "gameObjectName", "Body");
+                BoxCollider area = new GameObject("Monsters").AddComponent<BoxCollider>();
+                area.transform.SetParent(container.transform, false);
+                area.transform.localPosition = new Vector3(i * 10, 0, 0);
+                area.size = new Vector3(4, 1, 4);
+                monsterAreas[i] = area;
+                GameObject row = Rect(canvas, "Standing" + i);
+                Rect(row, "Icon").AddComponent<RawImage>().gameObject.AddComponent<SetImageForPlayerIndex>();
+                standings[i] = Rect(row, "Background").AddComponent<Image>();
+            }
+            GameObject graphs = Rect(canvas, "Graphs");
+            GameObject scoreGraph = Rect(graphs, "ScoreByTurn");
+            scoreGraph.GetComponent<RectTransform>().sizeDelta = new Vector2(300, 100);
+            GameObject line = new GameObject("Line");
+            line.transform.SetParent(scoreGraph.transform, false);
+            GameObject ticks = Rect(scoreGraph, "Ticks");
+            GameObject[] graphContainers = { scoreGraph, Rect(graphs, "MinigameRanks"), Rect(graphs, "Monsters"), Rect(graphs, "Locations") };
+
+            Set(end, "prePostcardCamera", new GameObject("PreCamera").AddComponent<Camera>());
+            Set(end, "postPostcardCamera", new GameObject("PostCamera").AddComponent<Camera>());
+            Set(end, "postPostcardTargetPos", new GameObject("PostTarget").transform);
+            Set(end, "screenOverlay", Rect(canvas, "Overlay").AddComponent<CanvasGroup>());
+            Set(end, "postcardContents", new RenderTexture(64, 64, 0));
+            Set(end, "playerContainers", playerContainers);
+            Set(end, "playerModelContainers", models);
+            Set(end, "playerMonsterContainers", monsterAreas);
+            Set(end, "curtains", Enumerable.Range(0, 4).Select(i => Rect(canvas, "Curtain" + i).GetComponent<RectTransform>()).ToArray());
+            Set(end, "playerOrdinalRankTexts", Enumerable.Range(0, 4).Select(i => Rect(canvas, "PlaceRank" + i).AddComponent<TextPlus>()).ToArray());
+            Set(end, "prePostcardGround", new GameObject("Ground"));
+            Set(end, "lightsToDisableOnTransition", new[] { new GameObject("Spotlight").AddComponent<Light>() });
+            GameObject postcard = new GameObject("Postcard");
+            postcard.SetActive(false);
+            Set(end, "possiblePostcardBackgrounds", new[] { postcard });
+            Set(end, "standingsPlayerBackgrounds", standings);
+            Set(end, "standingsPlayerScores", standings.Select(b => Rect(b.transform.parent.gameObject, "Score").AddComponent<TextPlus>()).ToArray());
+            Set(end, "standingsPlayerRanks", standings.Select(b => Rect(b.transform.parent.gameObject, "Rank").AddComponent<TextPlus>()).ToArray());
+            Set(end, "graphsMainContainer", graphs.GetComponent<RectTransform>());
+            Set(end, "instructionsContainer", Rect(canvas, "Instructions").GetComponent<RectTransform>());
+            Set(end, "graphContainers", graphContainers);
+            Set(end, "scoreOverTimeContainer", scoreGraph.GetComponent<RectTransform>());
+            Set(end, "scoreOverTimeBase", line.AddComponent<LineRenderer>());
+            Set(end, "scoreOverTimeTickBase", Rect(ticks, "Tick").GetComponent<RectTransform>());
+            Set(end, "scoreOverTimeTurnCount", Rect(scoreGraph, "Turns").AddComponent<Text>());
+            Set(end, "scoreOverTimeScoreOutput", Rect(scoreGraph, "TopScore").AddComponent<Text>());
+            Set(end, "minigameRanksBarFills", Enumerable.Range(0, 12).Select(i => Rect(graphContainers[1], "Fill" + i).AddComponent<Image>()).ToArray());
+            Set(end, "minigameRanksTextOutputs", Enumerable.Range(0, 4).Select(i => Rect(graphContainers[1], "Ranks" + i).AddComponent<TextPlus>()).ToArray());
+            Set(end, "monstersScoredDisplays", Enumerable.Range(0, 4).Select(i => Rect(graphContainers[2], "Scored" + i).AddComponent<GridLayoutGroup>()).ToArray());
+            Set(end, "visitedLocationsContainer", graphContainers[3].AddComponent<GridLayoutGroup>());
+            foreach (string sound in new[] { "musVictoryTheme", "sfxSpotlightOn", "sfxPhotograph", "sfxGraphsSlide", "sfxInstructionsSlide" })
+            {
+                Set(end, sound, Rect(canvas, sound).AddComponent<AudioPlayer>());
+            }
+            Set(end, "sfxStandingSlides", Enumerable.Range(0, 4).Select(i => Rect(canvas, "Slide" + i).AddComponent<AudioPlayer>()).ToArray());
+        }
         #endregion
 
         #region Prefabs
@@ -319,7 +433,14 @@ namespace Tests.Board
             movesLeft.SetActive(false);
             foreach (string character in new[] { "Ashe", "Shinji", "Joel", "Nubia" })
             {
-                Host.NewPrefab("Player/" + character + "/Body");
+                GameObject body = Host.NewPrefab("Player/" + character + "/Body");
+                body.AddComponent<Animator>();
+                GameObject spine = new GameObject("Spine");
+                spine.transform.SetParent(body.transform, false);
+                spine.AddComponent<SpineTag>();
+                GameObject blob = new GameObject("Blob");
+                blob.transform.SetParent(body.transform, false);
+                blob.AddComponent<Projector>();
             }
         }
 

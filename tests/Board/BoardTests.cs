@@ -1,8 +1,10 @@
+using System.Collections.Generic;
 using System.Linq;
 using board;
 using player;
 using ui;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Human = player.PlayerProfile.PlayerType;
 
@@ -148,6 +150,94 @@ namespace Tests.Board
                 Assert.Equal(0, Player(i).MovesLeft.Value);
                 Assert.NotEqual(2 + i, Data.Players[i].CurrentSpace);
             }
+        }
+    
+        [Fact]
+        public void TurnsGoThroughTheirMinigamesWhoseRankingsDriveTheDraftUntilTheBoardEnds()
+        {
+            // A new board as the main menu sets it up: turn 1, no minigames drawn yet.
+            SetUpBoard(1, 3, null, Human.AI_Hard, Human.AI_Hard, Human.AI_Hard, Human.AI_Hard);
+            Data.Minigames.Clear();
+            Data.SetInitialBoardState();
+            EnterBoard();
+            Frames(1);
+            Assert.Equal(3, Data.Minigames.Distinct().Count());
+            Assert.Equal("Assets/" + Data.Minigames[0] + ".unity", ActiveScene);
+
+            // Quit and continue: the saved board goes straight back into its minigame.
+            Boot();
+            EnterBoard();
+            Frames(1);
+            Assert.Equal(1, Data.CurrentTurn);
+            Assert.Equal("Assets/" + Data.Minigames[0] + ".unity", ActiveScene);
+
+            int[][] rankings = { new[] { 4, 3, 2, 1 }, new[] { 1, 2, 4, 3 }, new[] { 2, 1, 3, 4 } };
+            int[][] draftOrders = { new[] { 3, 2, 1, 0 }, new[] { 0, 1, 3, 2 }, new[] { 1, 0, 2, 3 } };
+            int[] moves = { 12, 12, 15 };
+            for (int turn = 1; turn <= 3; turn++)
+            {
+                FinishMinigame(rankings[turn - 1]);
+                Assert.Equal(BoardScenePath, ActiveScene.Substring(7, BoardScenePath.Length));
+                List<int> order = new List<int>();
+                Assert.True(RunUntil(() =>
+                {
+                    if (TheBoard != null && TheBoard.CurrentDraftingPlayer >= 0 && !order.Contains(TheBoard.CurrentDraftingPlayer))
+                    {
+                        order.Add(TheBoard.CurrentDraftingPlayer);
+                    }
+                    return Get<short>(TheBoard, "playersStillMoving") != 0;
+                }));
+                Assert.Equal(draftOrders[turn - 1], order);
+                Assert.Equal(moves[turn - 1], Player(0).MovesLeft.Value);
+                Assert.True(RunUntil(() => !ActiveScene.Contains("Board/Board"), 60f));
+                Assert.Equal(turn + 1, Data.CurrentTurn);
+                Assert.Equal(turn, Data.Players[0].ScoreByTurn.Count);
+                if (turn < 3)
+                {
+                    Assert.Equal("Assets/" + Data.Minigames[turn] + ".unity", ActiveScene);
+                }
+            }
+            Assert.Equal("Assets/BoardEnd.unity", ActiveScene);
+            Assert.True(Data.IsGameOver());
+            Assert.All(Data.Players, p => Assert.True(p.Score > 0 && p.Score == p.ScoreByTurn.Last()));
+            Assert.Empty(Host.Exceptions);
+        }
+    
+        [Fact]
+        public void TheBoardEndShowsResultsByScoreAndVisitedLocationsThenGoesBackToTheMainMenu()
+        {
+            SetUpBoard(4, 3, null, Human.Human, Human.AI_Easy, Human.AI_Hard, Human.Human);
+            int[] scores = { 12, 20, 7, 12 };
+            for (int i = 0; i < 4; i++)
+            {
+                Data.Players[i].Score = scores[i];
+                Data.Players[i].ScoreByTurn.AddRange(new[] { scores[i] / 3, scores[i] / 2, scores[i] });
+            }
+            Data.Players[3].CountMinigameRanks[0] = 2;
+            Data.Players[0].VisitedLocations.AddRange(new[] { "Park", "Cafe", "Park" });
+            Data.Players[1].ScoredMonsters.Add(new board.monster.MonsterInstanceData.IconTuple("Blorp", "Monster/Blorp/Blorp"));
+            Data.Players[1].ScoredMonsters.Add(new board.monster.MonsterInstanceData.IconTuple("Wobble", "Monster/Wobble/Wobble"));
+
+            EnterBoard();
+            Frames(1);
+            Assert.Equal("Assets/BoardEnd.unity", ActiveScene);
+            BoardEndController end = Object.FindObjectOfType<BoardEndController>();
+            Assert.Equal(new[] { "OrdinalRankColored3", "OrdinalRankColored1", "OrdinalRankColored4", "OrdinalRankColored2" },
+                Get<ui.TextPlus[]>(end, "standingsPlayerRanks").Select(t => t.text));
+            Assert.Equal("FirstPlace", Get<ui.TextPlus[]>(end, "playerOrdinalRankTexts")[0].text);
+            Assert.Equal(2, Get<Collider[]>(end, "playerMonsterContainers")[0].GetComponentsInChildren<RawImage>().Length);
+            // Sorted by name: Cafe, Market, Museum, Park, Plaza.
+            BoardEndVisitedLocationEntry[] entries = Get<GridLayoutGroup>(end, "visitedLocationsContainer").GetComponentsInChildren<BoardEndVisitedLocationEntry>(true);
+            Assert.Equal(5, entries.Length);
+            Assert.Equal(new[] { "02", "00", "00", "00" }, Get<ui.TextPlus[]>(entries[3], "countOutput").Select(t => t.text));
+            Assert.Equal(new[] { "01", "00", "00", "00" }, Get<ui.TextPlus[]>(entries[0], "countOutput").Select(t => t.text));
+
+            RectTransform instructions = Get<RectTransform>(end, "instructionsContainer");
+            Assert.True(RunUntil(() => instructions.anchoredPosition.y >= 0, 40f));
+            Frames(2);
+            PressA(3);
+            Assert.True(RunUntil(() => ActiveScene == "Assets/" + MainMenuScenePath + ".unity", 5f));
+            Assert.Empty(Host.Exceptions);
         }
     }
 }
