@@ -412,6 +412,7 @@ namespace Tests.Board
 
             RegisterTutorialPrompt();
             RegisterPostBoardMenu();
+            Host.RegisterResource("Font/Baloo-Regular", new Font());
         }
 
         private static void RegisterPlayerObject()
@@ -520,6 +521,16 @@ namespace Tests.Board
             GameObject cursor = Rect(container, "Cursor");
             cursor.AddComponent<MenuCursor>();
             Rect(cursor, "Hand").AddComponent<RawImage>();
+
+            GameObject page = Host.NewPrefab("Board/UI/BoardInstructions_0");
+            BoardTutorialPrompt_Base pagePrompt = page.AddComponent<BoardTutorialPrompt_Base>();
+            GameObject display = Rect(page, "Display");
+            Rect(display, "Cursor").AddComponent<MenuCursor>();
+            Set(pagePrompt, "displaySequenceObject", display.GetComponent<RectTransform>());
+            Set(pagePrompt, "arrowIconContainer", Rect(page, "Arrows").GetComponent<RectTransform>());
+            Set(pagePrompt, "mainSelectable", Rect(page, "Next").AddComponent<SelectableNull>());
+            Set(pagePrompt, "myCanvasGroup", page.AddComponent<CanvasGroup>());
+            Set(pagePrompt, "nextPromptResourcesPath", string.Empty);
         }
 
         private static void RegisterPostBoardMenu()

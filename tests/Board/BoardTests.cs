@@ -20,23 +20,38 @@ namespace Tests.Board
             board.Board theBoard = EnterBoard();
             Frames(1);
 
-            Assert.Empty(Host.Exceptions);
-            SpaceBase[] spaces = Object.FindObjectsOfType<SpaceBase>();
-            Assert.Equal(17, spaces.Length);
+            Assert.Equal(17, Object.FindObjectsOfType<SpaceBase>().Length);
+            SpaceLocation market = (SpaceLocation)Space("Market");
+            Assert.Equal(new[] { board.monster.Types.Food, board.monster.Types.Shopping }, market.locationData.ProvidedTypes);
+            Assert.Equal(new[] { "Space02", "Space16" }, market.NeighborSpaces.Select(n => n.neighbor.name));
+            Assert.Equal(new Vector3(-6, 0, 6), market.transform.position);
+            Assert.Equal(new[] { "Zib" }, theBoard.MonstersExcluded);
             SpaceBase start = Space("Start");
             for (int i = 0; i < 4; i++)
             {
                 Assert.Same(start, Player(i).CurrentlyOverSpace);
             }
             Assert.Equal(4, start.NumOccupants);
+            Assert.Equal(new Vector3(0.5f, 0, 0.5f), Player(1).PlayerObject.transform.position);
             GameObject prompt = GameObject.Find("BoardInstructionsPrompt(Clone)");
             Assert.NotNull(prompt);
             Frames(40);
             MenuCursor cursor = prompt.GetComponentInChildren<MenuCursor>();
             Assert.Equal(1, cursor.playerIndex);
             Assert.Equal("Yes", cursor.currentlyOverElement.name);
+
+            PressA(1);
+            Assert.Null(GameObject.Find("BoardInstructionsPrompt(Clone)"));
+            Assert.Equal(1.0, game.Save.saveData.Flags["IsInTutorial"]);
+            Assert.NotNull(Object.FindObjectOfType<BoardTutorialPrompt_Base>());
+            Frames(30, 0.05f);
+            PressA(1);
+            Frames(10, 0.05f);
+            Assert.Null(Object.FindObjectOfType<BoardTutorialPrompt_Base>());
+            Assert.Equal(1, theBoard.CurrentDraftingPlayer);
+            Assert.Empty(Host.Exceptions);
         }
-    
+
         [Fact]
         public void PlayersDraftLowestRankFirstTiesToTheLowerScoreUntilNoOneCanDraft()
         {
@@ -57,7 +72,7 @@ namespace Tests.Board
             Assert.Single(TheBoard.DraftableMonsterData);
             Assert.Equal(new[] { 3, 1, 1, 4 }, Rankings);
         }
-    
+
         [Fact]
         public void PlayersMoveAtMostTheirMovesSpacesRunTheirCommandsAndUndoRestores()
         {
@@ -134,14 +149,14 @@ namespace Tests.Board
             Assert.Equal(4, player.MovesLeft.Value);
             Assert.Empty(Host.Exceptions);
         }
-    
+
         [Fact]
         public void BoardAIPlaysAWholeTurnWithNoInput()
         {
             SetUpBoard(2, 5, new[] { 2, 1, 4, 3 }, Human.AI_Easy, Human.AI_Medium, Human.AI_Hard, Human.AI_Hard);
 
             EnterBoard();
-            Assert.True(RunUntil(() => GameObject.Find("PostBoardMenu(Clone)") != null, 60f));
+            Assert.True(RunUntil(() => GameObject.Find("PostBoardMenu(Clone)") != null, 60f, 0.1f));
 
             Assert.Empty(Host.Exceptions);
             for (int i = 0; i < 4; i++)
@@ -151,7 +166,7 @@ namespace Tests.Board
                 Assert.NotEqual(2 + i, Data.Players[i].CurrentSpace);
             }
         }
-    
+
         [Fact]
         public void TurnsGoThroughTheirMinigamesWhoseRankingsDriveTheDraftUntilTheBoardEnds()
         {
@@ -189,7 +204,7 @@ namespace Tests.Board
                 }));
                 Assert.Equal(draftOrders[turn - 1], order);
                 Assert.Equal(moves[turn - 1], Player(0).MovesLeft.Value);
-                Assert.True(RunUntil(() => !ActiveScene.Contains("Board/Board"), 60f));
+                Assert.True(RunUntil(() => !ActiveScene.Contains("Board/Board"), 60f, 0.2f));
                 Assert.Equal(turn + 1, Data.CurrentTurn);
                 Assert.Equal(turn, Data.Players[0].ScoreByTurn.Count);
                 if (turn < 3)
@@ -202,7 +217,7 @@ namespace Tests.Board
             Assert.All(Data.Players, p => Assert.True(p.Score > 0 && p.Score == p.ScoreByTurn.Last()));
             Assert.Empty(Host.Exceptions);
         }
-    
+
         [Fact]
         public void TheBoardEndShowsResultsByScoreAndVisitedLocationsThenGoesBackToTheMainMenu()
         {
@@ -233,7 +248,7 @@ namespace Tests.Board
             Assert.Equal(new[] { "01", "00", "00", "00" }, Get<ui.TextPlus[]>(entries[0], "countOutput").Select(t => t.text));
 
             RectTransform instructions = Get<RectTransform>(end, "instructionsContainer");
-            Assert.True(RunUntil(() => instructions.anchoredPosition.y >= 0, 40f));
+            Assert.True(RunUntil(() => instructions.anchoredPosition.y >= 0, 40f, 0.1f));
             Frames(2);
             PressA(3);
             Assert.True(RunUntil(() => ActiveScene == "Assets/" + MainMenuScenePath + ".unity", 5f));
