@@ -2,11 +2,10 @@ using core;
 
 namespace input.ai {
 	/// <summary>
-	/// Gives its inputs, one per update (onStart runs first, on the first update), then holds the
-	/// last of them until the condition holds; the condition is first checked on the update after
-	/// the last input, so every input is held for at least a frame. Once the condition holds the
-	/// input is let go, and the state is done after waitAfterCondition more seconds (at once if
-	/// that is zero or less).
+	/// Gives its inputs, one per update (onStart runs first, on the first update), then lets go of
+	/// them and waits for the condition, first checked on the update after the last input; the
+	/// state is done waitAfterCondition seconds after the condition holds (at once if that is zero
+	/// or less).
 	/// </summary>
 	public class InputThenWaitForCondition : State {
 		public struct InputState {
@@ -63,11 +62,11 @@ namespace input.ai {
 			}
 
 			if(!hasConditionHeld) {
+				CleanInput();
 				if(!condition()) {
 					return false;
 				}
 				hasConditionHeld = true;
-				CleanInput();
 			}
 			else {
 				timeSinceCondition += dt;
