@@ -431,8 +431,8 @@ namespace minigame.SnowmanIsAnIsland
 
 			// Finishes by rolling onto the target snowball, giving up after 3 seconds.
 			states.Add (new GoToPosAndDoThing (() => 
-				{ return new RandomDelay (minDelayTime, maxDelayTime); }, mySnow.GroundCenter.transform, targetPos: workingBall.GroundCenter.position, 
-				closeEnough: 0.7f, moveSpeed: moveSpeed, maxTime: 3f));
+				{ return new RandomDelay (minDelayTime, maxDelayTime); }, mySnow.GroundCenter.transform, null, workingBall.GroundCenter.position, 
+				0.7f, null, moveSpeed, Vector3.right, Vector3.forward, null, 3f));
 
 			return states;
 		}
@@ -475,10 +475,10 @@ namespace minigame.SnowmanIsAnIsland
 					{
 						new GoToPosAndDoThing (
 							() => { return new RandomDelay (0.8f + minDelayTime, 0.8f + maxDelayTime); },
-							targetPlayer: myPlayer.transform, 
-							targetPos: myPlayer.transform.position + potentialForce,
-							closeEnough: 0.3f, doThisOnReach: GoToPosAndDoThing.PressA,
-							moveSpeed: moveSpeed)
+							myPlayer.transform, null, 
+							myPlayer.transform.position + potentialForce,
+							0.3f, GoToPosAndDoThing.PressA,
+							moveSpeed, Vector3.right, Vector3.forward, null)
 					};
 					// Keeps the A press held after this state ends so the snowball stays grabbed.
 					states [0].ShouldNotCleanInputOnExit = true;

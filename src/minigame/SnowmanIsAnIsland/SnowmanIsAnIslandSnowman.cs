@@ -9,18 +9,9 @@ using UnityEngine;
 using audio;
 using core;
 using static core.Callbacks;
-using core.InputSystem;
-using core.InputSystem.Base;
-using core.InputSystem.UI;
-using game.Modifiers;
-using ProtoBuf;
-using rewired.customizations;
-using rewired.input_gestures;
 using shared;
 using shared.move;
-using gameui;
 
-using rewired;
 
 
 using Void = core.Callbacks.Void;
