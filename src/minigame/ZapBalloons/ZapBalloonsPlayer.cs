@@ -213,6 +213,11 @@ namespace minigame.ZapBalloons
             }
         }
 
+        public void OnTriggerEnter(Collider other)
+        {
+            OnTriggerStay(other);
+        }
+
         public void OnTriggerStay(Collider other)
         {
             if (!isGameRunning || CurrentState == State.knockedOut || invincibilityTimeLeft > 0f || other.gameObject.layer != LayerMask.NameToLayer("AI"))
