@@ -158,30 +158,38 @@ namespace Tests.Minigames11
             RunFor(0.2f);
         }
             /// <summary>
-        /// Player p builds a snowman as a player would, moving along x only: gathers a ball and
-        /// rolls it right for bottomSeconds and drops it; walks left 6, gathers a second ball,
-        /// rolls it left for middleAwaySeconds and back right until it lands on the first; then
-        /// the same for the top ball. Returns the three balls, bottom to top.
+        /// Player p builds a snowman as a player would, moving along x only: gathers a ball, rolls
+        /// it right for bottomSeconds and drops it; then adds a ball for each of awaySeconds.
+        /// Returns the balls, bottom first.
         /// </summary>
-        protected static SnowmanIsAnIslandSnowball[] BuildSnowman(SnowmanIsAnIslandPlayer player, float bottomSeconds, float middleAwaySeconds, float topAwaySeconds)
+        protected static SnowmanIsAnIslandSnowball[] BuildSnowman(SnowmanIsAnIslandPlayer player, float bottomSeconds, params float[] awaySeconds)
         {
             int p = player.playerIndex;
-            SnowmanIsAnIslandSnowball[] balls = new SnowmanIsAnIslandSnowball[3];
-            balls[0] = Gather(player);
+            List<SnowmanIsAnIslandSnowball> balls = new List<SnowmanIsAnIslandSnowball> { Gather(player) };
             Hold(bottomSeconds, RightKeys[p]);
             Tap(AKeys[p]);
-            float[] awaySeconds = { middleAwaySeconds, topAwaySeconds };
-            for (int i = 1; i < 3; i++)
+            foreach (float away in awaySeconds)
             {
-                Hold(1.2f, LeftKeys[p]);
-                balls[i] = Gather(player);
-                Hold(awaySeconds[i - 1], LeftKeys[p]);
-                Host.SetKey(RightKeys[p], true);
-                RunUntil(() => player.GetFlag("HasSnowball") as bool? == false, 10f, "the ball to land");
-                Host.SetKey(RightKeys[p], false);
-                RunFor(0.2f);
+                balls.Add(AddBall(player, away));
             }
-            return balls;
+            return balls.ToArray();
+        }
+
+        /// <summary>
+        /// Player p walks left 6, gathers a ball, rolls it left for awaySeconds and back right
+        /// until it lands on the snowman there.
+        /// </summary>
+        protected static SnowmanIsAnIslandSnowball AddBall(SnowmanIsAnIslandPlayer player, float awaySeconds)
+        {
+            int p = player.playerIndex;
+            Hold(1.2f, LeftKeys[p]);
+            SnowmanIsAnIslandSnowball ball = Gather(player);
+            Hold(awaySeconds, LeftKeys[p]);
+            Host.SetKey(RightKeys[p], true);
+            RunUntil(() => player.GetFlag("HasSnowball") as bool? == false, 10f, "the ball to land");
+            Host.SetKey(RightKeys[p], false);
+            RunFor(0.2f);
+            return ball;
         }
 
         static SnowmanIsAnIslandSnowball Gather(SnowmanIsAnIslandPlayer player)

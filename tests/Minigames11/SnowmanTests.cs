@@ -67,5 +67,29 @@ namespace Tests.Minigames11
             Assert.Equal(SnowmanScore, Score(1));
             Assert.Equal(new[] { 1, 1, 3, 3 }, rankings);
         }
+
+        [Fact]
+        public void AHeavierBallKnocksALighterOneOffAndTheSnowmanScoresForWhoeverToppedIt()
+        {
+            Vector3[] spawns = { new Vector3(-20f, 0f, 0f), Vector3.zero, new Vector3(-20f, 0f, 40f), new Vector3(20f, 0f, 40f) };
+            SnowmanIsAnIslandPlayer[] players = Start(spawns, Human, Human, Human, Human);
+            // Player 0 stacks a middle ball of mass about 16 on a bottom of 27.
+            SnowmanIsAnIslandSnowball[] stack = BuildSnowman(players[0], 5.2f, 1.2f);
+            Assert.InRange(stack[1].CurrentMass, 15f, 17f);
+
+            // Player 1 rolls a ball of about 17 into it: the middle ball is crushed, the new one takes its place.
+            SnowmanIsAnIslandSnowball middle = AddBall(players[1], 0.73f);
+            Assert.InRange(middle.CurrentMass, stack[1].CurrentMass + 0.5f, stack[0].CurrentMass);
+            RunFor(1f);
+            Assert.True(stack[1] == null, "the lighter middle ball was not knocked off");
+
+            // Player 1's top ball (about 13) completes the snowman: 10 points, all player 1's.
+            AddBall(players[1], 0.6f);
+            List<int> rankings = RunUntilRanked(100f);
+
+            Assert.Equal(0, Score(0));
+            Assert.Equal(10, Score(1));
+            Assert.Equal(new[] { 2, 1, 2, 2 }, rankings);
+        }
     }
 }
