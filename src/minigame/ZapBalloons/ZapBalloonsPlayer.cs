@@ -144,7 +144,7 @@ namespace minigame.ZapBalloons
                 }
             }
 
-            if (!isEnabled)
+            if (!isEnabled && myRigidbody != null)
             {
                 myRigidbody.velocity = Vector3.zero;
             }
