@@ -165,6 +165,8 @@ namespace minigame.Smartography
         
         public IEnumerator SelectMapRegion(Vector3 position)
         {
+            // Resumes after StartCoroutine has returned, so the working = null below is not overwritten by its result.
+            yield return null;
             pendingMapTexture = null;
             int regionDim = GetTargetRegionDimForCount(numTargetsSelected);
             int regionExtent = regionDim / 2;
