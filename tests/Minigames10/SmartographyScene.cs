@@ -27,6 +27,8 @@ namespace Tests.Minigames10
         {
             CreateBoardGame(types);
             RegisterInstructionVideos(alt ? "Smartography_alt" : "Smartography");
+            // One physics step a frame keeps the two-minute game quick.
+            Time.fixedDeltaTime = Step;
             RegisterCursor(alt ? "Minigame/Smartography_alt/Player" : "Minigame/Smartography/Player", alt);
             GameObject region = Host.NewPrefab("Minigame/Smartography/CorrectRegion");
             BoxCollider regionCollider = region.AddComponent<BoxCollider>();
