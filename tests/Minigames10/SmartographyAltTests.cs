@@ -69,7 +69,7 @@ namespace Tests.Minigames10
         }
 
         [Fact]
-        public void ClaimsScoreByOrderAWrongPressOrAnEmptyRoundScoresNothing()
+        public void ClaimsScoreByOrderAndARoundEndsWhenAllHaveChosenOrTheTimeRunsOut()
         {
             PlayerProfile.PlayerType human = PlayerProfile.PlayerType.Human;
             Enter<SmartographyAltController>(true, human, human, human, human);
@@ -94,8 +94,22 @@ namespace Tests.Minigames10
             }
             Assert.Equal(new double[] { 4, 3, 0, 2 }, Scores());
 
-            // The other nine rounds: nobody presses and the time runs out.
-            for (int round = 2; round <= 10; round++)
+            // Round two: everyone presses beside the regions, which ends the round at once.
+            RunUntil(RoundOn, 6f, "round 2");
+            for (int p = 0; p < 4; p++)
+            {
+                PressHere(p);
+            }
+            RunFor(0.1f);
+            Assert.True(Get<bool>(controller, "isRoundEnding"));
+            Assert.True(Timer().TimeElapsed > 10f);
+            for (int p = 0; p < 4; p++)
+            {
+                Release(p);
+            }
+
+            // The other eight rounds: nobody presses and the time runs out.
+            for (int round = 3; round <= 10; round++)
             {
                 RunUntil(RoundOn, 6f, "round " + round);
                 Timer().TimeElapsed = 0.1f;
