@@ -24,7 +24,6 @@ namespace Tests.Minigames10
             public void Update()
             {
                 clock += UnityEngine.Time.deltaTime;
-                Animator oven = GetComponent<Animator>();
                 Queue("Jump", new[] { 0.25f, 0.5f, 0.8f }, new[] { "In air", "Landed", "Jump end" });
                 Queue("Attack", new[] { 0.15f, 0.4f }, new[] { "Attack fire", "Attack end" });
                 foreach (KeyValuePair<float, string> clipEvent in pending.Where(e => e.Key <= clock).ToList())
