@@ -107,7 +107,7 @@ namespace ui.mainMenu {
 
 				// For example, with 3 base columns, variation i=0 on row 0 goes to index 3, just
 				// after the first three base brochures.
-				var selectableIndex = (yPos+1)*selectionIndexOffset+i;
+				var selectableIndex = Mathf.Min((yPos+1)*selectionIndexOffset, unlockedMinigames.Count)+i;
 
 				PrepareBrochure(i, selectableIndex, unlockedVariations[i].SceneName, unlockedVariations[i].FreeplayName, texturePath, numBrochuresPerRow, xPos);				
 			}
