@@ -47,5 +47,40 @@ namespace Tests.Menus
             Assert.Equal(0 | 1 << 3 | 2 << 6 | 3 << 9 | 3 << 18, result["Characters"]);
             Assert.Equal(0, cancels);
         }
+
+        [Fact]
+        public void CancelStepsBackOverSkippedStepsAndOnlySequencesOfferEndlessTurns()
+        {
+            Press(KeyCode.X);           // B on the first step leaves the setup
+            Assert.Equal(1, cancels);
+            setup.StepSetup();          // Play again
+            Press(KeyCode.RightArrow);  // Mode: sequence, which skips the board
+            Press(KeyCode.Z);
+            Press(KeyCode.Z);           // Players: 4
+            SetupMenuParts.EndCharactersIntro();
+            KeyCode[] aKeys = { KeyCode.Z, KeyCode.F, KeyCode.O, KeyCode.Keypad0 };
+            foreach (KeyCode key in aKeys)
+            {
+                Press(key);
+            }
+            Press(KeyCode.X);           // B on the turn count goes back to the characters
+            Assert.Equal(4, Object.FindObjectsOfType<ui.MenuCursor>().Length);
+            Assert.Null(result);
+            foreach (KeyCode key in aKeys)
+            {
+                Press(key);
+            }
+            for (int i = 0; i < 3; i++)
+            {
+                Press(KeyCode.RightArrow); // 10, 15, 20, endless
+            }
+            Press(KeyCode.Z);
+            Press(KeyCode.Z);           // ready
+
+            Assert.Equal(1, result["Mode"]);
+            Assert.Equal(-12345, result["NumTurns"]);
+            Assert.Equal(0 | 1 << 3 | 2 << 6 | 3 << 9, result["Characters"]);
+            Assert.Equal(1, cancels);
+        }
     }
 }
