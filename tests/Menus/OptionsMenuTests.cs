@@ -1,0 +1,59 @@
+using System.IO;
+using Rewired;
+using ui.mainMenu;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Menus
+{
+    public class OptionsMenuTests : MenuScene
+    {
+        private readonly OptionsMenuController options;
+        private int cancels;
+
+        public OptionsMenuTests()
+        {
+            options = OptionsMenuParts.Build(null);
+            options.Initialize(() => cancels++);
+            Frames(1);
+            options.Activate();
+        }
+
+        private static KeyCode PlayerOneAKey()
+        {
+            ControllerMap map = ReInput.players.GetPlayer(0).controllers.maps.GetFirstMapInCategory(ReInput.controllers.Keyboard, 0);
+            return map.GetFirstElementMapMatch(aem => aem.actionDescriptiveName == "A Button").keyCode;
+        }
+
+        [Fact]
+        public void AChangedVolumeIsAppliedAndSavedAndARemappedKeyStaysAssigned()
+        {
+            Press(KeyCode.LeftArrow);   // the sound tab
+            Press(KeyCode.Z);           // onto the master volume
+            Frames(4);
+            Host.SetKey(KeyCode.LeftArrow, true);
+            Frames(60);                 // a second of a four-second full slide
+            Host.SetKey(KeyCode.LeftArrow, false);
+            Press(KeyCode.X);
+            Assert.InRange(game.Save.saveData.AudioConfig.MasterVolume_All, 0.7, 0.8);
+
+            Press(KeyCode.RightArrow);  // the input tab
+            Press(KeyCode.Z);           // onto player 1's A button
+            Press(KeyCode.Z);           // remap it: hold Q
+            Host.SetKey(KeyCode.Q, true);
+            Frames(60);
+            Host.SetKey(KeyCode.Q, false);
+            Frames(10);
+            Assert.Equal(KeyCode.Q, PlayerOneAKey());
+            Press(KeyCode.X);
+            Press(KeyCode.X);           // leave the options menu, which saves
+            Frames(2);
+
+            Assert.Equal(1, cancels);
+            Assert.Equal(KeyCode.Q, PlayerOneAKey());
+            string saved = File.ReadAllText(SaveFilePath);
+            Assert.Contains("MasterVolume_All: 0.7", saved);
+            Assert.Contains(ReInput.controllers.Keyboard.deviceInstanceGuid.ToString(), saved);
+        }
+    }
+}
