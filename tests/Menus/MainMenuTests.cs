@@ -149,5 +149,27 @@ namespace Tests.Menus
             Assert.All(game.CurrentPlayers, p => Assert.Equal(player.PlayerProfile.PlayerType.Human, p.inputSourceType));
             Assert.True(game.Save.saveData.IsGameInProgress());
         }
+
+        [Fact]
+        public void WithASequenceInProgressContinueLeadsFirstAndResumesTheSequence()
+        {
+            game.Save.saveData.Board.SetInitialMinigameSequenceState();
+            EnterAndEndTheIntro();
+            Assert.Equal("Continue", MainMenuCursor().currentlyOverElement.name);
+            Assert.Equal(1f, GameObject.Find("Continue").GetComponent<CanvasGroup>().alpha);
+
+            Press(KeyCode.DownArrow);   // play, one place further down
+            Press(KeyCode.Z);
+            Frames(90);
+            Assert.NotNull(Object.FindObjectOfType<SetupSubmenuDirectional>());
+            Press(KeyCode.X);
+            Frames(60);
+            Press(KeyCode.Z);           // continue
+            Frames(60);
+
+            board.BoardData boardData = game.Save.saveData.Board;
+            Assert.Equal("Assets/Scenes/Minigame/" + board.MinigameSelector.GetSceneName(boardData.Minigames[0]) + ".unity", ActiveScene());
+            Assert.True(boardData.IsInMinigameSequence());
+        }
     }
 }
