@@ -25,7 +25,8 @@ namespace Tests.Menus
 
         /// <summary>
         /// The pause screen prefab: resume, reassign, quit and restart in a column, and a reassign
-        /// panel with a player type row and a controller row per player.
+        /// panel with a player type row and a controller row per player. The column's entries keep the
+        /// cursor that selects them (a SelectablePlain would destroy it, and the menu reuses it).
         /// </summary>
         private static void RegisterPauseScreen()
         {
@@ -35,7 +36,7 @@ namespace Tests.Menus
             SelectableBase[] column = new SelectableBase[entries.Length];
             for (int i = 0; i < entries.Length; i++)
             {
-                column[i] = Make<SelectablePlain>(entries[i], root);
+                column[i] = Make<SelectableCallback>(entries[i], root);
                 column[i].transform.position = new Vector3(0, -i, 0);
                 Set(pause, entries[i], column[i]);
             }
@@ -135,6 +136,22 @@ namespace Tests.Menus
             Assert.Equal("Assets/Scenes/Board/MinigameFreeplay.unity", ActiveScene());
             Assert.False(time.Time.IsPaused());
             Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void CancellingTheReassignPanelReturnsToTheMainColumn()
+        {
+            Press(KeyCode.Return);
+            Frames(30);
+            Press(KeyCode.DownArrow);
+            Press(KeyCode.Z);           // open the reassign panel
+            Press(KeyCode.X);           // and close it again
+
+            Assert.False(Object.FindObjectOfType<PauseScreenController>().transform.Find("Reassign").gameObject.activeSelf);
+            Press(KeyCode.UpArrow);
+            Press(KeyCode.Z);           // resume
+            Assert.False(time.Time.IsPaused());
+            Assert.Null(Object.FindObjectOfType<PauseScreenController>());
         }
     }
 }
