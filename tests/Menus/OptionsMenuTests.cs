@@ -55,5 +55,21 @@ namespace Tests.Menus
             Assert.Contains("MasterVolume_All: 0.7", saved);
             Assert.Contains(ReInput.controllers.Keyboard.deviceInstanceGuid.ToString(), saved);
         }
+
+        [Fact]
+        public void SliderPositionsMapToValuesPiecewiseBothWays()
+        {
+            var targets = new System.Collections.Generic.List<SetupSlider.SliderSpeed> { new SetupSlider.SliderSpeed(1, 0.5f), new SetupSlider.SliderSpeed(4, 1f) };
+            Assert.Equal(0.5f, SetupSlider.SliderNormalizedToValue(0.25f, targets), 3);
+            Assert.Equal(2.5f, SetupSlider.SliderNormalizedToValue(0.75f, targets), 3);
+            Assert.Equal(4f, SetupSlider.SliderNormalizedToValue(1f, targets), 3);
+            Assert.Equal(0.75f, SetupSlider.ValueToSliderNormalized(2.5f, targets), 3);
+            Assert.Equal(0.25f, SetupSlider.ValueToSliderNormalized(0.5f, targets), 3);
+            Assert.Equal(1f, SetupSlider.ValueToSliderNormalized(9f, targets), 3);
+
+            var none = new System.Collections.Generic.List<SetupSlider.SliderSpeed>();
+            Assert.Equal(0.4f, SetupSlider.SliderNormalizedToValue(0.4f, none), 3);
+            Assert.Equal(0.4f, SetupSlider.ValueToSliderNormalized(0.4f, none), 3);
+        }
     }
 }
