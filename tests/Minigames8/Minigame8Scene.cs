@@ -38,12 +38,15 @@ namespace Tests.Minigames8
             RegisterFramePrefabs();
         }
 
-        /// <summary>The instructions video of a minigame's resources folder.</summary>
+        /// <summary>The instructions video of a minigame's resources folder (also the current language's).</summary>
         protected static void RegisterInstructionVideo(string minigameResourcesDirName)
         {
-            MovieTexture video = new MovieTexture();
-            video.duration = 3f;
-            Host.RegisterResource("Minigame/" + minigameResourcesDirName + "/Instructions/InstructionsVideo", video);
+            foreach (string suffix in new[] { "", TextByLanguage.CurrentLanguage.ToString() })
+            {
+                MovieTexture video = new MovieTexture();
+                video.duration = 3f;
+                Host.RegisterResource("Minigame/" + minigameResourcesDirName + "/Instructions/InstructionsVideo" + suffix, video);
+            }
         }
 
         /// <summary>The scene holds what build makes; it is entered through the scene changer.</summary>
@@ -82,6 +85,20 @@ namespace Tests.Minigames8
         public static AudioPlayer Audio(Transform parent, string name)
         {
             return Child<AudioPlayer>(parent, name);
+        }
+
+        /// <summary>Score displays as a scene holds them: a Text with a BoxedValueDisplayer_Double.</summary>
+        public static BoxedValueDisplayer_Double[] ScoreDisplays(Transform parent, int count)
+        {
+            BoxedValueDisplayer_Double[] displays = new BoxedValueDisplayer_Double[count];
+            for (int i = 0; i < count; i++)
+            {
+                GameObject go = Child(parent, "Score" + i);
+                Text text = go.AddComponent<Text>();
+                displays[i] = go.AddComponent<BoxedValueDisplayer_Double>();
+                Set(displays[i], "outputText", text);
+            }
+            return displays;
         }
 
         static void RegisterFramePrefabs()
