@@ -41,6 +41,14 @@ namespace minigame.BobsledRunGame
 
         protected bool hasFinished;
 
+        private bool hasStopped;
+
+        /// <summary>
+        /// Finish-line reports for a rider that slid over the line while braking for the game's
+        /// end; called once it has stopped.
+        /// </summary>
+        private Callbacks.VInt onBrakingDone;
+
         private MovementComponentBase[] movementComponents;
 
         /// <summary>
@@ -202,12 +210,21 @@ namespace minigame.BobsledRunGame
 
         /// <summary>
         /// The rider crossed the finish line in the given place (1 is first): it stops taking
-        /// input, brakes, and calls onFinishAnimationDone with its index when done.
+        /// input, brakes, and calls onFinishAnimationDone with its index when done (also when it
+        /// was already braking for the game's end).
         /// </summary>
         public void OnHitFinishLine(int place, Callbacks.VInt onFinishAnimationDone)
         {
             if (hasFinished)
             {
+                if (hasStopped)
+                {
+                    onFinishAnimationDone(playerIndex);
+                }
+                else
+                {
+                    onBrakingDone += onFinishAnimationDone;
+                }
                 return;
             }
             hasFinished = true;
@@ -230,9 +247,14 @@ namespace minigame.BobsledRunGame
             }
             myRigidbody.velocity = Vector3.zero;
             yield return StartCoroutine(AfterBrakesHit());
+            hasStopped = true;
             if (onDone != null)
             {
                 onDone(playerIndex);
+            }
+            if (onBrakingDone != null)
+            {
+                onBrakingDone(playerIndex);
             }
         }
 
