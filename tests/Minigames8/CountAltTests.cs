@@ -107,5 +107,22 @@ namespace Tests.Minigames8
             Assert.Equal(1, rankings[0]);
             Assert.DoesNotContain(1, rankings.GetRange(1, 3));
         }
+
+        /// <summary>
+        /// Players 0 and 1 press together on the target every round and share first place; player
+        /// 2 is 0.2 s late (30 a round) and third; player 3 is 0.6 s late, 60 off the 50 a round, and
+        /// scores nothing (never less).
+        /// </summary>
+        [Fact]
+        public void PlayersPressingAtTheSameTimeShareTheirPlace()
+        {
+            Enter(PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human);
+            SkipInstructions(8f);
+            List<int> rankings = RunUntilRanked(150f, PressAt(0f, 0f, 0.2f, 0.6f));
+            Assert.Equal(new[] { 1, 1, 3, 4 }, rankings);
+            minigame.Scorer scorer = Get<minigame.Scorer>(controller, "scorer");
+            Assert.Equal(0d, scorer.GetScore(3).Value);
+            Assert.Equal(scorer.GetScore(0).Value, scorer.GetScore(1).Value);
+        }
     }
 }
