@@ -28,6 +28,9 @@ namespace shared.move
         [SerializeField, Tooltip("How fast, per second, speed input falls back when there is no input.")]
         protected float inputDecayRate = 1f;
 
+        [SerializeField, Tooltip("Holding A pushes at full input, in place of the vertical stick.")]
+        private bool shouldPropelOnAButton;
+
         protected PlayerProfile playerProfile;
 
         /// <summary>
@@ -38,6 +41,9 @@ namespace shared.move
         private float maxNormalizedSpeed = 1f;
         private bool hasInputThisStep;
         private ICommand<float> inputCommand;
+        private ICommand aHitCommand;
+        private ICommand aReleasedCommand;
+        private bool isAButtonHeld;
 
         /// <summary>
         /// The speed input in effect (after SetMaxSpeed's cap), 0 to 1.
@@ -56,18 +62,31 @@ namespace shared.move
                 myRigidbody = gameObject.GetComponentOrThrow<Rigidbody>();
             }
             inputCommand = new ExecuteWithArgsPausable<float>(1, OnVerticalInput);
+            aHitCommand = new ExecuteCommandPausable(() => isAButtonHeld = true);
+            aReleasedCommand = new ExecuteCommandPausable(() => isAButtonHeld = false);
         }
 
         public override void EnableMovement()
         {
             base.EnableMovement();
-            playerProfile.OnVerticalInput.Add(inputCommand);
+            if (shouldPropelOnAButton)
+            {
+                playerProfile.OnAButtonHit.Add(aHitCommand);
+                playerProfile.OnAButtonReleased.Add(aReleasedCommand);
+            }
+            else
+            {
+                playerProfile.OnVerticalInput.Add(inputCommand);
+            }
         }
 
         public override void DisableMovement()
         {
             base.DisableMovement();
             playerProfile.OnVerticalInput.Remove(inputCommand);
+            playerProfile.OnAButtonHit.Remove(aHitCommand);
+            playerProfile.OnAButtonReleased.Remove(aReleasedCommand);
+            isAButtonHeld = false;
             normalizedSpeedInput = 0f;
         }
 
@@ -86,6 +105,11 @@ namespace shared.move
                 return;
             }
 
+            if (isAButtonHeld)
+            {
+                normalizedSpeedInput = 1f;
+                hasInputThisStep = true;
+            }
             OnFixedUpdate();
             hasInputThisStep = false;
 
