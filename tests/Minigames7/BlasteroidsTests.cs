@@ -57,6 +57,20 @@ namespace Tests.Minigames7
             Assert.Equal(new[] { 1, 1, 1, 1 }, rankings);
         }
 
+        /// <summary>
+        /// A computer ship searches with its rays, turns to the box, and shoots it down (the
+        /// orb's fate is left out: here shots fly on through the box and may meet the orb).
+        /// </summary>
+        [Fact]
+        public void AComputerShipFindsTheBoxAndShootsItDown()
+        {
+            BlasteroidsController controller = Enter(new[] { new Vector2(0f, -3f) }, Human, AI_Hard, Human, Human);
+            StartRound(controller);
+            Assert.Single(BoxWorths());
+
+            RunUntil(() => BoxWorths().Count == 0, 20f, "the box to break");
+        }
+
         /// <summary>Holds B while the box at point stands, then A (thrust) to fly into its orb.</summary>
         static void ShootThenCollect(int player, Vector2 point)
         {
