@@ -7,8 +7,8 @@ namespace shared.move
 {
     /// <summary>
     /// Pushes a Rigidbody along its own forward axis. Vertical stick input (0 to 1; backward input
-    /// counts as 0) sets the speed input, which decays toward 0 at inputDecayRate per second when
-    /// there is none. Velocity along the forward axis eases toward speed input × maxSpeed; velocity
+    /// counts as 0), or with shouldPropelOnAButton holding A (full input), sets the speed input,
+    /// which decays toward 0 at inputDecayRate per second when there is none. Velocity along the forward axis eases toward speed input × maxSpeed; velocity
     /// across it (sliding, falling) is left alone.
     /// </summary>
     public class PropelForward : MovementComponentBase, INormalizedFloat
@@ -63,7 +63,7 @@ namespace shared.move
             }
             inputCommand = new ExecuteWithArgsPausable<float>(1, OnVerticalInput);
             aHitCommand = new ExecuteCommandPausable(() => isAButtonHeld = true);
-            aReleasedCommand = new ExecuteCommandPausable(() => isAButtonHeld = false);
+            aReleasedCommand = new ExecuteCommand(() => isAButtonHeld = false);
         }
 
         public override void EnableMovement()
