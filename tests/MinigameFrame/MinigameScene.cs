@@ -38,8 +38,16 @@ namespace Tests.MinigameFrame
         public static readonly KeyCode[] PauseKeys = { KeyCode.Return, KeyCode.Tab, KeyCode.Backspace, KeyCode.KeypadEnter };
         public static readonly KeyCode[] UpKeys = { KeyCode.UpArrow, KeyCode.W, KeyCode.I, KeyCode.Keypad8 };
         public static readonly KeyCode[] DownKeys = { KeyCode.DownArrow, KeyCode.S, KeyCode.K, KeyCode.Keypad5 };
+        public static readonly KeyCode[] LeftKeys = { KeyCode.LeftArrow, KeyCode.A, KeyCode.J, KeyCode.Keypad4 };
+        public static readonly KeyCode[] RightKeys = { KeyCode.RightArrow, KeyCode.D, KeyCode.L, KeyCode.Keypad6 };
 
         public const float Step = 1f / 30f;
+
+        /// <summary>The seconds a frame of RunFor, RunUntil and ReadyAllPlayers lasts.</summary>
+        protected virtual float FrameSeconds
+        {
+            get { return Step; }
+        }
 
         /// <summary>The scene each mode starts a minigame from, and returns to.</summary>
         public static string OriginScene(Mode mode)
@@ -51,9 +59,10 @@ namespace Tests.MinigameFrame
 
         /// <summary>
         /// The game object with the base save, its board set to the mode, standing in the mode's
-        /// origin scene (reached from the main menu), and every frame prefab registered.
+        /// origin scene (reached from the main menu), and every frame prefab registered. Players
+        /// 0 to types.Length - 1 get the given types.
         /// </summary>
-        protected Game CreateMinigameGame(Mode mode)
+        protected Game CreateMinigameGame(Mode mode, params PlayerProfile.PlayerType[] types)
         {
             SceneManager.LoadScene("Scenes/Board/MainMenu");
             game = CreateGame();
@@ -70,6 +79,14 @@ namespace Tests.MinigameFrame
             else
             {
                 boardData.SetInitialMinigameSequenceState();
+            }
+            if (types.Length > 0)
+            {
+                for (int i = 0; i < types.Length; i++)
+                {
+                    boardData.Players[i].InputType = types[i];
+                }
+                game.ReloadCurrentPlayers();
             }
             if (mode != Mode.Sequence)
             {
@@ -110,12 +127,13 @@ namespace Tests.MinigameFrame
             return controller;
         }
 
-        public static AudioPlayer Audio(Transform parent, string name, string eventPath)
+        /// <summary>An audio player under parent; its event is "event:/Test/" + name unless given.</summary>
+        public static AudioPlayer Audio(Transform parent, string name, string eventPath = null)
         {
             GameObject go = new GameObject(name);
             go.transform.SetParent(parent, false);
             AudioPlayer player = go.AddComponent<AudioPlayer>();
-            player.AudioEventPath = eventPath;
+            player.AudioEventPath = eventPath ?? "event:/Test/" + name;
             return player;
         }
 
@@ -130,6 +148,20 @@ namespace Tests.MinigameFrame
         public static T Child<T>(Transform parent, string name) where T : Component
         {
             return Child(parent, name).AddComponent<T>();
+        }
+
+        /// <summary>Score displays as a scene holds them: a Text with a BoxedValueDisplayer_Double.</summary>
+        public static BoxedValueDisplayer_Double[] ScoreDisplays(Transform parent, int count)
+        {
+            BoxedValueDisplayer_Double[] displays = new BoxedValueDisplayer_Double[count];
+            for (int i = 0; i < count; i++)
+            {
+                GameObject go = Child(parent, "Score" + i);
+                Text text = go.AddComponent<Text>();
+                displays[i] = go.AddComponent<BoxedValueDisplayer_Double>();
+                Set(displays[i], "outputText", text);
+            }
+            return displays;
         }
 
         /// <summary>The instructions video of a minigame's resources folder (for one and for two gifs).</summary>
@@ -348,49 +380,72 @@ namespace Tests.MinigameFrame
             Set(wipe, "possibleWipes", wipes);
         }
 
-        /// <summary>Runs frames of Step seconds for about that long.</summary>
-        protected static void RunFor(float seconds)
+        /// <summary>Runs frames of FrameSeconds for about that long, calling eachFrame before each.</summary>
+        protected void RunFor(float seconds, Action eachFrame = null)
         {
-            Frames(Mathf.CeilToInt(seconds / Step), Step);
+            for (int i = Mathf.CeilToInt(seconds / FrameSeconds); i > 0; i--)
+            {
+                if (eachFrame != null)
+                {
+                    eachFrame();
+                }
+                Host.Frame(FrameSeconds);
+            }
         }
 
         /// <summary>Runs frames until the condition holds, failing after maxSeconds.</summary>
-        protected static void RunUntil(Func<bool> condition, float maxSeconds, string what)
+        protected void RunUntil(Func<bool> condition, float maxSeconds, string what, Action eachFrame = null)
         {
-            for (float t = 0f; !condition(); t += Step)
+            for (float t = 0f; !condition(); t += FrameSeconds)
             {
-                Assert.True(t < maxSeconds, "Timed out waiting for " + what);
-                Host.Frame(Step);
+                Assert.True(t < maxSeconds, "Timed out waiting for " + what + (Host.Exceptions.Count > 0 ? "; errors:\n" + string.Join("\n----\n", Host.Exceptions) : string.Empty));
+                if (eachFrame != null)
+                {
+                    eachFrame();
+                }
+                Host.Frame(FrameSeconds);
             }
         }
 
         /// <summary>A key pressed for one frame and released on the next.</summary>
-        protected static void Press(KeyCode key)
+        protected void Press(KeyCode key)
         {
             Host.SetKey(key, true);
-            Host.Frame(Step);
+            Host.Frame(FrameSeconds);
             Host.SetKey(key, false);
-            Host.Frame(Step);
+            Host.Frame(FrameSeconds);
         }
 
         /// <summary>
         /// Every player holds A on the instructions screen until their ready meter fills, then lets
-        /// go; runs until the screen has faded out and gone.
+        /// go (computer players ready by themselves); runs until the screen has faded out and gone.
         /// </summary>
-        protected static void ReadyAllPlayers()
+        protected void ReadyAllPlayers(float appearSeconds = 5f, float closeSeconds = 3f, Action eachFrame = null)
         {
-            RunUntil(() => UnityEngine.Object.FindObjectOfType<MinigameInstructionDisplayer>() != null, 5f, "the instructions screen");
-            RunFor(0.2f);
+            RunUntil(() => UnityEngine.Object.FindObjectOfType<MinigameInstructionDisplayer>() != null, appearSeconds, "the instructions screen", eachFrame);
+            RunFor(0.2f, eachFrame);
             foreach (KeyCode key in AKeys)
             {
                 Host.SetKey(key, true);
             }
-            RunFor(1f);
+            RunFor(1f, eachFrame);
             foreach (KeyCode key in AKeys)
             {
                 Host.SetKey(key, false);
             }
-            RunUntil(() => UnityEngine.Object.FindObjectOfType<MinigameInstructionDisplayer>() == null, 3f, "the instructions screen to close");
+            RunUntil(() => UnityEngine.Object.FindObjectOfType<MinigameInstructionDisplayer>() == null, closeSeconds, "the instructions screen to close", eachFrame);
+        }
+
+        /// <summary>Whether the minigame has declared its winners (and saved the rankings).</summary>
+        protected static bool HasDeclaredWinners()
+        {
+            return Array.Exists(UnityEngine.Object.FindObjectsOfType<Text>(), t => t.text != null && t.text.StartsWith("WinnerPrefix"));
+        }
+
+        /// <summary>The rankings the minigame saved.</summary>
+        protected IList<int> Rankings()
+        {
+            return game.Save.saveData.Board.GetMinigameRankings();
         }
 
         /// <summary>What a clip's animation event does: alerts the alerter's observers.</summary>

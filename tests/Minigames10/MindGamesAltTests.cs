@@ -19,8 +19,8 @@ namespace Tests.Minigames10
         /// </summary>
         private MindGamesAltController Enter(params PlayerProfile.PlayerType[] types)
         {
-            CreateBoardGame(types);
-            RegisterInstructionVideos("MindGamesGame_alt");
+            CreateMinigameGame(Mode.Board, types);
+            RegisterInstructionVideos("MindGamesGame_alt", 1f);
             Time.fixedDeltaTime = Step;
 
             GameObject playerPrefab = Host.NewPrefab("Minigame/MindGamesGame_alt/PlayerObject");
@@ -91,7 +91,7 @@ namespace Tests.Minigames10
         /// </summary>
         private double[] Play(MindGamesAltController controller, Dictionary<int, Plan> humans)
         {
-            ReadyAllPlayers();
+            ReadyAllPlayers(20f, 5f);
             GameObject lights = Get<GameObject>(controller, "plateLightsContainer");
             int framesLit = 0;
             for (float t = 0f; !Get<bool>(controller, "hasGameEnded"); t += Step)

@@ -16,8 +16,8 @@ namespace Tests.Minigames10
         /// </summary>
         private MindGamesGameController Enter(params PlayerProfile.PlayerType[] types)
         {
-            CreateBoardGame(types);
-            RegisterInstructionVideos("MindGamesGame");
+            CreateMinigameGame(Mode.Board, types);
+            RegisterInstructionVideos("MindGamesGame", 1f);
             // Nothing here moves by physics: one fixed step a frame keeps the long game quick.
             Time.fixedDeltaTime = Step;
 
@@ -78,7 +78,7 @@ namespace Tests.Minigames10
         private double[] Play(MindGamesGameController controller, int[] humans, bool[] chooseLargest)
         {
             double[] totals = new double[4];
-            ReadyAllPlayers();
+            ReadyAllPlayers(20f, 5f);
             int recordedRound = 0;
             List<MindGamesGamePlayer> players = Get<List<MindGamesGamePlayer>>(controller, "players");
             for (float t = 0f; !Get<bool>(controller, "hasGameEnded"); t += Step)

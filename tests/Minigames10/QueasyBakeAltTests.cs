@@ -59,8 +59,8 @@ namespace Tests.Minigames10
         /// </summary>
         private void Enter(params PlayerProfile.PlayerType[] types)
         {
-            CreateBoardGame(types);
-            RegisterInstructionVideos("QueasyBake_alt");
+            CreateMinigameGame(Mode.Board, types);
+            RegisterInstructionVideos("QueasyBake_alt", 1f);
             // One physics step a frame: a fireball (15 units a second, 0.75 a step) is wide enough to touch every cake it passes.
             Time.fixedDeltaTime = Step;
 
@@ -228,7 +228,7 @@ namespace Tests.Minigames10
         public void AHumanWhoKeepsTakingTheMostCakesOutscoresTheComputerPlayers()
         {
             Enter(PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.AI_Easy, PlayerProfile.PlayerType.AI_Medium, PlayerProfile.PlayerType.AI_Hard);
-            ReadyAllPlayers();
+            ReadyAllPlayers(20f, 5f);
             QueasyBakeAltPlayer human = Get<List<QueasyBakeAltPlayer>>(controller, "players")[0];
 
             for (float t = 0f; !HasDeclaredWinners(); t += Step)
@@ -237,7 +237,7 @@ namespace Tests.Minigames10
                 KeyCode? key = Get<bool>(controller, "hasGameStarted") ? Decide(0, human.myState) : null;
                 if (key.HasValue)
                 {
-                    Tap(key.Value);
+                    Press(key.Value);
                     t += Step;
                 }
                 Host.Frame(Step);
@@ -254,17 +254,17 @@ namespace Tests.Minigames10
         {
             PlayerProfile.PlayerType human = PlayerProfile.PlayerType.Human;
             Enter(human, human, human, human);
-            ReadyAllPlayers();
+            ReadyAllPlayers(20f, 5f);
             RunUntil(() => Get<bool>(controller, "hasGameStarted"), 5f, "the start");
 
             // Player 0 fires left along row 0, player 3 then down column 5 (across row 0), then
             // player 2 jumps down onto row 0.
-            Tap(AKeys[0]);
+            Press(AKeys[0]);
             RunFor(1f);
             Assert.All(Enumerable.Range(0, 8), c => Assert.Equal(0, CakeAt(c, 0).CurrentBurningPlayer));
-            Tap(AKeys[3]);
+            Press(AKeys[3]);
             RunFor(1f);
-            Tap(DownKeys[2]);
+            Press(DownKeys[2]);
             RunFor(1.5f);
 
             Assert.Equal(3, CakeAt(5, 0).CurrentBurningPlayer);
@@ -282,14 +282,6 @@ namespace Tests.Minigames10
             Assert.Equal(0, scores[1]);
             Assert.Equal(0, scores[2]);
             Assert.Equal(new[] { 2, 3, 3, 1 }, Rankings());
-        }
-
-        private static void Tap(KeyCode key)
-        {
-            Host.SetKey(key, true);
-            Host.Frame(Step);
-            Host.SetKey(key, false);
-            Host.Frame(Step);
         }
     }
 }

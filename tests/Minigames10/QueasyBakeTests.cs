@@ -27,8 +27,8 @@ namespace Tests.Minigames10
         /// </summary>
         private void Enter(params PlayerProfile.PlayerType[] types)
         {
-            CreateBoardGame(types);
-            RegisterInstructionVideos("QueasyBake");
+            CreateMinigameGame(Mode.Board, types);
+            RegisterInstructionVideos("QueasyBake", 1f);
             Time.fixedDeltaTime = Step;
 
             GameObject playerPrefab = Host.NewPrefab("Minigame/QueasyBake/Player");
@@ -160,7 +160,7 @@ namespace Tests.Minigames10
         /// </summary>
         private void Play(params int[] sweeps)
         {
-            ReadyAllPlayers();
+            ReadyAllPlayers(20f, 5f);
             List<Vector3>[] paths = sweeps.Select(n => n > 0 ? SweepPath(n) : new List<Vector3>()).ToArray();
             int[] next = new int[4];
             for (float t = 0f; !HasDeclaredWinners(); t += Step)

@@ -28,7 +28,7 @@ namespace Tests.Minigames10
         public void AHumanWhoClaimsTheNearestRegionFirstEachRoundWinsTheTenRounds()
         {
             Enter<SmartographyAltController>(true, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.AI_Easy, PlayerProfile.PlayerType.AI_Medium, PlayerProfile.PlayerType.AI_Hard);
-            ReadyAllPlayers();
+            ReadyAllPlayers(20f, 5f);
 
             // What the players did: in each round the first three to find a region get 4, 3 and 2.
             double[] expected = new double[4];
@@ -73,7 +73,7 @@ namespace Tests.Minigames10
         {
             PlayerProfile.PlayerType human = PlayerProfile.PlayerType.Human;
             Enter<SmartographyAltController>(true, human, human, human, human);
-            ReadyAllPlayers();
+            ReadyAllPlayers(20f, 5f);
             RunUntil(RoundOn, 5f, "the first round");
 
             // Round one: player 2 presses beside the regions, then players 0, 1 and 3 claim one each, in turn.

@@ -25,8 +25,8 @@ namespace Tests.Minigames10
 
         protected T Enter<T>(bool alt, params PlayerProfile.PlayerType[] types) where T : SmartographyController
         {
-            CreateBoardGame(types);
-            RegisterInstructionVideos(alt ? "Smartography_alt" : "Smartography");
+            CreateMinigameGame(Mode.Board, types);
+            RegisterInstructionVideos(alt ? "Smartography_alt" : "Smartography", 1f);
             // One physics step a frame keeps the two-minute game quick.
             Time.fixedDeltaTime = Step;
             RegisterCursor(alt ? "Minigame/Smartography_alt/Player" : "Minigame/Smartography/Player", alt);

@@ -12,7 +12,7 @@ namespace Tests.Minigames10
         public void AHumanWhoGoesStraightToEachRegionOutscoresTheComputerPlayersUntilTheTimerRunsOut()
         {
             Enter<SmartographyController>(false, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.AI_Easy, PlayerProfile.PlayerType.AI_Medium, PlayerProfile.PlayerType.AI_Hard);
-            ReadyAllPlayers();
+            ReadyAllPlayers(20f, 5f);
 
             // What the players did: +5 for each region found first, -1 (not below 0) for each press beside it.
             double[] expected = new double[4];
@@ -47,7 +47,7 @@ namespace Tests.Minigames10
         {
             PlayerProfile.PlayerType human = PlayerProfile.PlayerType.Human;
             Enter<SmartographyController>(false, human, human, human, human);
-            ReadyAllPlayers();
+            ReadyAllPlayers(20f, 5f);
             RunUntil(() => Regions().Count > 0, 5f, "the first region");
 
             // Round one: player 1 presses beside the region (at its start) while player 0 finds it.

@@ -114,7 +114,7 @@ namespace Tests.Minigames9
             RegisterItems();
             EnterScene(ScenePath, Build);
 
-            SkipInstructions(20f);
+            ReadyAllPlayers(20f, 4f);
             Assert.True(Get<LootenannyItem>(controller, "introItem") == null, "the intro did not throw its item away");
             List<int> rankings = RunUntilRanked(120f);
 

@@ -26,7 +26,7 @@ namespace Tests.Minigames9
         {
             controller = BuildController<LumbersmackAltController>("Lumbersmack_alt");
             Transform root = controller.transform;
-            Set(controller, "scoreDisplayers", ScoreDisplays(root));
+            Set(controller, "scoreDisplayers", new List<ui.BoxedValueDisplayer_Double>(ScoreDisplays(root, 4)));
             Set(controller, "roundDisplay", Child<Text>(root, "Round"));
             Set(controller, "timerDisplay", Child<Text>(root, "Timer"));
             Set(controller, "timerDisplayCanvasGroup", Child<CanvasGroup>(root, "TimerGroup"));
@@ -103,7 +103,7 @@ namespace Tests.Minigames9
             RegisterPrefabs();
             EnterScene(ScenePath, Build);
 
-            SkipInstructions(15f);
+            ReadyAllPlayers(15f, 4f);
             List<int> rankings = RunUntilRanked(120f, PressLate(0.3f, 0f, 0.6f, 0.15f));
 
             Assert.Equal(new[] { 3, 1, 4, 2 }, rankings);
@@ -118,7 +118,7 @@ namespace Tests.Minigames9
             RegisterPrefabs();
             EnterScene(ScenePath, Build);
 
-            SkipInstructions(15f);
+            ReadyAllPlayers(15f, 4f);
             List<int> rankings = RunUntilRanked(120f, PressLate(0.6f, 0f, 1.5f, 0f));
 
             Assert.Equal(new[] { 3, 1, 3, 1 }, rankings);

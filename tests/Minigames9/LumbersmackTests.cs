@@ -27,7 +27,7 @@ namespace Tests.Minigames9
         {
             controller = BuildController<LumbersmackController>("Lumbersmack");
             Transform root = controller.transform;
-            Set(controller, "scoreDisplayers", ScoreDisplays(root));
+            Set(controller, "scoreDisplayers", new List<ui.BoxedValueDisplayer_Double>(ScoreDisplays(root, 4)));
             Set(controller, "logsRemainingDisplay", Child<Text>(Child(root, "LogsLeft").transform, "Text"));
             Set(controller, "distanceBetweenPlayers", new Vector3(0, 3, 0));
             GameObject container = Child(root, "LogSpawners");
@@ -96,7 +96,7 @@ namespace Tests.Minigames9
             EnterScene(ScenePath, Build);
 
             System.Action smackAnimation = () => EndAnimations("Lumbersmack_IsSmacking");
-            SkipInstructions(10f, smackAnimation);
+            ReadyAllPlayers(10f, 4f, smackAnimation);
             List<int> rankings = RunUntilRanked(120f, smackAnimation);
 
             Assert.Equal(0, Score(0));
