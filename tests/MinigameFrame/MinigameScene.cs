@@ -164,14 +164,20 @@ namespace Tests.MinigameFrame
             return displays;
         }
 
-        /// <summary>The instructions video of a minigame's resources folder (for one and for two gifs).</summary>
+        /// <summary>
+        /// The instructions video of a minigame's resources folder (for one and for two gifs), also
+        /// under the current language's name.
+        /// </summary>
         public static void RegisterInstructionVideos(string minigameResourcesDirName, float duration = 3f)
         {
             foreach (string dir in new[] { "Instructions", "Instructions/0", "Instructions/1" })
             {
-                MovieTexture video = new MovieTexture();
-                video.duration = duration;
-                Host.RegisterResource("Minigame/" + minigameResourcesDirName + "/" + dir + "/InstructionsVideo", video);
+                foreach (string suffix in new[] { string.Empty, TextByLanguage.CurrentLanguage.ToString() })
+                {
+                    MovieTexture video = new MovieTexture();
+                    video.duration = duration;
+                    Host.RegisterResource("Minigame/" + minigameResourcesDirName + "/" + dir + "/InstructionsVideo" + suffix, video);
+                }
             }
         }
 
@@ -393,27 +399,28 @@ namespace Tests.MinigameFrame
             }
         }
 
-        /// <summary>Runs frames until the condition holds, failing after maxSeconds.</summary>
-        protected void RunUntil(Func<bool> condition, float maxSeconds, string what, Action eachFrame = null)
+        /// <summary>Runs frames (of step seconds, FrameSeconds unless given) until the condition holds, failing after maxSeconds.</summary>
+        protected void RunUntil(Func<bool> condition, float maxSeconds, string what, Action eachFrame = null, float? step = null)
         {
-            for (float t = 0f; !condition(); t += FrameSeconds)
+            float frame = step ?? FrameSeconds;
+            for (float t = 0f; !condition(); t += frame)
             {
                 Assert.True(t < maxSeconds, "Timed out waiting for " + what + (Host.Exceptions.Count > 0 ? "; errors:\n" + string.Join("\n----\n", Host.Exceptions) : string.Empty));
                 if (eachFrame != null)
                 {
                     eachFrame();
                 }
-                Host.Frame(FrameSeconds);
+                Host.Frame(frame);
             }
         }
 
-        /// <summary>A key pressed for one frame and released on the next.</summary>
-        protected void Press(KeyCode key)
+        /// <summary>A key held for frames frames (one unless given), then released for as many.</summary>
+        protected void Press(KeyCode key, int frames = 1)
         {
             Host.SetKey(key, true);
-            Host.Frame(FrameSeconds);
+            Frames(frames, FrameSeconds);
             Host.SetKey(key, false);
-            Host.Frame(FrameSeconds);
+            Frames(frames, FrameSeconds);
         }
 
         /// <summary>

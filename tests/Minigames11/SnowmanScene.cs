@@ -21,17 +21,13 @@ namespace Tests.Minigames11
     /// </summary>
     public abstract class SnowmanScene : Minigame7Scene
     {
-        /// <summary>Player 0 to 3's left and right keys (stand-in's default keyboard maps).</summary>
-        public static readonly KeyCode[] LeftKeys = { KeyCode.LeftArrow, KeyCode.A, KeyCode.J, KeyCode.Keypad4 };
-        public static readonly KeyCode[] RightKeys = { KeyCode.RightArrow, KeyCode.D, KeyCode.L, KeyCode.Keypad6 };
-
         public const float Speed = 5f;
 
         protected SnowmanIsAnIslandController controller;
 
         protected SnowmanIsAnIslandController Enter(Vector3[] spawns, params PlayerProfile.PlayerType[] types)
         {
-            CreateBoardGame(types);
+            CreateMinigameGame(Mode.Board, types);
             RegisterCharacterModels("SnowmanModel");
             RegisterPlayer();
             RegisterSnowball();
@@ -124,7 +120,7 @@ namespace Tests.Minigames11
             Enter(spawns, types);
             RunFor(1f);
             Get<AnimatorAlerter>(controller, "cameraIntroAnimator").AlertObservers("Intro ended");
-            SkipInstructions(15f);
+            ReadyAllPlayers(15f);
             RunUntil(() => Get<bool>(controller, "hasGameStarted"), 5f, "the start");
             return Get<List<SnowmanIsAnIslandPlayer>>(controller, "players").ToArray();
         }
@@ -134,17 +130,8 @@ namespace Tests.Minigames11
             return Get<minigame.Scorer>(controller, "scorer").GetScore(playerIndex).Value;
         }
 
-        /// <summary>Presses and lets go of a key, as a player taps a button.</summary>
-        protected static void Tap(KeyCode key)
-        {
-            Host.SetKey(key, true);
-            Frames(2, Step);
-            Host.SetKey(key, false);
-            Frames(2, Step);
-        }
-
         /// <summary>Holds keys for the given seconds.</summary>
-        protected static void Hold(float seconds, params KeyCode[] keys)
+        protected void Hold(float seconds, params KeyCode[] keys)
         {
             foreach (KeyCode key in keys)
             {
@@ -162,12 +149,12 @@ namespace Tests.Minigames11
         /// it right for bottomSeconds and drops it; then adds a ball for each of awaySeconds.
         /// Returns the balls, bottom first.
         /// </summary>
-        protected static SnowmanIsAnIslandSnowball[] BuildSnowman(SnowmanIsAnIslandPlayer player, float bottomSeconds, params float[] awaySeconds)
+        protected SnowmanIsAnIslandSnowball[] BuildSnowman(SnowmanIsAnIslandPlayer player, float bottomSeconds, params float[] awaySeconds)
         {
             int p = player.playerIndex;
             List<SnowmanIsAnIslandSnowball> balls = new List<SnowmanIsAnIslandSnowball> { Gather(player) };
             Hold(bottomSeconds, RightKeys[p]);
-            Tap(AKeys[p]);
+            Press(AKeys[p], 2);
             foreach (float away in awaySeconds)
             {
                 balls.Add(AddBall(player, away));
@@ -179,7 +166,7 @@ namespace Tests.Minigames11
         /// Player p walks left 6, gathers a ball, rolls it left for awaySeconds and back right
         /// until it lands on the snowman there.
         /// </summary>
-        protected static SnowmanIsAnIslandSnowball AddBall(SnowmanIsAnIslandPlayer player, float awaySeconds)
+        protected SnowmanIsAnIslandSnowball AddBall(SnowmanIsAnIslandPlayer player, float awaySeconds)
         {
             int p = player.playerIndex;
             Hold(1.2f, LeftKeys[p]);
@@ -192,9 +179,9 @@ namespace Tests.Minigames11
             return ball;
         }
 
-        static SnowmanIsAnIslandSnowball Gather(SnowmanIsAnIslandPlayer player)
+        SnowmanIsAnIslandSnowball Gather(SnowmanIsAnIslandPlayer player)
         {
-            Tap(AKeys[player.playerIndex]);
+            Press(AKeys[player.playerIndex], 2);
             RunUntil(() => player.GetFlag("HasSnowball") as bool? == true, 2f, "the snowball");
             return player.GetComponentInChildren<SnowmanIsAnIslandSnowball>();
         }

@@ -18,7 +18,7 @@ namespace Tests.Minigames11
         /// </summary>
         const double SnowmanScore = 9;
 
-        static void BuildNinePointSnowman(SnowmanIsAnIslandPlayer player)
+        void BuildNinePointSnowman(SnowmanIsAnIslandPlayer player)
         {
             BuildSnowman(player, 5.2f, 1.2f, 0.7f);
         }

@@ -29,7 +29,7 @@ namespace Tests.Minigames11
 
         protected ZapBalloonsController Enter(Vector3[] spawns, BisectorSpec[] bisectorSpecs, params PlayerProfile.PlayerType[] types)
         {
-            CreateBoardGame(types);
+            CreateMinigameGame(Mode.Board, types);
             RegisterPlayer();
             RegisterHurtBox("Minigame/ZapBalloons/HurtBox_Player");
             RegisterHurtBox("Minigame/ZapBalloons/HurtBox_Bonus");
@@ -135,15 +135,6 @@ namespace Tests.Minigames11
                 }
             }
             return lost;
-        }
-
-        /// <summary>Presses and lets go of a key, as a player taps a button.</summary>
-        protected static void Tap(KeyCode key)
-        {
-            Host.SetKey(key, true);
-            Frames(2, Step);
-            Host.SetKey(key, false);
-            Frames(2, Step);
         }
     }
 }

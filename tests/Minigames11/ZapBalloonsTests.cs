@@ -15,7 +15,7 @@ namespace Tests.Minigames11
         private ZapBalloonsPlayer[] Start(Vector3[] spawns, BisectorSpec[] bisectors, params player.PlayerProfile.PlayerType[] types)
         {
             controller = Enter(spawns, bisectors, types);
-            SkipInstructions(15f);
+            ReadyAllPlayers(15f);
             RunUntil(() => Get<bool>(controller, "hasGameStarted"), 5f, "the start");
             return Players(controller);
         }
@@ -74,9 +74,9 @@ namespace Tests.Minigames11
             // One charge reaches about 5.6: players 1 and 2 lose a heart a zap, player 3 none.
             for (int zap = 0; zap < Hearts; zap++)
             {
-                Tap(BKeys[0]);
+                Press(BKeys[0], 2);
                 Assert.Equal(1, players[0].GetCurrentCharge());
-                Tap(AKeys[0]);
+                Press(AKeys[0], 2);
                 Assert.Equal(0, players[0].GetCurrentCharge());
                 RunFor(1.6f);
             }
@@ -91,9 +91,9 @@ namespace Tests.Minigames11
             {
                 for (int c = 0; c < 12; c++)
                 {
-                    Tap(BKeys[0]);
+                    Press(BKeys[0], 2);
                 }
-                Tap(AKeys[0]);
+                Press(AKeys[0], 2);
                 if (zap < Hearts - 1)
                 {
                     RunFor(1.6f);

@@ -14,7 +14,7 @@ namespace Tests.Minigames7
     {
         protected BalloonBrouhahaController Enter(params PlayerProfile.PlayerType[] types)
         {
-            CreateBoardGame(types);
+            CreateMinigameGame(Mode.Board, types);
             RegisterCharacterModels("BalloonBrouhahaModel");
             RegisterPlayer();
             RegisterInstructionVideos("BalloonBrouhaha");
@@ -32,7 +32,7 @@ namespace Tests.Minigames7
 
         protected BalloonBrouhahaAltController EnterAlt(params PlayerProfile.PlayerType[] types)
         {
-            CreateBoardGame(types);
+            CreateMinigameGame(Mode.Board, types);
             RegisterCharacterModels("BalloonBrouhahaModel");
             RegisterAltPlayer();
             RegisterInstructionVideos("BalloonBrouhaha_alt");

@@ -13,7 +13,7 @@ namespace Tests.Minigames7
         private BalloonBrouhahaPlayer[] Start(params player.PlayerProfile.PlayerType[] types)
         {
             BalloonBrouhahaController controller = Enter(types);
-            SkipInstructions(15f);
+            ReadyAllPlayers(15f);
             RunUntil(() => Get<bool>(controller, "hasGameStarted"), 5f, "the start");
             return Object.FindObjectsOfType<BalloonBrouhahaPlayer>().OrderBy(p => p.playerIndex).ToArray();
         }
@@ -46,7 +46,7 @@ namespace Tests.Minigames7
         public void AltBalloonsBurstInOrderOfTheAIsSpeedAndTheIdleOneIsLast()
         {
             BalloonBrouhahaAltController controller = EnterAlt(Human, AI_Easy, AI_Hard, AI_Medium);
-            SkipInstructions(15f);
+            ReadyAllPlayers(15f);
 
             List<int> rankings = RunUntilRanked(150f);
 

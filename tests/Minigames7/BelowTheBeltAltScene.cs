@@ -28,7 +28,7 @@ namespace Tests.Minigames7
 
         protected BelowTheBeltAltController Enter(params PlayerProfile.PlayerType[] types)
         {
-            CreateBoardGame(types);
+            CreateMinigameGame(Mode.Board, types);
             RegisterCharacterModels("ProgressIcon");
             RegisterPlayer();
             RegisterInstructionVideos("BelowTheBelt_alt");

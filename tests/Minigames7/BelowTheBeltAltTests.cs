@@ -9,8 +9,6 @@ namespace Tests.Minigames7
 {
     public class BelowTheBeltAltTests : BelowTheBeltAltScene
     {
-        static readonly KeyCode[] RightKeys = { KeyCode.RightArrow, KeyCode.D, KeyCode.L, KeyCode.Keypad6 };
-
         /// <summary>
         /// Player 0 runs right the whole race and crosses the finish line at the end of the nine
         /// segments; players 1 and 2 run for a while and stop, player 3 stays put. When the
@@ -20,7 +18,7 @@ namespace Tests.Minigames7
         public void TheFinisherWinsAndTheTimerRanksTheRestByHowFarTheyGot()
         {
             BelowTheBeltAltController controller = Enter(Human, Human, Human, Human);
-            SkipInstructions(20f);
+            ReadyAllPlayers(20f);
             RunUntil(() => Object.FindObjectOfType<ui.TimerDisplay>() != null, 5f, "the start");
             Host.SetKey(RightKeys[0], true);
             Host.SetKey(RightKeys[1], true);
@@ -44,7 +42,7 @@ namespace Tests.Minigames7
         public void RacersFinishingTogetherShareTheRank()
         {
             Enter(Human, Human, Human, Human);
-            SkipInstructions(20f);
+            ReadyAllPlayers(20f);
             RunUntil(() => Object.FindObjectOfType<ui.TimerDisplay>() != null, 5f, "the start");
             Host.SetKey(RightKeys[0], true);
             Host.SetKey(RightKeys[1], true);
@@ -63,7 +61,7 @@ namespace Tests.Minigames7
         public void ARacerOnTheKillPlaneIsPutBackAtACheckpointAndRunsOn()
         {
             Enter(Human, Human, Human, Human);
-            SkipInstructions(20f);
+            ReadyAllPlayers(20f);
             RunUntil(() => Object.FindObjectOfType<ui.TimerDisplay>() != null, 5f, "the start");
             BelowTheBeltAltPlayer racer = Object.FindObjectsOfType<BelowTheBeltAltPlayer>().First(p => p.playerIndex == 1);
             Host.SetKey(RightKeys[1], true);

@@ -25,7 +25,7 @@ namespace Tests.Minigames7
 
         protected BelowTheBeltController Enter(params PlayerProfile.PlayerType[] types)
         {
-            CreateBoardGame(types);
+            CreateMinigameGame(Mode.Board, types);
             RegisterCursor();
             GameObject block = Host.NewPrefab("Minigame/BelowTheBelt/Block");
             block.AddComponent<Rigidbody>();

@@ -18,7 +18,7 @@ namespace Tests.Minigames7
         public void BlocksScoreForTheBinTheyLandInAndAPressFlipsTheConveyor()
         {
             BelowTheBeltController controller = Enter(Human, Human, Human, Human);
-            SkipInstructions(15f);
+            ReadyAllPlayers(15f);
             ConveyorController conveyor = Object.FindObjectOfType<ConveyorController>();
             RunUntil(() => Object.FindObjectOfType<ui.TimerDisplay>() != null, 5f, "the start");
             Assert.True(conveyor.CurrentSpeed > 0f);
@@ -48,7 +48,7 @@ namespace Tests.Minigames7
         public void TheAIWhoseBinTheBeltFeedsTurnsTheBeltItsWay()
         {
             BelowTheBeltController controller = Enter(AI_Hard, AI_Hard, AI_Medium, AI_Easy);
-            SkipInstructions(15f);
+            ReadyAllPlayers(15f);
             RunUntil(() => Object.FindObjectOfType<ui.TimerDisplay>() != null, 5f, "the start");
             ConveyorController conveyor = Object.FindObjectOfType<ConveyorController>();
             Assert.Equal(4f, conveyor.CurrentSpeed, 3);
@@ -67,7 +67,7 @@ namespace Tests.Minigames7
         {
             BelowTheBeltController controller = Enter(Human, Human, Human, Human);
             GameObject.Find("Spawner").transform.position = new Vector3(40f, 10f, 0f);
-            SkipInstructions(15f);
+            ReadyAllPlayers(15f);
 
             List<int> rankings = RunUntilRanked(90f);
 

@@ -19,7 +19,7 @@ namespace Tests.Minigames7
     {
         protected BlasteroidsController Enter(Vector2[] boxPoints, params PlayerProfile.PlayerType[] types)
         {
-            CreateBoardGame(types);
+            CreateMinigameGame(Mode.Board, types);
             RegisterShip(Host.NewPrefab("Minigame/Blasteroids/Player"));
             RegisterShot();
             RegisterBox();
@@ -142,7 +142,7 @@ namespace Tests.Minigames7
         /// <summary>Readies everyone through the intro and the instructions, and runs to the start.</summary>
         protected void StartRound(BlasteroidsController controller)
         {
-            SkipInstructions(20f);
+            ReadyAllPlayers(20f);
             RunUntil(() => Get<bool>(controller, "hasGameStarted"), 5f, "the start");
         }
 

@@ -42,8 +42,8 @@ namespace Tests.Minigames8
 
         private void Enter()
         {
-            CreateBoardGame(PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human);
-            RegisterInstructionVideo("BobsledRunGame_alt");
+            CreateMinigameGame(Mode.Board, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human);
+            RegisterInstructionVideos("BobsledRunGame_alt");
             RegisterPlayer();
             GameObject[] tracks = Enumerable.Range(0, 3).Select(Track).ToArray();
             EnterScene("Scenes/Minigame/BobsledRunAlt", () => Build(tracks));
@@ -195,7 +195,7 @@ namespace Tests.Minigames8
         public void TheRidersOnTheShorterLanesWinEveryRound()
         {
             Enter();
-            SkipInstructions(10f);
+            ReadyAllPlayers(10f, 6f);
             List<int> rankings = RunUntilRanked(500f, Drive(Lanes(0), Lanes(1), Lanes(2), Lanes(3)), 0.05f);
             Scorer scorer = Get<Scorer>(controller, "scorer");
             Assert.Equal(new[] { 0d, 3d, 9d, 15d }, Enumerable.Range(0, 4).Select(i => scorer.GetScore(i).Value));
@@ -211,7 +211,7 @@ namespace Tests.Minigames8
         public void ALapCountsOnlyPastTheLastCheckpoint()
         {
             Enter();
-            SkipInstructions(10f);
+            ReadyAllPlayers(10f, 6f);
             Scorer scorer = Get<Scorer>(controller, "scorer");
             Rect shortcut = new Rect(3f * Lane, Size / 2f - 2f, Size / 2f + 2f - 3f * Lane, Size / 2f + 2f - 3f * Lane);
             RunUntil(() => scorer.GetScore(2).Value > 0, 200f, "the first round's points", Drive(Lanes(0), Lanes(1), Lanes(2), shortcut), 0.05f);

@@ -34,8 +34,8 @@ namespace Tests.Minigames8
 
         private void Enter(params PlayerProfile.PlayerType[] types)
         {
-            CreateBoardGame(types);
-            RegisterInstructionVideo("BobsledRunGame");
+            CreateMinigameGame(Mode.Board, types);
+            RegisterInstructionVideos("BobsledRunGame");
             RegisterPlayer();
             Segment("Start", false);
             Segment("Middle/Straight", false);
@@ -173,7 +173,7 @@ namespace Tests.Minigames8
         public void TheHumanSleddingFlatOutBeatsTheComputerPlayers()
         {
             Enter(PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.AI_Medium, PlayerProfile.PlayerType.AI_Easy, PlayerProfile.PlayerType.AI_Easy);
-            SkipInstructions(10f);
+            ReadyAllPlayers(10f, 6f);
             Host.SetKey(UpKeys[0], true);
             List<int> order = new List<int>();
             List<int> rankings = RunUntilRanked(100f, RecordFinishes(order), 0.05f);
@@ -192,7 +192,7 @@ namespace Tests.Minigames8
         public void WhenTheTimeRunsOutTheRidersStillOnTheTrackRankByProgress()
         {
             Enter(PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human);
-            SkipInstructions(10f);
+            ReadyAllPlayers(10f, 6f);
             RunUntil(() => Get<bool>(controller, "hasGameStarted"), 5f, "the start");
             Host.SetKey(UpKeys[3], true);
             Host.SetKey(UpKeys[0], true);

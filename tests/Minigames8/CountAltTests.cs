@@ -17,8 +17,8 @@ namespace Tests.Minigames8
 
         private void Enter(params PlayerProfile.PlayerType[] types)
         {
-            CreateBoardGame(types);
-            RegisterInstructionVideo("CountOnIt_alt");
+            CreateMinigameGame(Mode.Board, types);
+            RegisterInstructionVideos("CountOnIt_alt");
             EnterScene("Scenes/Minigame/CountAlt", Build);
             controller = Object.FindObjectOfType<CountAltController>();
         }
@@ -102,7 +102,7 @@ namespace Tests.Minigames8
         public void TheHumanPressingOnTheTargetBeatsTheComputerPlayers()
         {
             Enter(PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.AI_Hard, PlayerProfile.PlayerType.AI_Medium, PlayerProfile.PlayerType.AI_Easy);
-            SkipInstructions(8f);
+            ReadyAllPlayers(8f, 6f);
             List<int> rankings = RunUntilRanked(150f, PressAt(0f));
             Assert.Equal(1, rankings[0]);
             Assert.DoesNotContain(1, rankings.GetRange(1, 3));
@@ -117,7 +117,7 @@ namespace Tests.Minigames8
         public void PlayersPressingAtTheSameTimeShareTheirPlace()
         {
             Enter(PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human);
-            SkipInstructions(8f);
+            ReadyAllPlayers(8f, 6f);
             List<int> rankings = RunUntilRanked(150f, PressAt(0f, 0f, 0.2f, 0.6f));
             Assert.Equal(new[] { 1, 1, 3, 4 }, rankings);
             minigame.Scorer scorer = Get<minigame.Scorer>(controller, "scorer");

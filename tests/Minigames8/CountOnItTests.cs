@@ -19,8 +19,8 @@ namespace Tests.Minigames8
 
         private void Enter(params PlayerProfile.PlayerType[] types)
         {
-            CreateBoardGame(types);
-            RegisterInstructionVideo("CountOnIt");
+            CreateMinigameGame(Mode.Board, types);
+            RegisterInstructionVideos("CountOnIt");
 
             GameObject playerPrefab = Host.NewPrefab("Minigame/CountOnIt/PlayerObject");
             CountOnItPlayer player = playerPrefab.AddComponent<CountOnItPlayer>();
@@ -139,7 +139,7 @@ namespace Tests.Minigames8
         public void TheHumanAnsweringEveryQuestionRightBeatsTheComputerPlayers()
         {
             Enter(PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.AI_Hard, PlayerProfile.PlayerType.AI_Medium, PlayerProfile.PlayerType.AI_Easy);
-            SkipInstructions(10f);
+            ReadyAllPlayers(10f, 6f);
             // Symbols move by physics plainly: one fixed step a frame keeps the long game quick.
             Time.fixedDeltaTime = 0.1f;
             int[] answered = new int[1];

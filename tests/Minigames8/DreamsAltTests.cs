@@ -27,8 +27,8 @@ namespace Tests.Minigames8
 
         private void Enter(params PlayerProfile.PlayerType[] types)
         {
-            CreateBoardGame(types);
-            RegisterInstructionVideo("Dreams_alt");
+            CreateMinigameGame(Mode.Board, types);
+            RegisterInstructionVideos("Dreams_alt");
 
             GameObject playerPrefab = Host.NewPrefab("Minigame/Dreams_alt/Player");
             DreamsAltPlayer player = playerPrefab.AddComponent<DreamsAltPlayer>();
@@ -125,7 +125,7 @@ namespace Tests.Minigames8
         {
             RunFor(4.5f);
             UnityEngine.Object.FindObjectOfType<AnimatorAlerter>().AlertObservers("Intro ended");
-            SkipInstructions(3f);
+            ReadyAllPlayers(3f, 6f);
         }
 
         private static bool IsInSequence(DreamsAltFruit fruit)
