@@ -1,4 +1,4 @@
-// Host-side helper of the Rewired stand-in (not Rewired's API): connects and disconnects joysticks and resets input.
+// Host-side helper of the Rewired stand-in (not Rewired's API): connects joysticks and resets input.
 using System;
 
 namespace Rewired
@@ -10,15 +10,8 @@ namespace Rewired
     /// </summary>
     public static class HostInput
     {
-        public const int LeftStickX = 0;
         public const int LeftStickY = 1;
-        public const int ButtonA = 6;
         public const int ButtonB = 7;
-        public const int ButtonStart = 13;
-        public const int DPadUp = 16;
-        public const int DPadRight = 17;
-        public const int DPadDown = 18;
-        public const int DPadLeft = 19;
 
         /// <summary>
         /// Back to the start: a fresh keyboard, no joysticks, playerCount players (ids from 0) with
@@ -48,24 +41,6 @@ namespace Rewired
                 free.controllers.AddController(joystick, false);
             }
             return joystick;
-        }
-
-        /// <summary>
-        /// Raises ReInput.ControllerPreDisconnectEvent, then takes the joystick (and its maps) from
-        /// every player and disconnects it.
-        /// </summary>
-        public static void RemoveJoystick(Joystick joystick)
-        {
-            if (joystick == null || !ReInput.joysticks.Contains(joystick))
-            {
-                return;
-            }
-            ReInput.RaisePreDisconnect(joystick);
-            foreach (Player player in ReInput.playerList)
-            {
-                player.controllers.RemoveController(joystick);
-            }
-            ReInput.joysticks.Remove(joystick);
         }
     }
 }

@@ -8,7 +8,7 @@ namespace Rewired
     /// 3 Right Stick Y, 4 Left Trigger, 5 Right Trigger; buttons 6 A, 7 B, 8 X, 9 Y, 10 Left Shoulder,
     /// 11 Right Shoulder, 12 Back, 13 Start, 14 Left Stick Button, 15 Right Stick Button,
     /// 16 D-Pad Up, 17 D-Pad Right, 18 D-Pad Down, 19 D-Pad Left. Joysticks come and go through
-    /// HostInput.AddJoystick/RemoveJoystick.
+    /// HostInput.AddJoystick.
     /// </summary>
     public sealed class Joystick : ControllerWithAxes
     {

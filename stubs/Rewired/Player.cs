@@ -22,11 +22,6 @@ namespace Rewired
 
         public ControllerHelper controllers { get; private set; }
 
-        public bool GetButton(string actionName)
-        {
-            return IsPressed(actionName, false);
-        }
-
         public bool GetButtonDown(string actionName)
         {
             return IsPressed(actionName, false) && !IsPressed(actionName, true);

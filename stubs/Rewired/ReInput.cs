@@ -52,15 +52,6 @@ namespace Rewired
             }
         }
 
-        internal static void RaisePreDisconnect(Controller controller)
-        {
-            Action<ControllerStatusChangedEventArgs> handler = ControllerPreDisconnectEvent;
-            if (handler != null)
-            {
-                handler(new ControllerStatusChangedEventArgs(controller.name, controller.id, controller.type));
-            }
-        }
-
         /// <summary>
         /// Samples every device on the first read in each engine frame. Each device knows its value
         /// in the frame before too, so ButtonDown/Up are right even after frames nobody read.

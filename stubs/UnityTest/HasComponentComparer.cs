@@ -23,18 +23,6 @@ namespace UnityTest
         }
 
         /// <summary>
-        /// Runs the comparison on go (or this object), as an assertion does.
-        /// </summary>
-        public bool Compute()
-        {
-            if (go == null)
-            {
-                go = gameObject;
-            }
-            return Compare(go, null);
-        }
-
-        /// <summary>
         /// True when a has a component of every required type.
         /// </summary>
         protected virtual bool Compare(GameObject a, GameObject b)

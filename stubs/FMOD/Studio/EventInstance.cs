@@ -22,11 +22,6 @@ namespace FMOD.Studio
             clockMark = Clock();
         }
 
-        public bool isValid()
-        {
-            return !isReleased;
-        }
-
         /// <summary>
         /// Starts the event from its timeline position (0 unless it was set since the event last
         /// stopped); an event that is playing already starts over from 0.
@@ -77,12 +72,6 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
-        public RESULT getPaused(out bool paused)
-        {
-            paused = isPaused;
-            return isReleased ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
-        }
-
         public RESULT setVolume(float volume)
         {
             if (isReleased)
@@ -91,14 +80,6 @@ namespace FMOD.Studio
             }
             this.volume = volume;
             return RESULT.OK;
-        }
-
-        /// <summary>There are no buses, so the final volume is the volume set.</summary>
-        public RESULT getVolume(out float volume, out float finalvolume)
-        {
-            volume = this.volume;
-            finalvolume = this.volume;
-            return isReleased ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
         }
 
         /// <summary>Any name is taken: there is no event data to check it against.</summary>
@@ -152,12 +133,6 @@ namespace FMOD.Studio
             }
             this.attributes = attributes;
             return RESULT.OK;
-        }
-
-        public RESULT get3DAttributes(out ATTRIBUTES_3D attributes)
-        {
-            attributes = this.attributes;
-            return isReleased ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
         }
 
         /// <summary>The instance stops and its handle is no longer valid.</summary>

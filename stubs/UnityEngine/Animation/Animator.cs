@@ -98,17 +98,6 @@ namespace UnityEngine
             m_Integers[id] = value;
         }
 
-        public int GetInteger(string name)
-        {
-            return GetInteger(StringToHash(name));
-        }
-
-        public int GetInteger(int id)
-        {
-            int value;
-            return m_Integers.TryGetValue(id, out value) ? value : 0;
-        }
-
         public void SetBool(string name, bool value)
         {
             SetBool(StringToHash(name), value);
@@ -167,13 +156,6 @@ namespace UnityEngine
         public void SetLayerWeight(int layerIndex, float weight)
         {
             m_LayerWeights[layerIndex] = weight;
-        }
-
-        /// <summary>1 for the base layer, 0 for others, until set.</summary>
-        public float GetLayerWeight(int layerIndex)
-        {
-            float weight;
-            return m_LayerWeights.TryGetValue(layerIndex, out weight) ? weight : layerIndex == 0 ? 1f : 0f;
         }
 
         /// <summary>A name with a dot is taken as "Layer.State".</summary>

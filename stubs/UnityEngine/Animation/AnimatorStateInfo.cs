@@ -16,26 +16,10 @@ namespace UnityEngine
             m_Speed = speed;
         }
 
-        public int shortNameHash
-        {
-            get { return m_ShortNameHash; }
-        }
-
-        public int fullPathHash
-        {
-            get { return m_FullPathHash; }
-        }
-
         /// <summary>Loops done plus the part of the current one (states here last one second).</summary>
         public float normalizedTime
         {
             get { return m_NormalizedTime; }
-        }
-
-        /// <summary>Seconds of one loop; the states here have no clip, and Unity gives such a state one second.</summary>
-        public float length
-        {
-            get { return 1f; }
         }
 
         public float speed

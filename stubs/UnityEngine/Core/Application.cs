@@ -26,11 +26,6 @@ namespace UnityEngine
             get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); }
         }
 
-        public static bool isPlaying
-        {
-            get { return true; }
-        }
-
         public static int targetFrameRate { get; set; } = -1;
 
         public static void Quit()

@@ -28,12 +28,6 @@ namespace UnityEngine
             get { return gameObjectRef == null ? null : gameObjectRef.transformComponent; }
         }
 
-        public string tag
-        {
-            get { return gameObjectRef.tag; }
-            set { gameObjectRef.tag = value; }
-        }
-
         internal override string GetName()
         {
             return gameObjectRef == null ? base.GetName() : gameObjectRef.name;
@@ -59,11 +53,6 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return gameObjectRef.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return gameObjectRef.GetComponent(type);
         }
 
         public T[] GetComponents<T>()
@@ -96,19 +85,9 @@ namespace UnityEngine
             gameObjectRef.GetComponentsInChildren(false, results);
         }
 
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            gameObjectRef.GetComponentsInChildren(includeInactive, results);
-        }
-
         public T GetComponentInParent<T>()
         {
             return gameObjectRef.GetComponentInParent<T>(false);
-        }
-
-        public T GetComponentInParent<T>(bool includeInactive)
-        {
-            return gameObjectRef.GetComponentInParent<T>(includeInactive);
         }
 
         public Component GetComponentInParent(Type type)
@@ -116,35 +95,9 @@ namespace UnityEngine
             return gameObjectRef.GetComponentInParent(type);
         }
 
-        public T[] GetComponentsInParent<T>()
-        {
-            return gameObjectRef.GetComponentsInParent<T>(false);
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            return gameObjectRef.GetComponentsInParent<T>(includeInactive);
-        }
-
         public void SendMessage(string methodName)
         {
             gameObjectRef.SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         }
-
-        public void SendMessage(string methodName, object value)
-        {
-            gameObjectRef.SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            gameObjectRef.SendMessage(methodName, null, options);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            gameObjectRef.SendMessage(methodName, value, options);
-        }
-
     }
 }

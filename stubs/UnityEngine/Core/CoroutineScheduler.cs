@@ -159,17 +159,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine c in running)
-            {
-                if (!c.done && c.owner == owner && c.routine == routine)
-                {
-                    Kill(c);
-                }
-            }
-        }
-
         internal static void StopAll(MonoBehaviour owner)
         {
             foreach (Coroutine c in running)

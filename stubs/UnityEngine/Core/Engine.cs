@@ -472,24 +472,6 @@ namespace UnityEngine
             return null;
         }
 
-        internal static int RootIndex(Transform t)
-        {
-            Compact();
-            int index = 0;
-            foreach (GameObject go in sceneObjects)
-            {
-                if (go.transformComponent == t)
-                {
-                    return index;
-                }
-                if (go.transformComponent.parentRef == null)
-                {
-                    ++index;
-                }
-            }
-            return -1;
-        }
-
         // Destroys every root object not kept by DontDestroyOnLoad (a single-mode scene load).
         internal static void UnloadScene()
         {

@@ -199,11 +199,6 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public void GetComponentsInChildren<T>(List<T> results)
-        {
-            GetComponentsInChildren(false, results);
-        }
-
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
         {
             results.Clear();
@@ -231,38 +226,6 @@ namespace UnityEngine
             return Hierarchy.FirstInParents(transformComponent, type, false);
         }
 
-        public T[] GetComponentsInParent<T>()
-        {
-            return GetComponentsInParent<T>(false);
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            List<Component> found = new List<Component>();
-            Hierarchy.AllInParents(transformComponent, typeof(T), includeInactive, found);
-            T[] result = new T[found.Count];
-            for (int i = 0; i < found.Count; ++i)
-            {
-                result[i] = (T)(object)found[i];
-            }
-            return result;
-        }
-
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            SendMessage(methodName, null, options);
-        }
-
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = Messages.Send(this, methodName, value);
@@ -276,30 +239,5 @@ namespace UnityEngine
         {
             return Engine.FindGameObject(name);
         }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> result = new List<GameObject>();
-            foreach (GameObject go in Engine.SceneObjects())
-            {
-                if (go.tagValue == tag && go.activeInHierarchy)
-                {
-                    result.Add(go);
-                }
-            }
-            return result.ToArray();
-        }
-
     }
 }

@@ -77,23 +77,5 @@ namespace UnityEngine
             }
             return null;
         }
-
-        internal static void AllInParents(Transform start, Type type, bool includeInactive, List<Component> into)
-        {
-            for (Transform t = start; t != null; t = t.parentRef)
-            {
-                if (!includeInactive && !t.gameObjectRef.activeInHierarchy)
-                {
-                    continue;
-                }
-                foreach (Component c in t.gameObjectRef.components)
-                {
-                    if (type.IsInstanceOfType(c))
-                    {
-                        into.Add(c);
-                    }
-                }
-            }
-        }
     }
 }

@@ -15,12 +15,6 @@ namespace UnityEngine
             get { return Engine.exceptions; }
         }
 
-        // True once Application.Quit has been called; the program playing the engine decides when to stop.
-        public static bool QuitRequested
-        {
-            get { return Application.quitRequested; }
-        }
-
         public static void Frame(float seconds)
         {
             if (inFrame)

@@ -40,18 +40,6 @@ namespace UnityEngine
             }
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            foreach (Entry e in entries)
-            {
-                if (!e.cancelled && e.owner == owner && (method == null || e.method == method))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         // Calls every timer that is due (scaled time), once per frame at most.
         internal static void Run()
         {

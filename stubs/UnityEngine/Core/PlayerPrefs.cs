@@ -18,38 +18,6 @@ namespace UnityEngine
             return values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
         }
 
-        public static void SetFloat(string key, float value)
-        {
-            values[key] = value;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            object v;
-            return values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
-        }
-
-        public static void SetString(string key, string value)
-        {
-            values[key] = value;
-        }
-
-        public static string GetString(string key, string defaultValue = "")
-        {
-            object v;
-            return values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue;
-        }
-
-        public static bool HasKey(string key)
-        {
-            return values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            values.Remove(key);
-        }
-
         public static void DeleteAll()
         {
             values.Clear();

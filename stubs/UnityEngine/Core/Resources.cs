@@ -260,11 +260,6 @@ namespace UnityEngine
             return result;
         }
 
-        public static Object[] LoadAll(string path)
-        {
-            return LoadAll(path, typeof(Object));
-        }
-
         // Every registered asset and data file at or under the folder, of the type asked for.
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {

@@ -48,11 +48,6 @@ namespace UnityEngine
             fullScreen = fullscreen;
         }
 
-        public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
-        {
-            SetResolution(width, height, fullscreen);
-        }
-
         internal static void Reset()
         {
             widthValue = 1920;

@@ -45,24 +45,9 @@ namespace UnityEngine
             get { return (float)(inFixedStep ? fixedTimeValue : scaledNow); }
         }
 
-        public static float fixedTime
-        {
-            get { return (float)fixedTimeValue; }
-        }
-
         public static float unscaledTime
         {
             get { return (float)unscaledNow; }
-        }
-
-        public static float realtimeSinceStartup
-        {
-            get { return (float)unscaledNow; }
-        }
-
-        public static float timeSinceLevelLoad
-        {
-            get { return (float)(scaledNow - levelLoadTime); }
         }
 
         public static float timeScale

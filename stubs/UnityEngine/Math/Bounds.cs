@@ -69,55 +69,6 @@ namespace UnityEngine
             return lo.x <= otherHi.x && hi.x >= otherLo.x && lo.y <= otherHi.y && hi.y >= otherLo.y && lo.z <= otherHi.z && hi.z >= otherLo.z;
         }
 
-        public bool IntersectRay(Ray ray)
-        {
-            float distance;
-            return IntersectRay(ray, out distance);
-        }
-
-        /// <summary>
-        /// Slab test. distance is where the ray enters the box; it is negative when the ray starts
-        /// inside it. Boxes wholly behind the ray are missed.
-        /// </summary>
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            Vector3 lo = min;
-            Vector3 hi = max;
-            Vector3 o = ray.origin;
-            Vector3 d = ray.direction;
-            double tMin = double.NegativeInfinity;
-            double tMax = double.PositiveInfinity;
-            for (int i = 0; i < 3; i++)
-            {
-                if (Math.Abs(d[i]) < 1e-12f)
-                {
-                    if (o[i] < lo[i] || o[i] > hi[i])
-                    {
-                        distance = 0f;
-                        return false;
-                    }
-                    continue;
-                }
-                double t1 = (lo[i] - o[i]) / (double)d[i];
-                double t2 = (hi[i] - o[i]) / (double)d[i];
-                if (t1 > t2)
-                {
-                    double swap = t1;
-                    t1 = t2;
-                    t2 = swap;
-                }
-                if (t1 > tMin) tMin = t1;
-                if (t2 < tMax) tMax = t2;
-            }
-            if (tMin <= tMax && tMax >= 0.0)
-            {
-                distance = (float)tMin;
-                return true;
-            }
-            distance = 0f;
-            return false;
-        }
-
         public void Encapsulate(Vector3 point)
         {
             SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));

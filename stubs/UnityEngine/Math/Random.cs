@@ -17,17 +17,6 @@ namespace UnityEngine
 
         private static State current = Seeded(Environment.TickCount);
 
-        public static State state
-        {
-            get => current;
-            set => current = value;
-        }
-
-        public static void InitState(int seed)
-        {
-            current = Seeded(seed);
-        }
-
         private static State Seeded(int seed)
         {
             State s = new State();
@@ -54,12 +43,6 @@ namespace UnityEngine
             get => (Next() & 0x7FFFFFu) / 8388607f;
         }
 
-        /// <summary>A float in [min, max], both ends included.</summary>
-        public static float Range(float min, float max)
-        {
-            return min + (max - min) * value;
-        }
-
         /// <summary>An int in [min, max); min when they are equal; in (max, min] when max is below min.</summary>
         public static int Range(int min, int max)
         {
@@ -72,46 +55,6 @@ namespace UnityEngine
                 return (int)(min - Next() % (long)((long)min - max));
             }
             return min;
-        }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float angle = value * 2f * Mathf.PI;
-                float radius = Mathf.Sqrt(value);
-                return new Vector2(Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius);
-            }
-        }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                float z = Range(-1f, 1f);
-                float angle = value * 2f * Mathf.PI;
-                float r = Mathf.Sqrt(Math.Max(0f, 1f - z * z));
-                return new Vector3(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r, z);
-            }
-        }
-
-        public static Vector3 insideUnitSphere
-        {
-            get => onUnitSphere * (float)Math.Cbrt(value);
-        }
-
-        /// <summary>A uniformly distributed random rotation.</summary>
-        public static Quaternion rotation
-        {
-            get
-            {
-                float u1 = value;
-                float u2 = value * 2f * Mathf.PI;
-                float u3 = value * 2f * Mathf.PI;
-                float a = Mathf.Sqrt(1f - u1);
-                float b = Mathf.Sqrt(u1);
-                return new Quaternion(a * Mathf.Sin(u2), a * Mathf.Cos(u2), b * Mathf.Sin(u3), b * Mathf.Cos(u3));
-            }
         }
     }
 }

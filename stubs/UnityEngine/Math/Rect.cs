@@ -20,13 +20,6 @@ namespace UnityEngine
             m_Height = height;
         }
 
-        public Rect(Vector2 position, Vector2 size)
-            : this(position.x, position.y, size.x, size.y)
-        {
-        }
-
-        public static Rect zero => new Rect(0f, 0f, 0f, 0f);
-
         public float x
         {
             get => m_XMin;
@@ -51,16 +44,6 @@ namespace UnityEngine
             set => m_Height = value;
         }
 
-        public Vector2 position
-        {
-            get => new Vector2(m_XMin, m_YMin);
-            set
-            {
-                m_XMin = value.x;
-                m_YMin = value.y;
-            }
-        }
-
         public Vector2 size
         {
             get => new Vector2(m_Width, m_Height);
@@ -78,26 +61,6 @@ namespace UnityEngine
             {
                 m_XMin = value.x - m_Width / 2f;
                 m_YMin = value.y - m_Height / 2f;
-            }
-        }
-
-        public Vector2 min
-        {
-            get => new Vector2(xMin, yMin);
-            set
-            {
-                xMin = value.x;
-                yMin = value.y;
-            }
-        }
-
-        public Vector2 max
-        {
-            get => new Vector2(xMax, yMax);
-            set
-            {
-                xMax = value.x;
-                yMax = value.y;
             }
         }
 
@@ -134,22 +97,6 @@ namespace UnityEngine
         {
             get => m_Height + m_YMin;
             set => m_Height = value - m_YMin;
-        }
-
-        /// <summary>Min edges inclusive, max edges exclusive.</summary>
-        public bool Contains(Vector2 point)
-        {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
-
-        public bool Contains(Vector3 point)
-        {
-            return Contains(new Vector2(point.x, point.y));
-        }
-
-        public bool Overlaps(Rect other)
-        {
-            return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
         }
 
         public static bool operator ==(Rect a, Rect b)

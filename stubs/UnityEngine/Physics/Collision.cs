@@ -10,19 +10,9 @@ namespace UnityEngine
             m_Collider = other;
         }
 
-        public Collider collider
-        {
-            get { return m_Collider; }
-        }
-
         public Rigidbody rigidbody
         {
             get { return m_Collider != null ? m_Collider.attachedRigidbody : null; }
-        }
-
-        public Transform transform
-        {
-            get { return rigidbody != null ? rigidbody.transform : m_Collider != null ? m_Collider.transform : null; }
         }
 
         public GameObject gameObject

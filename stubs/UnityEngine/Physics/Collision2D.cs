@@ -5,16 +5,6 @@ namespace UnityEngine
     {
         private readonly Collider2D m_Collider;
 
-        internal Collision2D(Collider2D other)
-        {
-            m_Collider = other;
-        }
-
-        public Collider2D collider
-        {
-            get { return m_Collider; }
-        }
-
         public GameObject gameObject
         {
             get { return m_Collider != null ? m_Collider.gameObject : null; }

@@ -68,15 +68,6 @@ namespace UnityEngine
             return -1;
         }
 
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer >= s_Names.Length)
-            {
-                return "";
-            }
-            return s_Names[layer] ?? "";
-        }
-
         private static string[] CreateBuiltInNames()
         {
             string[] names = new string[32];

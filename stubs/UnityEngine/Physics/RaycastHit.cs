@@ -21,12 +21,6 @@ namespace UnityEngine
             get { return m_Collider; }
         }
 
-        public Vector3 point
-        {
-            get { return m_Point; }
-            set { m_Point = value; }
-        }
-
         public Vector3 normal
         {
             get { return m_Normal; }
@@ -37,16 +31,6 @@ namespace UnityEngine
         {
             get { return m_Distance; }
             set { m_Distance = value; }
-        }
-
-        public Transform transform
-        {
-            get { return m_Collider != null ? m_Collider.transform : null; }
-        }
-
-        public Rigidbody rigidbody
-        {
-            get { return m_Collider != null ? m_Collider.attachedRigidbody : null; }
         }
     }
 }

@@ -98,11 +98,6 @@ namespace UnityEngine
             transform.rotation = rot;
         }
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            m_Velocity += Change(force, mode);
-        }
-
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
         {
             m_AngularVelocity += Change(torque, mode);

@@ -37,12 +37,6 @@ namespace UnityEngine
             set { SetTexture(MainTexture, value); }
         }
 
-        public Vector2 mainTextureOffset
-        {
-            get { return GetTextureOffset(MainTexture); }
-            set { SetTextureOffset(MainTexture, value); }
-        }
-
         public Vector2 mainTextureScale
         {
             get { return GetTextureScale(MainTexture); }
@@ -70,12 +64,6 @@ namespace UnityEngine
         public void SetTexture(string name, Texture value)
         {
             m_Textures[name] = value;
-        }
-
-        public Vector2 GetTextureOffset(string name)
-        {
-            Vector2 value;
-            return m_Offsets.TryGetValue(name, out value) ? value : Vector2.zero;
         }
 
         public void SetTextureOffset(string name, Vector2 value)

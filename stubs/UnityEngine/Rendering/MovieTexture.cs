@@ -21,11 +21,6 @@ namespace UnityEngine
             set { m_Duration = value; }
         }
 
-        public bool isPlaying
-        {
-            get { return m_IsPlaying; }
-        }
-
         public void Play()
         {
             m_IsPlaying = true;

@@ -45,18 +45,6 @@ namespace UnityEngine
                 m_Gradient = gradient;
             }
 
-            public Color color
-            {
-                get { return m_Color; }
-                set { m_Color = value; }
-            }
-
-            public Gradient gradient
-            {
-                get { return m_Gradient; }
-                set { m_Gradient = value; }
-            }
-
             public static implicit operator MinMaxGradient(Color color)
             {
                 return new MinMaxGradient(color);

@@ -18,11 +18,6 @@ namespace UnityEngine
             get { return m_IsPlaying; }
         }
 
-        public bool isPaused
-        {
-            get { return m_IsPaused; }
-        }
-
         /// <summary>Seconds played since the start (frozen while paused or stopped).</summary>
         public float time
         {
@@ -65,11 +60,6 @@ namespace UnityEngine
                     system.m_IsPaused = false;
                 }
             }
-        }
-
-        public void Stop()
-        {
-            Stop(true, ParticleSystemStopBehavior.StopEmitting);
         }
 
         public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting)

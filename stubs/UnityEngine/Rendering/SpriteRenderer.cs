@@ -3,14 +3,7 @@ namespace UnityEngine
 {
     public class SpriteRenderer : Renderer
     {
-        [SerializeField] private Sprite m_Sprite;
         [SerializeField] private Color m_Color = Color.white;
-
-        public Sprite sprite
-        {
-            get { return m_Sprite; }
-            set { m_Sprite = value; }
-        }
 
         public Color color
         {

@@ -49,11 +49,6 @@ namespace UnityEngine
             m_Pixels[Index(x, y)] = color;
         }
 
-        public Color[] GetPixels()
-        {
-            return GetPixels(0, 0, width, height);
-        }
-
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
             CheckBlock(x, y, blockWidth, blockHeight);
@@ -107,10 +102,6 @@ namespace UnityEngine
         }
 
         public void Apply()
-        {
-        }
-
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false)
         {
         }
 

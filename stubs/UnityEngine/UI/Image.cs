@@ -9,12 +9,6 @@ namespace UnityEngine.UI
         [SerializeField] private float m_FillAmount = 1f;
         [SerializeField] private int m_FillOrigin = 0;
 
-        public Sprite sprite
-        {
-            get { return m_Sprite; }
-            set { m_Sprite = value; }
-        }
-
         public float fillAmount
         {
             get { return m_FillAmount; }

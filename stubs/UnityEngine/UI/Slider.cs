@@ -23,12 +23,6 @@ namespace UnityEngine.UI
             set { m_MaxValue = value; this.value = m_Value; }
         }
 
-        public bool wholeNumbers
-        {
-            get { return m_WholeNumbers; }
-            set { m_WholeNumbers = value; this.value = m_Value; }
-        }
-
         public virtual float value
         {
             get { return m_Value; }

@@ -8,19 +8,9 @@ namespace UnityEngine.UI
     {
         private readonly List<UIVertex> m_Vertices = new List<UIVertex>();
 
-        public int currentVertCount
-        {
-            get { return m_Vertices.Count; }
-        }
-
         public void Clear()
         {
             m_Vertices.Clear();
-        }
-
-        public void AddVert(UIVertex v)
-        {
-            m_Vertices.Add(v);
         }
 
         public void PopulateUIVertex(ref UIVertex vertex, int i)

@@ -29,21 +29,6 @@ namespace UnityEngine.SceneManagement
             get { return Path.GetFileNameWithoutExtension(path); }
         }
 
-        public int buildIndex
-        {
-            get { return SceneUtility.GetBuildIndexByScenePath(path); }
-        }
-
-        public bool isLoaded
-        {
-            get { return handleValue != 0 && SceneManager.IsLoaded(handleValue); }
-        }
-
-        public bool IsValid()
-        {
-            return handleValue != 0;
-        }
-
         public static bool operator ==(Scene a, Scene b)
         {
             return a.handleValue == b.handleValue;

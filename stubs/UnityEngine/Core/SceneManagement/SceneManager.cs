@@ -63,11 +63,6 @@ namespace UnityEngine.SceneManagement
             return buildPaths.IndexOf(Normalize(path));
         }
 
-        internal static bool IsLoaded(int handle)
-        {
-            return handle == active.handle || loadedHandles.Contains(handle);
-        }
-
         public static Scene GetActiveScene()
         {
             return active;
