@@ -66,9 +66,9 @@ namespace minigame.FishBowl {
 
 			// Save how many bowls this player will have and how to handle score storage.
 			this.bowlBase = bowlBase;
+			this.bowlBase.GetComponentInChildren<Renderer>().RecolorMainTexture(playerProfile.GetPrimaryColor(), playerProfile.GetSecondaryColor(), addTexture: true);
 			// The template stays inactive; each bowl is a copy that SpawnBowl turns on.
 			this.bowlBase.SetActive(false);
-			this.bowlBase.GetComponentInChildren<Renderer>().RecolorMainTexture(playerProfile.GetPrimaryColor(), playerProfile.GetSecondaryColor(), addTexture: true);
 			this.scorer = scorer;
 			this.numBowls = numBowls;
 			this.onBowlsExhausted = onBowlsExhausted;
