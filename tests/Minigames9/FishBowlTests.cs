@@ -21,5 +21,36 @@ namespace Tests.Minigames9
             }
             Assert.Equal(4, rankings[0]);
         }
+    
+
+        [Fact]
+        public void TheGameEndsOnceEveryPlayerHasThrownTheirSixteenBowlsAndRanksByScore()
+        {
+            StartFishBowl(PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human);
+            SkipInstructions();
+            UnityEngine.UI.Text timer = Get<UnityEngine.UI.Text>(controller, "timerDisplay");
+            float played = 0f;
+            // Every player presses A every half second; each bowl comes back after its retrieval.
+            RunWhile(() =>
+            {
+                played += 1f / 15f;
+                bool press = (int)(played * 2f) % 2 == 0;
+                foreach (UnityEngine.KeyCode key in AKeys)
+                {
+                    UnityEngine.Host.SetKey(key, press);
+                }
+                return !Get<bool>(controller, "hasGameEnded");
+            }, 70f, "every bowl thrown");
+            Assert.True(played < 60f);
+            Assert.True(timer == null, "the timer was not taken away");
+            List<int> rankings = RunUntilRanked(20f);
+            for (int i = 0; i < 4; i++)
+            {
+                for (int j = 0; j < 4; j++)
+                {
+                    Assert.Equal(Score(i) > Score(j), rankings[i] < rankings[j]);
+                }
+            }
+        }
     }
 }
