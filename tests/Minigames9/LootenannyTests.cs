@@ -126,5 +126,34 @@ namespace Tests.Minigames9
             }
             Assert.Equal(4, rankings[0]);
         }
-    }
+    
+        /// <summary>Puts a new item on the player's grid with its first block at (row, col).</summary>
+        void Place(int playerIndex, GameObject item, int row, int col)
+        {
+            item.GetComponent<LootenannyItem>().Initialize(null, 0, row, col, null, players[playerIndex].Grid);
+        }
+
+        [Fact]
+        public void EachPlacedBlockScoresItsValueAndEqualGridsTie()
+        {
+            CreateBoardGame(PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human);
+            RegisterItems();
+            EnterScene(ScenePath, Build);
+
+            ReadyAllPlayers(20f, 4f);
+            Place(0, Item("Ell", 80, Vector2.zero, Vector2.right, Vector2.up), 0, 0);
+            Place(1, Item("Bar", 100, Vector2.zero, Vector2.right, new Vector2(2, 0)), 2, 1);
+            Place(2, Item("Coin", 300, Vector2.zero), 4, 5);
+            // A coin put over part of player 3's bar takes its space and sends the bar away.
+            Place(3, Item("Bar", 100, Vector2.zero, Vector2.right, new Vector2(2, 0)), 1, 0);
+            Place(3, Item("Coin", 300, Vector2.zero), 1, 1);
+            List<int> rankings = RunUntilRanked(120f);
+
+            Assert.Equal(240, players[0].Grid.GetScore());
+            Assert.Equal(300, players[1].Grid.GetScore());
+            Assert.Equal(300, players[2].Grid.GetScore());
+            Assert.Equal(300, players[3].Grid.GetScore());
+            Assert.Equal(new[] { 4, 1, 1, 1 }, rankings);
+        }
+}
 }

@@ -107,5 +107,27 @@ namespace Tests.Minigames9
             }
             Assert.Equal(4, rankings[0]);
         }
-    }
+    
+        [Fact]
+        public void TheGameEndsOnceEveryLogHasPassedAndIdlePlayersTie()
+        {
+            CreateBoardGame(PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human);
+            RegisterPrefabs();
+            EnterScene(ScenePath, Build);
+
+            int frame = 0;
+            System.Action smackAnimation = () => EndAnimations("Lumbersmack_IsSmacking");
+            ReadyAllPlayers(10f, 4f, smackAnimation);
+            // Player 2 presses A every other frame; the others stay idle.
+            List<int> rankings = RunUntilRanked(120f, () =>
+            {
+                smackAnimation();
+                Host.SetKey(AKeys[2], frame++ % 2 == 0);
+            });
+
+            Assert.Equal(0, Get<int>(controller, "numLogsRemaining"));
+            Assert.True(Score(2) > 0, "the smacking player scored nothing");
+            Assert.Equal(new[] { 2, 2, 1, 2 }, rankings);
+        }
+}
 }
