@@ -25,5 +25,24 @@ namespace Tests.Minigames9
             }
             Assert.Equal(4, rankings[0]);
         }
+
+        [Fact]
+        public void RoundsLeftUnfinishedEndOnTheTimerAndEqualScoresShareFirstPlace()
+        {
+            StartLootenannyAlt(PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human);
+            RunWhile(() => UnityEngine.Object.FindObjectOfType<MinigameInstructionDisplayer>() == null, 15f, "the intro's burger");
+            ReadyAllPlayers();
+            float start = UnityEngine.Time.time;
+            List<int> rankings = RunUntilRanked(300f);
+
+            // No one takes a bun, so only the 30 s timer ends each of the four rounds.
+            Assert.Equal(LootenannyAltController.numRounds_c, Get<int>(controller, "currentRound"));
+            Assert.True(UnityEngine.Time.time - start >= LootenannyAltController.numRounds_c * 30f);
+            for (int i = 0; i < 4; i++)
+            {
+                Assert.Equal(0, Score(i));
+                Assert.Equal(1, rankings[i]);
+            }
+        }
     }
 }
