@@ -135,6 +135,38 @@ namespace Tests.Minigames8
             };
         }
 
+
+        /// <summary>
+        /// Each human taps, while their answer to the open question is not in, the key of the
+        /// correct answer (right[i]) or of a wrong one (pressed one frame, released the next).
+        /// </summary>
+        private System.Action AnswerAll(params bool[] right)
+        {
+            KeyCode[][] maps = { LeftKeys, RightKeys, UpKeys, DownKeys, AKeys, BKeys };
+            string[] names = { "DIRECTIONLEFT", "DIRECTIONRIGHT", "DIRECTIONUP", "DIRECTIONDOWN", "ABUTTON", "BBUTTON" };
+            bool[] down = new bool[right.Length];
+            return () =>
+            {
+                List<int> selections = Get<List<int>>(controller, "playerSelections");
+                List<string> inputs = Get<List<string>>(controller, "inputsForCurrentRound");
+                int correct = Get<int>(controller, "correctAnswerIndex");
+                for (int i = 0; i < right.Length; i++)
+                {
+                    foreach (KeyCode[] map in maps)
+                    {
+                        Host.SetKey(map[i], false);
+                    }
+                    bool open = selections.Count == 4 && selections[i] < 0;
+                    if (open && !down[i])
+                    {
+                        int choice = right[i] ? correct : (correct + 1) % inputs.Count;
+                        Host.SetKey(maps[System.Array.IndexOf(names, inputs[choice])][i], true);
+                    }
+                    down[i] = open && !down[i];
+                }
+            };
+        }
+
         [Fact]
         public void TheHumanAnsweringEveryQuestionRightBeatsTheComputerPlayers()
         {
@@ -147,6 +179,23 @@ namespace Tests.Minigames8
             Assert.Equal(12, answered[0]);
             Assert.Equal(1, rankings[0]);
             Assert.DoesNotContain(1, rankings.GetRange(1, 3));
+        }
+
+        /// <summary>
+        /// Players 0 and 1 answer every question right and share first place with 12 points;
+        /// players 2 and 3 answer every one wrong, lose nothing for it (0, never less) and share
+        /// third place.
+        /// </summary>
+        [Fact]
+        public void WrongAnswersCostNothingAndEqualScoresShareTheirPlace()
+        {
+            Enter(PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human);
+            ReadyAllPlayers(10f, 6f);
+            Time.fixedDeltaTime = 0.1f;
+            List<int> rankings = RunUntilRanked(400f, AnswerAll(true, true, false, false), 0.1f);
+            Assert.Equal(new[] { 1, 1, 3, 3 }, rankings);
+            minigame.Scorer scorer = Get<minigame.Scorer>(controller, "scorer");
+            Assert.Equal(new[] { 12d, 12d, 0d, 0d }, Enumerable.Range(0, 4).Select(i => scorer.GetScore(i).Value));
         }
     }
 }
