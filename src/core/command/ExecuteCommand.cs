@@ -4,16 +4,19 @@ namespace core.command
     {
         public delegate void DoOnInput();
 
-        private DoOnInput doOnInput;
+        private DoOnInput[] doOnInput;
 
-        public ExecuteCommand(DoOnInput doOnInput)
+        public ExecuteCommand(params DoOnInput[] doOnInput)
         {
             this.doOnInput = doOnInput;
         }
 
         public virtual void Execute()
         {
-            doOnInput();
+            foreach (DoOnInput input in doOnInput)
+            {
+                input();
+            }
         }
 
         public bool Equals(ICommand other)

@@ -5,7 +5,7 @@ namespace core.command
     /// </summary>
     public class ExecuteCommandPausable : ExecuteCommand
     {
-        public ExecuteCommandPausable(DoOnInput doOnInput) : base(doOnInput)
+        public ExecuteCommandPausable(params DoOnInput[] doOnInput) : base(doOnInput)
         {
         }
 

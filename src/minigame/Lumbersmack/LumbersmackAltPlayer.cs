@@ -26,7 +26,7 @@ namespace minigame.Lumbersmack
 
             // The smack command is created once, so the same instance can be added and later
             // removed from the A-button list.
-            smackCommand = new ExecuteCommandPausable(DoSmack);
+            smackCommand = new ExecuteCommandPausable(new ExecuteCommand.DoOnInput[] { DoSmack });
             smackAnimatorAlerter = this.characterAnimator.gameObject.GetComponentInChildren<AnimatorAlerter>();
             
             this.onInputGiven = onInputGiven;
