@@ -21,18 +21,10 @@ namespace minigame.Dreams
             End
         }
 
-        [SerializeField]
-        private FruitType type;
-
         [SerializeField, Tooltip("Defaults to a Rigidbody on this object if unassigned.")]
         private Rigidbody myRigidbody;
 
         private bool hasHitPlayer;
-
-        public FruitType Type
-        {
-            get { return type; }
-        }
 
         /// <summary>
         /// Chopped: the fruit is gone.

@@ -1,6 +1,5 @@
 using core.command;
 using player;
-using shared.objectWith;
 using UnityEngine;
 
 namespace shared.move
@@ -11,7 +10,7 @@ namespace shared.move
     /// Velocity along the two axes eases toward the input's target, reaching full speed from rest
     /// in TimeToMaxSpeed; velocity off the plane (such as falling) is left alone.
     /// </summary>
-    public class Movement2D : MovementComponentBase, IFloat
+    public class Movement2D : MovementComponentBase
     {
         [SerializeField, Tooltip("Defaults to a Rigidbody on this object if unassigned.")]
         private Rigidbody myRigidbody;

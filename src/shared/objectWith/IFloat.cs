@@ -5,6 +5,5 @@ namespace shared.objectWith
     /// </summary>
     public interface IFloat
     {
-        float Value { get; }
     }
 }

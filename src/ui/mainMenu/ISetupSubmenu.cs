@@ -23,7 +23,5 @@ namespace ui.mainMenu
         /// Takes input again after a later step was cancelled back to this one.
         /// </summary>
         void Deselect();
-
-        void ForceCancel();
     }
 }

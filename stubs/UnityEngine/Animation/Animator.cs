@@ -186,7 +186,7 @@ namespace UnityEngine
         {
             Settle();
             LayerState state = Layer(layerIndex);
-            return new AnimatorStateInfo(state.shortNameHash, state.fullPathHash, NormalizedTime(state), m_Speed);
+            return new AnimatorStateInfo(state.shortNameHash, state.fullPathHash, NormalizedTime(state));
         }
 
         private void Enter(int layerIndex, int shortNameHash, int fullPathHash, float normalizedTime)

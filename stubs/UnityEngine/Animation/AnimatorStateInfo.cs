@@ -6,25 +6,18 @@ namespace UnityEngine
         private readonly int m_ShortNameHash;
         private readonly int m_FullPathHash;
         private readonly float m_NormalizedTime;
-        private readonly float m_Speed;
 
-        internal AnimatorStateInfo(int shortNameHash, int fullPathHash, float normalizedTime, float speed)
+        internal AnimatorStateInfo(int shortNameHash, int fullPathHash, float normalizedTime)
         {
             m_ShortNameHash = shortNameHash;
             m_FullPathHash = fullPathHash;
             m_NormalizedTime = normalizedTime;
-            m_Speed = speed;
         }
 
         /// <summary>Loops done plus the part of the current one (states here last one second).</summary>
         public float normalizedTime
         {
             get { return m_NormalizedTime; }
-        }
-
-        public float speed
-        {
-            get { return m_Speed; }
         }
 
         /// <summary>True for the state's own name or its "Layer.State" path.</summary>

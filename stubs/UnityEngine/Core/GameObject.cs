@@ -14,10 +14,6 @@ namespace UnityEngine
         internal bool beingDestroyed;
         string tagValue = "Untagged";
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, true)
         {
         }

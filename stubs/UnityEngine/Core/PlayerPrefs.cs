@@ -22,9 +22,5 @@ namespace UnityEngine
         {
             values.Clear();
         }
-
-        public static void Save()
-        {
-        }
     }
 }

@@ -37,12 +37,6 @@ namespace UnityEngine
             return current.s3;
         }
 
-        /// <summary>A float in [0, 1], both ends included.</summary>
-        public static float value
-        {
-            get => (Next() & 0x7FFFFFu) / 8388607f;
-        }
-
         /// <summary>An int in [min, max); min when they are equal; in (max, min] when max is below min.</summary>
         public static int Range(int min, int max)
         {
