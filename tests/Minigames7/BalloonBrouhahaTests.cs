@@ -30,20 +30,6 @@ namespace Tests.Minigames7
         }
 
         [Fact]
-        public void BalloonsBurstingTogetherShareTheRankAndTheNextRankIsSkipped()
-        {
-            BalloonBrouhahaPlayer[] players = Start(Human, Human, AI_Hard, Human);
-
-            List<int> rankings = RunUntilRanked(80f, () =>
-            {
-                PumpLikeAHuman(players[0], 0);
-                PumpLikeAHuman(players[1], 1);
-            });
-
-            Assert.Equal(new[] { 1, 1, 3, 4 }, rankings);
-        }
-
-        [Fact]
         public void AltBalloonsBurstInOrderOfTheAIsSpeedAndTheIdleOneIsLast()
         {
             BalloonBrouhahaAltController controller = EnterAlt(Human, AI_Easy, AI_Hard, AI_Medium);

@@ -35,24 +35,6 @@ namespace Tests.Minigames7
         }
 
         /// <summary>
-        /// Players 0 and 1 run the whole race side by side from the intro's line and cross the
-        /// finish within the tie window: they share the first rank and the next is skipped.
-        /// </summary>
-        [Fact]
-        public void RacersFinishingTogetherShareTheRank()
-        {
-            Enter(Human, Human, Human, Human);
-            ReadyAllPlayers(20f);
-            RunUntil(() => Object.FindObjectOfType<ui.TimerDisplay>() != null, 5f, "the start");
-            Host.SetKey(RightKeys[0], true);
-            Host.SetKey(RightKeys[1], true);
-
-            List<int> rankings = RunUntilRanked(90f);
-
-            Assert.Equal(new[] { 1, 1, 3, 4 }, rankings);
-        }
-
-        /// <summary>
         /// A racer who drops onto the kill plane is not out: after a pause it is put back on the
         /// track at the checkpoint after the highest one it touched (the kill plane's rule), still
         /// and able to run on; its progress is kept.

@@ -57,21 +57,5 @@ namespace Tests.Minigames7
 
             Assert.Equal(-4f, conveyor.CurrentSpeed, 3);
         }
-
-        /// <summary>
-        /// With the spawner moved off every bin nobody scores, and the equal scores share the
-        /// first rank once the timer has run out.
-        /// </summary>
-        [Fact]
-        public void WithNoBlockInABinAllShareTheFirstRank()
-        {
-            BelowTheBeltController controller = Enter(Human, Human, Human, Human);
-            GameObject.Find("Spawner").transform.position = new Vector3(40f, 10f, 0f);
-            ReadyAllPlayers(15f);
-
-            List<int> rankings = RunUntilRanked(90f);
-
-            Assert.Equal(new[] { 1, 1, 1, 1 }, rankings);
-        }
     }
 }

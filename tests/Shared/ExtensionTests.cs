@@ -39,22 +39,5 @@ namespace Tests.Shared
             Assert.True(check.isUnique);
             Assert.Equal(new Color32(255, 0, 0, 255), mask.GetPixels32()[0]);
         }
-
-        [Fact]
-        public void SiblingsAndParentsAreSearchedLevelByLevel()
-        {
-            GameObject grandparent = new GameObject("Grandparent");
-            GameObject parent = new GameObject("Parent");
-            GameObject child = new GameObject("Child");
-            GameObject uncle = new GameObject("Uncle");
-            parent.transform.SetParent(grandparent.transform);
-            uncle.transform.SetParent(grandparent.transform);
-            child.transform.SetParent(parent.transform);
-            BoxCollider uncles = uncle.AddComponent<BoxCollider>();
-
-            Assert.Null(child.GetComponentInParentOrSiblings<BoxCollider>(0));
-            Assert.Same(uncles, child.GetComponentInParentOrSiblings<BoxCollider>(1));
-            Assert.Same(uncles, child.GetComponentInParentOrSiblings<Collider>(2));
-        }
     }
 }

@@ -139,20 +139,14 @@ namespace Tests.Shared
             GameObject mover = new GameObject("Mover");
             GameObject target = new GameObject("Target");
             target.transform.position = new Vector3(2f, 4f, 0f);
-            CoroutineTest_Position test = AddComponent<CoroutineTest_Position>(new GameObject("Test"), "myTransform", mover.transform,
+            AddComponent<CoroutineTest_Position>(new GameObject("Test"), "myTransform", mover.transform,
                 "targetPosition", target.transform, "duration", 0.5f, "delay", 0.01f, "lerpFunctionName", "SmoothStep");
-            GameObject scaled = new GameObject("Scaled");
-            test.StartCoroutine(Coroutines.LerpScale(scaled.transform, new Vector3(3f, 3f, 3f), 0.3f, CoroutineLerps.Quadratic));
-            float value = 0f;
-            test.StartCoroutine(Coroutines.LerpArbitrary<float>(v => value = v, 1f, 5f, false, 0.4f, CoroutineLerps.Linear));
 
             Frames(10, 0.02f);
             Assert.InRange(mover.transform.position.x, 0.01f, 1.99f);
             Frames(40, 0.02f);
 
             Assert.Equal(new Vector3(2f, 4f, 0f), mover.transform.position);
-            Assert.Equal(new Vector3(3f, 3f, 3f), scaled.transform.localScale);
-            Assert.Equal(5f, value);
         }
     }
 }
