@@ -43,29 +43,7 @@ namespace Tests.Menus
             LinkInColumn(column);
 
             RectTransform reassign = Make<RectTransform>("Reassign", root);
-            PauseScreenPlayerReassign[] players = new PauseScreenPlayerReassign[4];
-            PauseScreenControllerReassign[] controllers = new PauseScreenControllerReassign[4];
-            for (int i = 0; i < 4; i++)
-            {
-                players[i] = Make<PauseScreenPlayerReassign>("PlayerType" + i, reassign);
-                Set(players[i], "playerIndex", i);
-                players[i].selectablePlayerType = MakeSelectable("Select", players[i].transform, new Vector3(i * 100, 100, 0));
-                Set(players[i], "playerTypeOutput", Make<Text>("Type", players[i].transform));
-                Set(players[i], "arrowTypeLeft", Make<Image>("Left", players[i].transform));
-                Set(players[i], "arrowTypeRight", Make<Image>("Right", players[i].transform));
-            }
-            for (int i = 0; i < 4; i++)
-            {
-                controllers[i] = Make<PauseScreenControllerReassign>("Controller" + i, reassign);
-                Set(controllers[i], "playerIndex", i);
-                controllers[i].mySelectable = MakeSelectable("Select", controllers[i].transform, new Vector3(i * 100, 0, 0));
-                Set(controllers[i], "controllerNameOutput", Make<Text>("Name", controllers[i].transform));
-                Set(controllers[i], "controllerTypeOutput", Make<RawImage>("Type", controllers[i].transform));
-                Set(controllers[i], "arrowTypeLeft", Make<Image>("Left", controllers[i].transform));
-                Set(controllers[i], "arrowTypeRight", Make<Image>("Right", controllers[i].transform));
-            }
-            Set(pause, "pauseScreenPlayerReassigns", players);
-            Set(pause, "pauseScreenControllerReassigns", controllers);
+            MinigameFrame.MinigameScene.ReassignRows(pause, reassign);
             Set(pause, "reassignMenuContainer", reassign);
             Set(pause, "mainMenuCursor", MakeCursor(root, true));
             Set(pause, "reassignMenuCursor", MakeCursor(root, true));

@@ -265,8 +265,7 @@ namespace Tests.MinigameFrame
             Set(pause, "displayIfAutoSaveIsDisabled", Child<Text>(root.transform, "AutoSaveDisabled"));
             Set(pause, "reassignPlayerButtonText", Child<TextPlus>(root.transform, "ReassignText"));
             Set(pause, "handCursors", new[] { Child<RawImage>(root.transform, "Hand0"), Child<RawImage>(root.transform, "Hand1") });
-            Set(pause, "pauseScreenPlayerReassigns", new PauseScreenPlayerReassign[0]);
-            Set(pause, "pauseScreenControllerReassigns", new PauseScreenControllerReassign[0]);
+            ReassignRows(pause, Get<RectTransform>(pause, "reassignMenuContainer"));
             GameObject options = Child(root.transform, "Options");
             foreach (string field in new[] { "resumeGame", "reassignMenuOpen", "quitToMenu", "restartGame" })
             {
@@ -274,6 +273,39 @@ namespace Tests.MinigameFrame
             }
             Set(pause, "mainMenuCursor", Child<MenuCursor>(options.transform, "Cursor"));
             Set(pause, "reassignMenuCursor", Child<MenuCursor>(root.transform, "ReassignCursor"));
+        }
+
+        /// <summary>
+        /// The pause screen's reassign panel: a player type row and a controller row per player,
+        /// the types above the controllers.
+        /// </summary>
+        public static void ReassignRows(PauseScreenController pause, Transform reassign)
+        {
+            PauseScreenPlayerReassign[] players = new PauseScreenPlayerReassign[4];
+            PauseScreenControllerReassign[] controllers = new PauseScreenControllerReassign[4];
+            for (int i = 0; i < 4; i++)
+            {
+                players[i] = Child<PauseScreenPlayerReassign>(reassign, "PlayerType" + i);
+                Set(players[i], "playerIndex", i);
+                players[i].selectablePlayerType = Child<SelectableCallback>(players[i].transform, "Select");
+                players[i].selectablePlayerType.transform.position = new Vector3(i * 100, 100, 0);
+                Set(players[i], "playerTypeOutput", Child<Text>(players[i].transform, "Type"));
+                Set(players[i], "arrowTypeLeft", Child<Image>(players[i].transform, "Left"));
+                Set(players[i], "arrowTypeRight", Child<Image>(players[i].transform, "Right"));
+            }
+            for (int i = 0; i < 4; i++)
+            {
+                controllers[i] = Child<PauseScreenControllerReassign>(reassign, "Controller" + i);
+                Set(controllers[i], "playerIndex", i);
+                controllers[i].mySelectable = Child<SelectableCallback>(controllers[i].transform, "Select");
+                controllers[i].mySelectable.transform.position = new Vector3(i * 100, 0, 0);
+                Set(controllers[i], "controllerNameOutput", Child<Text>(controllers[i].transform, "Name"));
+                Set(controllers[i], "controllerTypeOutput", Child<RawImage>(controllers[i].transform, "Type"));
+                Set(controllers[i], "arrowTypeLeft", Child<Image>(controllers[i].transform, "Left"));
+                Set(controllers[i], "arrowTypeRight", Child<Image>(controllers[i].transform, "Right"));
+            }
+            Set(pause, "pauseScreenPlayerReassigns", players);
+            Set(pause, "pauseScreenControllerReassigns", controllers);
         }
 
         /// <summary>The results panels every post-minigame menu has, one per player.</summary>

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using player;
 using ui;
@@ -53,7 +54,7 @@ namespace Tests.MinigameFrame
             RunFor(0.5f);
             Assert.Equal(lifetime, controller.Lifetime);
 
-            // What player 1's reassign row sends when AI_Easy is picked (the rows are not built here).
+            // What player 1's reassign row sends when AI_Easy is picked.
             typeof(PauseScreenController).GetMethod("ReceivePlayerReassignRequest", BindingFlags.Instance | BindingFlags.NonPublic)
                 .Invoke(pauseScreen, new object[] { 1, PlayerProfile.PlayerType.AI_Easy });
             Press(AKeys[0]);
@@ -62,7 +63,8 @@ namespace Tests.MinigameFrame
             Assert.True(pauseScreen == null);
             PlayerProfile player1 = game.CurrentPlayers[1];
             TestAIInput ai = Assert.IsType<TestAIInput>(player1.inputSource);
-            Assert.Equal(PlayerProfile.PlayerType.AI_Easy, game.Save.saveData.Board.Players[1].InputType);
+            Assert.Equal(new[] { PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.AI_Easy, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human },
+                game.Save.saveData.Board.Players.Select(p => p.InputType));
             Assert.Equal(1, ai.starts);
             RunFor(0.5f);
             Assert.InRange(controller.Lifetime, lifetime + 0.4f, lifetime + 0.6f);
