@@ -6,6 +6,7 @@ using board;
 using board.monster;
 using player;
 using shared;
+using Tests.MinigameFrame;
 using ui;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -45,22 +46,25 @@ namespace Tests.Board
             RegisterPrefabs();
             Host.RegisterScene(BoardScenePath, BuildBoardScene);
             Host.RegisterScene("BoardEnd", BuildBoardEndScene);
+            MinigameScene.RegisterFramePrefabs();
+            MinigameScene.RegisterInstructionVideos("FishBowl");
+            foreach (MinigameDataSet.MinigameDataEntry minigame in game.Save.saveData.MinigameList.Minigames)
+            {
+                Host.RegisterScene(minigame.SceneName, () => MinigameScene.BuildController<TestMinigameController>("Minigame"));
+            }
         }
 
         /// <summary>
-        /// What a minigame on the board does as it ends: it stores the rankings and counts them
-        /// per player, leaves the minigame state, saves and goes back to the board.
+        /// Plays the board's current minigame (the frame's test minigame) to its start, declares
+        /// these rankings and runs its results menu until it is back on the board.
         /// </summary>
         protected void FinishMinigame(params int[] rankings)
         {
-            Data.SetMinigameRankings(rankings);
-            for (int i = 0; i < rankings.Length; i++)
-            {
-                Data.Players[i].CountMinigameRanks[rankings[i] - 1]++;
-            }
-            Data.SetMinigameState(false, false);
-            game.Save.RequestSave();
-            game.SceneChanger.ReturnToPreviousScene();
+            TestMinigameController controller = UnityEngine.Object.FindObjectOfType<TestMinigameController>();
+            Xunit.Assert.True(RunUntil(() => controller.HasStarted, 10f), "the minigame did not start");
+            controller.rankingsToDeclare = rankings;
+            controller.Finish();
+            Xunit.Assert.True(RunUntil(() => ActiveScene == "Assets/" + BoardScenePath + ".unity", 30f), "the minigame did not return to the board");
         }
 
         protected BoardData Data

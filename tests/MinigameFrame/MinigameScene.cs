@@ -286,23 +286,20 @@ namespace Tests.MinigameFrame
             for (int i = 0; i < 4; i++)
             {
                 players[i] = Child<PauseScreenPlayerReassign>(reassign, "PlayerType" + i);
-                Set(players[i], "playerIndex", i);
+                controllers[i] = Child<PauseScreenControllerReassign>(reassign, "Controller" + i);
                 players[i].selectablePlayerType = Child<SelectableCallback>(players[i].transform, "Select");
                 players[i].selectablePlayerType.transform.position = new Vector3(i * 100, 100, 0);
-                Set(players[i], "playerTypeOutput", Child<Text>(players[i].transform, "Type"));
-                Set(players[i], "arrowTypeLeft", Child<Image>(players[i].transform, "Left"));
-                Set(players[i], "arrowTypeRight", Child<Image>(players[i].transform, "Right"));
-            }
-            for (int i = 0; i < 4; i++)
-            {
-                controllers[i] = Child<PauseScreenControllerReassign>(reassign, "Controller" + i);
-                Set(controllers[i], "playerIndex", i);
                 controllers[i].mySelectable = Child<SelectableCallback>(controllers[i].transform, "Select");
                 controllers[i].mySelectable.transform.position = new Vector3(i * 100, 0, 0);
+                Set(players[i], "playerTypeOutput", Child<Text>(players[i].transform, "Type"));
                 Set(controllers[i], "controllerNameOutput", Child<Text>(controllers[i].transform, "Name"));
                 Set(controllers[i], "controllerTypeOutput", Child<RawImage>(controllers[i].transform, "Type"));
-                Set(controllers[i], "arrowTypeLeft", Child<Image>(controllers[i].transform, "Left"));
-                Set(controllers[i], "arrowTypeRight", Child<Image>(controllers[i].transform, "Right"));
+                foreach (MonoBehaviour row in new MonoBehaviour[] { players[i], controllers[i] })
+                {
+                    Set(row, "playerIndex", i);
+                    Set(row, "arrowTypeLeft", Child<Image>(row.transform, "Left"));
+                    Set(row, "arrowTypeRight", Child<Image>(row.transform, "Right"));
+                }
             }
             Set(pause, "pauseScreenPlayerReassigns", players);
             Set(pause, "pauseScreenControllerReassigns", controllers);
