@@ -4,18 +4,15 @@ using core;
 using shared;
 using board.monster;
 
-namespace board
-{
+namespace board {
     /// <summary>
     /// A place on a board: what it provides to monsters, its icon and its stamp. Loaded from yaml resources and cached
     /// by name.
     /// </summary>
-    public class LocationData
-    {
+    public class LocationData {
         private static Dictionary<string, LocationData> cachedLocationData_s = new Dictionary<string, LocationData>();
 
-        public LocationData()
-        {
+        public LocationData() {
             ProvidedTypes = new List<Types>();
         }
 
@@ -33,8 +30,7 @@ namespace board
         /// </summary>
         public List<Types> ProvidedTypes { get; set; }
 
-        public Color32 GetStampColor()
-        {
+        public Color32 GetStampColor() {
             return StampColor.GetFromHex();
         }
 
@@ -42,12 +38,10 @@ namespace board
         /// Reads every text asset under the folder as one location's data, replacing what was loaded before. Two files
         /// with the same Name make Dictionary.Add throw.
         /// </summary>
-        public static void LoadLocationData(string locationBaseResourcesDirPath)
-        {
+        public static void LoadLocationData(string locationBaseResourcesDirPath) {
             cachedLocationData_s.Clear();
             TextAsset[] locationData = Resources.LoadAll<TextAsset>(locationBaseResourcesDirPath);
-            for (int i = 0; i < locationData.Length; i++)
-            {
+            for (int i = 0; i < locationData.Length; i++) {
                 LocationData location = YamlHandler.LoadYamlResource<LocationData>(locationData[i]);
                 cachedLocationData_s.Add(location.Name, location);
             }
@@ -56,8 +50,7 @@ namespace board
         /// <summary>
         /// Null if no location of that name was loaded.
         /// </summary>
-        public static LocationData GetLocation(string locationName)
-        {
+        public static LocationData GetLocation(string locationName) {
             LocationData location;
             return locationName != null && cachedLocationData_s.TryGetValue(locationName, out location) ? location : null;
         }
@@ -66,8 +59,7 @@ namespace board
         /// The stamp a location puts on a monster's met goal, or null if no location of that name was loaded. Stamp
         /// textures have "Stamp" in their name, as MonsterDisplay tells a met goal from an unmet one by it.
         /// </summary>
-        public static Texture2D GetLocationStamp(string locationName)
-        {
+        public static Texture2D GetLocationStamp(string locationName) {
             LocationData location = GetLocation(locationName);
             return location != null ? ResourceLoader.Get<Texture2D>(location.IconResourcesPath + "Stamp", true) : null;
         }

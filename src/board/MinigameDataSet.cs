@@ -1,21 +1,16 @@
 using System.Collections.Generic;
 
-namespace board
-{
+namespace board {
     /// <summary>
     /// The minigames the game offers, saved with it: the board draws from them by their weights.
     /// </summary>
-    public class MinigameDataSet
-    {
-        public class MinigameDataEntry
-        {
-            public MinigameDataEntry()
-            {
+    public class MinigameDataSet {
+        public class MinigameDataEntry {
+            public MinigameDataEntry() {
             }
 
             public MinigameDataEntry(string sceneName, string displayName, string freeplayName, string name,
-                                     float selectionWeight, bool isVariation, bool isTutorial)
-            {
+                                     float selectionWeight, bool isVariation, bool isTutorial) {
                 SceneName = sceneName;
                 DisplayName = displayName;
                 FreeplayName = freeplayName;
@@ -46,8 +41,7 @@ namespace board
             public bool IsTutorial { get; set; }
         }
 
-        public MinigameDataSet()
-        {
+        public MinigameDataSet() {
             Minigames = new List<MinigameDataEntry>();
         }
 

@@ -1,7 +1,5 @@
-namespace input
-{
-    public interface IAHit
-    {
-        bool IsAButtonHit();
-    }
+namespace input {
+	public interface IAHit {
+		bool IsAButtonHit();
+	}
 }

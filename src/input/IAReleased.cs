@@ -1,7 +1,5 @@
-namespace input
-{
-    public interface IAReleased
-    {
-        bool IsAButtonReleased();
-    }
+namespace input {
+	public interface IAReleased {
+		bool IsAButtonReleased();
+	}
 }

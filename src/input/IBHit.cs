@@ -1,7 +1,5 @@
-namespace input
-{
-    public interface IBHit
-    {
-        bool IsBButtonHit();
-    }
+namespace input {
+	public interface IBHit {
+		bool IsBButtonHit();
+	}
 }

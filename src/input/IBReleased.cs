@@ -1,7 +1,5 @@
-namespace input
-{
-    public interface IBReleased
-    {
-        bool IsBButtonReleased();
-    }
+namespace input {
+	public interface IBReleased {
+		bool IsBButtonReleased();
+	}
 }

@@ -1,7 +1,5 @@
-namespace input
-{
-    public interface IHorizontal
-    {
-        float GetHorizontalInput();
-    }
+namespace input {
+	public interface IHorizontal {
+		float GetHorizontalInput();
+	}
 }

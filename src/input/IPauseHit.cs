@@ -1,7 +1,5 @@
-namespace input
-{
-    public interface IPauseHit
-    {
-        bool IsPauseButtonHit();
-    }
+namespace input {
+	public interface IPauseHit {
+		bool IsPauseButtonHit();
+	}
 }

@@ -1,7 +1,5 @@
-namespace input
-{
-    public interface IPauseReleased
-    {
-        bool IsPauseButtonReleased();
-    }
+namespace input {
+	public interface IPauseReleased {
+		bool IsPauseButtonReleased();
+	}
 }

@@ -1,7 +1,5 @@
-namespace input
-{
-    public interface IVertical
-    {
-        float GetVerticalInput();
-    }
+namespace input {
+	public interface IVertical {
+		float GetVerticalInput();
+	}
 }

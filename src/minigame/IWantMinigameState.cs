@@ -1,11 +1,9 @@
-namespace minigame
-{
-    /// <summary>
-    /// Told when the minigame it plays in starts and ends.
-    /// </summary>
-    public interface IWantMinigameState
-    {
-        void OnMinigameStart();
-        void OnMinigameEnd();
-    }
+namespace minigame {
+	/// <summary>
+	/// Told when the minigame it plays in starts and ends.
+	/// </summary>
+	public interface IWantMinigameState {
+		void OnMinigameStart();
+		void OnMinigameEnd();
+	}
 }

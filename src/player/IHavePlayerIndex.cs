@@ -1,10 +1,8 @@
-namespace player
-{
-    /// <summary>
-    /// Something that belongs to one player.
-    /// </summary>
-    public interface IHavePlayerIndex
-    {
-        int playerIndex { get; }
-    }
+namespace player {
+	/// <summary>
+	/// Something that belongs to one player.
+	/// </summary>
+	public interface IHavePlayerIndex {
+		int playerIndex { get; }
+	}
 }

@@ -1,9 +1,9 @@
 namespace shared.objectWith
 {
-    /// <summary>
-    /// Something that exposes a float value.
-    /// </summary>
-    public interface IFloat
-    {
-    }
+	/// <summary>
+	/// Something that exposes a float value.
+	/// </summary>
+	public interface IFloat
+	{
+	}
 }
