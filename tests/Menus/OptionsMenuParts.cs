@@ -122,8 +122,8 @@ namespace Tests.Menus
                 Set(display, field, Child<Image>(display.transform, field));
             }
             Set(display, "fullscreenCheckIcon", Child<RectTransform>(display.transform, "FullscreenIcon"));
-            Set(display, "languageChecks", new[] { Child<SelectableCallback>(display.transform, "Language1") });
-            Set(display, "languageCheckIcons", new[] { Child<RectTransform>(display.transform, "Language1Icon") });
+            Set(display, "languageChecks", new[] { Child<SelectableCallback>(display.transform, "Language1"), Child<SelectableCallback>(display.transform, "Language2") });
+            Set(display, "languageCheckIcons", new[] { Child<RectTransform>(display.transform, "Language1Icon"), Child<RectTransform>(display.transform, "Language2Icon") });
             Set(options, "displaySubmenuTab", Tab(display.transform, "Display", Get<SelectableCallback>(display, "fullscreenCheck")));
 
             Set(options, "inputSubmenuTab", Tab(root, "Input", Get<SelectableCallback[]>(remaps[0], "inputSelectables")[(int)input.InputType.Input_ButtonA]));

@@ -1,7 +1,9 @@
 using System.IO;
 using Rewired;
+using ui;
 using ui.mainMenu;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Menus
@@ -54,6 +56,30 @@ namespace Tests.Menus
             string saved = File.ReadAllText(SaveFilePath);
             Assert.Contains("MasterVolume_All: 0.7", saved);
             Assert.Contains(ReInput.controllers.Keyboard.deviceInstanceGuid.ToString(), saved);
+        }
+
+        [Fact]
+        public void TheSecondLanguageCheckSwitchesTextToJapaneseAndBackAndIsStored()
+        {
+            SelectableCallback[] checks = Get<SelectableCallback[]>(options.GetComponentInChildren<OptionsMenuDisplayController>(), "languageChecks");
+            MenuCursor cursor = MakeCursor();
+            TextPlus rank = Make<TextPlus>("Rank");
+            rank.text = "OrdinalRankColored2";
+
+            checks[1].OnSelect(cursor);
+            Text quit = Make<Text>("Quit");
+            quit.text = "PauseMenu_Quit";
+            quit.gameObject.AddComponent<SetTextForCurrentLanguage>();
+            rank.SetVerticesDirty();
+            Frames(1);
+            Assert.Equal("やめる", quit.text);
+            Assert.Equal("<color=#BDBDBDFF>2位</color>", Get<string>(rank, "actualOutputText"));
+            Assert.Equal(2, PlayerPrefs.GetInt("CurrentLanguage"));
+
+            checks[0].OnSelect(cursor);
+            rank.SetVerticesDirty();
+            Assert.Equal("<color=#BDBDBDFF>2nd</color>", Get<string>(rank, "actualOutputText"));
+            Assert.Equal(1, PlayerPrefs.GetInt("CurrentLanguage"));
         }
 
         [Fact]

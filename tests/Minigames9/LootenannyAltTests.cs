@@ -44,5 +44,48 @@ namespace Tests.Minigames9
                 Assert.Equal(1, rankings[i]);
             }
         }
+
+        [Fact]
+        public void BeefBurgersWithCheeseAndBaconRunShortOfWaterOverFourRoundsButPlantBurgersDoNot()
+        {
+            StartLootenannyAlt(PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human);
+            RunWhile(() => UnityEngine.Object.FindObjectOfType<MinigameInstructionDisplayer>() == null, 15f, "the intro's burger");
+            ReadyAllPlayers();
+            List<LootenannyAltData> ingredients = core.YamlHandler.LoadYamlResource<List<LootenannyAltData>>("Minigame/Lootenanny_alt/Ingredients");
+            string[][] burgers = { new[] { "Burger_Beef", "Burger_Cheddar", "Burger_Bacon", "Burger_TopBun" }, new[] { "Burger_Lentil", "Burger_Lettuce", "Burger_TopBun" } };
+            bool[] penalised = new bool[2];
+            System.Action watch = () =>
+            {
+                for (int p = 0; p < 2; p++)
+                {
+                    penalised[p] |= System.Array.Exists(players[p].GetComponentsInChildren<ui.TextPlus>(), t => t.text == "BurgerBonus_InsufficientWater");
+                }
+            };
+            for (int round = 0; round < LootenannyAltController.numRounds_c; round++)
+            {
+                RunUntil(() => Get<bool>(controller, "isInRound"), 30f, "the round", watch);
+                LootenannyAltCard[] cards = Get<LootenannyAltCardSpawn>(controller, "currentSpawner").GetComponentsInChildren<LootenannyAltCard>();
+                for (int p = 0; p < 2; p++)
+                {
+                    for (int i = 0; i < burgers[p].Length; i++)
+                    {
+                        // A card on the table is made the ingredient; the hand goes over it and A takes it.
+                        LootenannyAltCard card = cards[4 * p + i];
+                        card.Initialize(ingredients.Find(d => d.Name == burgers[p][i]).CloneWithValue());
+                        players[p].transform.position = card.GetComponentInChildren<UnityEngine.Collider>().transform.position;
+                        UnityEngine.Host.Frame(FrameStep);
+                        Press(AKeys[p]);
+                        RunFor(0.8f);
+                    }
+                }
+                // The two idle players leave the timer to end the round.
+                RunUntil(() => !Get<bool>(controller, "isInRound"), 35f, "the round's end");
+            }
+            RunUntil(HasDeclaredWinners, 60f, "the winners", watch);
+
+            Assert.True(penalised[0]);
+            Assert.False(penalised[1]);
+            Assert.InRange(players[1].WaterCurrent, 1, 9999);
+        }
     }
 }
