@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using audio;
-using core;
 using minigame;
 using minigame.common;
 using minigame.FishBowl;
@@ -22,8 +21,7 @@ namespace Tests.Minigames9
     /// so it sees only fish leaping out of the water, and never a bowl or a fish that a bowl has
     /// taken (whose trigger leaves without an exit message). It plays the
     /// clips' events the engine stand-in cannot: the camera intro's end and each bowl retrieval's
-    /// pause, nearly-ended and ended points (the last also told to the messenger, where the AI
-    /// waits for it).
+    /// pause, nearly-ended and ended points.
     /// </summary>
     public abstract class FishBowlScene : MinigameScene
     {
@@ -207,7 +205,6 @@ namespace Tests.Minigames9
                 if (before < RetrievalEnded && after >= RetrievalEnded)
                 {
                     alerter.AlertObservers("RetrievalAnim_ended");
-                    Game.Instance.Messenger.SendMessage("RetrievalAnim_ended " + player.playerIndex);
                 }
             }
             Host.Frame(FrameStep);

@@ -17,6 +17,7 @@ namespace Tests.Minigames9
             for (int i = 1; i < 4; i++)
             {
                 Assert.True(Score(i) > 0, "player " + i + " scored nothing");
+                Assert.True(Get<int>(Player(i), "numBowls") < 14, "player " + i + " stopped bowling");
                 Assert.True(rankings[i] < rankings[0]);
             }
             Assert.Equal(4, rankings[0]);

@@ -256,6 +256,7 @@ namespace minigame.FishBowl {
 			// Passes false so the turn-around runs even if Move_Speed is still above zero from the
 			// slow-down started just above.
 			TurnAroundAtGameEnd(false);
+			Game.Instance.Messenger.SendMessage(string.Format("RetrievalAnim_ended {0}", playerIndex));
 		}
 		private void ToggleAnimator (bool shouldEnable) {
 			retrievalAnimator.enabled = shouldEnable;
