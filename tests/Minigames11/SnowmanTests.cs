@@ -69,6 +69,14 @@ namespace Tests.Minigames11
         }
 
         [Fact]
+        public void HardComputerPlayersPlayARoundWithoutAnErrorWhenASnowmanLosesItsLastBall()
+        {
+            // Their heavier balls knock others' lone balls off; the snowman left empty goes only at the frame's end.
+            Start(Spawns, AI_Hard, AI_Hard, AI_Hard, AI_Hard);
+            RunUntilRanked(100f);
+        }
+
+        [Fact]
         public void AHeavierBallKnocksALighterOneOffAndTheSnowmanScoresForWhoeverToppedIt()
         {
             Vector3[] spawns = { new Vector3(-20f, 0f, 0f), Vector3.zero, new Vector3(-20f, 0f, 40f), new Vector3(20f, 0f, 40f) };

@@ -323,7 +323,7 @@ namespace minigame.SnowmanIsAnIsland
 			for (int i = 0; i < snows.Length; ++i)
 			{
 				// Only snowmen whose top ball is currently held count as opponents.
-				if (snows [i] == null || snows [i].Equals (mySnow) || !snows[i].TopSnowball.IsHeld)
+				if (snows [i] == null || snows [i].Equals (mySnow) || snows [i].NumBalls == 0 || !snows[i].TopSnowball.IsHeld)
 					continue;
 
 				Vector3 vectorToThem = mySnow.GroundCenter.position - snows [i].GroundCenter.position;
@@ -576,7 +576,7 @@ namespace minigame.SnowmanIsAnIsland
 					Transform startPos = mySnow != null ? mySnow.GroundCenter : myPlayer.transform;
 					// Ignores snowmen whose top ball is not held, so only active opponents push
 					// the AI away.
-					Vector3 oppositeDir = GetForceAwayFromNearbySnowfriends (myPlayer.transform, mySnow, dNearby, (mysnow) => { return !mysnow.TopSnowball.IsHeld;});
+					Vector3 oppositeDir = GetForceAwayFromNearbySnowfriends (myPlayer.transform, mySnow, dNearby, (mysnow) => { return mysnow.NumBalls == 0 || !mysnow.TopSnowball.IsHeld;});
 					oppositeDir = Quaternion.AngleAxis (core.Random.Range (-30, 30), Vector3.up) * oppositeDir;
 
 					return new List<State>
