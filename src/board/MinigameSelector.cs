@@ -12,7 +12,8 @@ namespace board
     {
         /// <summary>
         /// Draws turnTotal minigame names at random, each with a chance in proportion to its SelectionWeight (0 leaves it
-        /// out); a negative turnTotal draws every minigame with a weight, once each. Without CanDuplicateSelections a
+        /// out); a negative turnTotal draws every minigame with a weight once each, and more up to the saved board's
+        /// TurnTotal when there are fewer. Without CanDuplicateSelections a
         /// minigame is drawn again only after every other one has been. Draws from minigameDataSet, or from the saved
         /// list when it is null.
         /// </summary>
@@ -25,7 +26,7 @@ namespace board
             List<MinigameDataSet.MinigameDataEntry> selectable = minigameDataSet.Minigames.Where(m => m.SelectionWeight > 0).ToList();
             if (turnTotal < 0)
             {
-                turnTotal = selectable.Count;
+                turnTotal = Math.Max(selectable.Count, Game.Instance.Save.saveData.GetDefaultBoard().TurnTotal);
             }
 
             List<string> selected = new List<string>();

@@ -172,7 +172,7 @@ namespace Tests.Board
             Assert.Equal(new[] { "A", "B" }, drawn.Take(2).OrderBy(n => n));
             Assert.Equal(new[] { "A", "B" }, drawn.Skip(2).Take(2).OrderBy(n => n));
             Assert.DoesNotContain("C", drawn);
-            Assert.Equal(new[] { "A", "B" }, MinigameSelector.Select(-1, set).OrderBy(n => n));
+            Assert.Equal(core.Game.Instance.Save.saveData.GetDefaultBoard().TurnTotal, MinigameSelector.Select(-1, set).Count); // more than the two minigames
 
             set.CanDuplicateSelections = true;
             core.Random.Instance = new core.random.SeededRandom();

@@ -97,6 +97,27 @@ namespace Tests.Menus
         }
 
         [Fact]
+        public void ASequenceOfFiveTurnsWithTwoMinigamesEnabledPlaysFiveAndShowsTheWinner()
+        {
+            CreateMinigameGame(Mode.Sequence);
+            board.BoardData boardData = game.Save.saveData.Board;
+            boardData.TurnTotal = 5;
+            foreach (board.MinigameDataSet.MinigameDataEntry entry in game.Save.saveData.MinigameList.Minigames.Skip(2))
+            {
+                entry.SelectionWeight = 0;
+            }
+            PostMinigame_MenuController menu = PlayToResults(MinigameSequenceRunner.GetNextMinigameScenePath(isFromMainMenu: true), true, 1, 2, 3, 4);
+            for (int turn = 2; turn <= 5; turn++)
+            {
+                Assert.Equal((6 - turn).ToString("00") + " LeftOrRemaining", Get<TextPlus>(menu, "turnsLeftOutput").text);
+                Press(AKeys[0]); // Continue
+                RunUntil(() => menu == null, 5f, "turn " + turn);
+                menu = PlayToResults(null, true, 1, 2, 3, 4);
+            }
+            Assert.True(Get<IntegerMenu>(menu, "winnerMenu").gameObject.activeSelf);
+        }
+
+        [Fact]
         public void TheMenuMusicPlaysEachOfElevenSolosOnceBeforeRepeating()
         {
             CreateMinigameGame(Mode.Sequence);
