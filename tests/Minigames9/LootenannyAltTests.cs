@@ -86,6 +86,7 @@ namespace Tests.Minigames9
             Assert.True(penalised[0]);
             Assert.False(penalised[1]);
             Assert.InRange(players[1].WaterCurrent, 1, 9999);
+            Assert.Equal(players[1].WaterCurrent + "L", core.TextByLanguage.Get(Get<UnityEngine.UI.Text>(players[1], "waterRemainingText").text));
         }
     }
 }
