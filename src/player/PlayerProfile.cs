@@ -32,6 +32,7 @@ namespace player
         private bool isPaletteSwapped;
         private bool isDisposed;
         private float inputBlockedTimeLeft;
+        private bool hasGameTimeRun;
 
         public CommandStack OnAButtonHit { get; private set; }
         public CommandStack OnAButtonReleased { get; private set; }
@@ -121,7 +122,9 @@ namespace player
         /// <summary>
         /// A seat with no saved data or character. The profile reads its input every frame,
         /// paused or not (pausable commands skip themselves), before the input sources update, so
-        /// a press a source was given since its last update is read; Dispose stops that.
+        /// a press a source was given since its last update is read; Dispose stops that. A computer
+        /// player's source updates only with game time, so it is read only unpaused and once per
+        /// game-time update, or its last press would come again.
         /// </summary>
         public PlayerProfile(int playerIndex)
         {
@@ -138,6 +141,7 @@ namespace player
             OnHorizontalInput = new CommandStack<float>();
             OnVerticalInput = new CommandStack<float>();
             Game.Instance.Updater.RegisterForUpdateNoPausePriority(ReadInput);
+            Game.Instance.Updater.RegisterForUpdate(NoteGameTimeRan);
         }
 
         public static PlayerProfile Create(PlayerData playerData, CharacterDataLoader.CharacterData characterData = default(CharacterDataLoader.CharacterData))
@@ -253,7 +257,13 @@ namespace player
             {
                 isDisposed = true;
                 Game.Instance.Updater.UnregisterForUpdateNoPausePriority(ReadInput);
+                Game.Instance.Updater.UnregisterForUpdate(NoteGameTimeRan);
             }
+        }
+
+        private void NoteGameTimeRan(float dt)
+        {
+            hasGameTimeRun = true;
         }
 
         private void ReadInput(float dt)
@@ -266,6 +276,14 @@ namespace player
             if (inputSource == null)
             {
                 return;
+            }
+            if (inputSourceType != PlayerType.Human)
+            {
+                if (time.Time.IsPaused() || !hasGameTimeRun)
+                {
+                    return;
+                }
+                hasGameTimeRun = false;
             }
 
             if (inputSource.IsAButtonHit())

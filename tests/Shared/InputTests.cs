@@ -79,6 +79,27 @@ namespace Tests.Shared
         }
 
         [Fact]
+        public void AComputerPlayersPressBeforeAPauseReachesTheGameOnce()
+        {
+            StateMachine machine = new StateMachine(new State[] { new DoNothing(), new PressButtonsOverTime(null,
+                new PressButtonsOverTime.InputState(0f, isBDown: true), new PressButtonsOverTime.InputState(0.5f)) }, null, PlayerProfile.PlayerType.AI_Hard);
+            machine.OnMinigameStart();
+            PlayerProfile profile = NewProfile(machine);
+            Recorder recorder = new Recorder(profile);
+            int pausableBHits = 0;
+            profile.OnBButtonHit.Add(new core.command.ExecuteCommandPausable(() => pausableBHits++));
+
+            Frames(1);
+            time.Time.Pause();
+            Frames(10);
+            time.Time.Unpause();
+            Frames(5);
+
+            Assert.Equal(1, recorder.BHits);
+            Assert.Equal(1, pausableBHits);
+        }
+
+        [Fact]
         public void GoToPosAndDoThingSteersToItsTargetThenPressesA()
         {
             GameObject mover = new GameObject("Mover");
