@@ -65,6 +65,18 @@ namespace Tests.Minigames11
         }
     
         [Fact]
+        public void AHardComputerPlayerTurnsToAnOpponentBehindItAndZapsIt()
+        {
+            // The computer player faces +z; the humans stand behind it to the left, within reach.
+            Vector3[] spawns = { new Vector3(-3f, 0f, -3f), Vector3.zero, new Vector3(-3.5f, 0f, -3f), new Vector3(-3f, 0f, -3.5f) };
+            Start(spawns, new BisectorSpec[0], Human, AI_Hard, Human, Human);
+
+            RunFor(8f);
+
+            Assert.True(HeartsLost(controller) > 0, "the hard computer player never zapped an opponent");
+        }
+
+        [Fact]
         public void AZapReachesFurtherWithMoreChargeThreeHitsKnockOutTogetherOutIsTiedAndOwnZapsDoNotHurt()
         {
             // Players 1 and 2 stand side by side 3 ahead of player 0 (who faces them), player 3 is 12 ahead.

@@ -8,19 +8,21 @@ namespace input.ai {
 	/// and keeps it there. Each update both directions are read again; the state is aimed when the
 	/// angle between them about the axis is within angleTolerance degrees.
 	/// Two ways to give input:
-	/// - turning (shouldPointStick false): the horizontal stick turns the object, a full push
-	///   turning it angleDelta degrees per second, a positive push turning it positively about the
-	///   axis; the push is just enough to close the gap this frame, and zero once aimed;
-	/// - pointing (shouldPointStick true): the stick points at the target for objects that turn
-	///   towards the stick, horizontal along world right and vertical along Cross(right, axis)
-	///   (world up for an axis of -forward, world forward for an axis of up).
+	/// - turning (shouldPointStick and shouldFlattenToPlane both false): the horizontal stick
+	///   turns the object, a full push turning it angleDelta degrees per second, a positive push
+	///   turning it positively about the axis; the push is just enough to close the gap this
+	///   frame, and zero once aimed;
+	/// - pointing (either true): the stick points at the target for objects that turn towards the
+	///   stick, horizontal along world right and vertical along Cross(right, axis) (world up for
+	///   an axis of -forward, world forward for an axis of up).
 	/// Buttons are let go at the start of each update; onAimed runs on every aimed update and may
 	/// press A (PushAOnTarget, DelayAOnTarget) or end the state (AdvanceState). With
 	/// shouldAdvanceWhenAimed the state is done on its first aimed update. A timeout (SetTimeout)
 	/// ends it too. On ending this way the next state follows.
 	/// With shouldAbortOnException, an InvalidOperationException thrown by either direction ends
 	/// the state with no next state; with shouldFlattenToPlane both directions are first laid into
-	/// the plane the axis turns in.
+	/// the plane the axis turns in, and the stick points in that plane (a player that faces the
+	/// stick on the ground).
 	/// </summary>
 	public class StayAimedAt : State {
 		public delegate void ThingToDo(StayAimedAt thisState);
@@ -137,7 +139,7 @@ namespace input.ai {
 			float angle = Vector3.SignedAngle(currentDirection, targetDirection, axisOfRotation);
 			bool isAimed = Mathf.Abs(angle) <= angleTolerance;
 
-			if(shouldPointStick) {
+			if(shouldPointStick || shouldFlattenToPlane) {
 				PointStickAt(targetDirection);
 			}
 			else {
