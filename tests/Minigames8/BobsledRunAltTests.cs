@@ -40,9 +40,9 @@ namespace Tests.Minigames8
 
         private BobsledRunGameAltController controller;
 
-        private void Enter()
+        private void Enter(params PlayerProfile.PlayerType[] types)
         {
-            CreateMinigameGame(Mode.Board, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human);
+            CreateMinigameGame(Mode.Board, types);
             RegisterInstructionVideos("BobsledRunGame_alt");
             RegisterPlayer();
             GameObject[] tracks = Enumerable.Range(0, 3).Select(Track).ToArray();
@@ -71,6 +71,7 @@ namespace Tests.Minigames8
             Set(turn, "angleTolerance", 1f);
             Set(turn, "angleDeltaPerSecond", 180f);
             root.AddComponent<TrackHighestCollidedCheckpoint>();
+            root.AddComponent<TrackMostRecentCollidedCheckpoint>();
             Set(player, "propelBoost", propel);
             Set(player, "sfxCharacterVoice", Audio(root.transform, "Voice"));
             Set(player, "sfxCharge", Audio(root.transform, "Charge"));
@@ -113,7 +114,8 @@ namespace Tests.Minigames8
                 start.localPosition = new Vector3(Lane * i, 0f, Size / 2f + 2f);
                 return start;
             }).ToArray());
-            Set(track, "initialAINodes", new BobsledRunAINode[0]);
+            // Easy and medium computer riders go round lane 2, hard ones round lane 3.
+            Set(track, "initialAINodes", new[] { 2, 2, 3 }.Select(lane => Nodes(root.transform, lane)).ToArray());
             return root;
         }
 
@@ -133,6 +135,29 @@ namespace Tests.Minigames8
             Set(c, "sfxIntroWind", Audio(root, "Wind"));
             Set(c, "sfxCameraWhoosh", Audio(root, "Whoosh"));
             Set(c, "fadeGroup", Child<CanvasGroup>(root, "Fade"));
+        }
+
+        /// <summary>
+        /// A loop of AI nodes round a lane's square (corners and midpoints), each facing the next,
+        /// tied to no checkpoint; returns the top left corner.
+        /// </summary>
+        private static BobsledRunAINode Nodes(Transform track, int lane)
+        {
+            Rect r = Lanes(lane);
+            Vector2[] points = { new Vector2(r.xMin, r.yMax), new Vector2(r.center.x, r.yMax), new Vector2(r.xMax, r.yMax), new Vector2(r.xMax, r.center.y),
+                new Vector2(r.xMax, r.yMin), new Vector2(r.center.x, r.yMin), new Vector2(r.xMin, r.yMin), new Vector2(r.xMin, r.center.y) };
+            BobsledRunAINode[] nodes = points.Select(p => Child<BobsledRunAINode>(track, "Node")).ToArray();
+            for (int k = 0; k < nodes.Length; k++)
+            {
+                Vector2 next = points[(k + 1) % nodes.Length];
+                nodes[k].transform.localPosition = new Vector3(points[k].x, 0f, points[k].y);
+                nodes[k].transform.localRotation = Quaternion.LookRotation(new Vector3(next.x - points[k].x, 0f, next.y - points[k].y));
+                Set(nodes[k], "nextNodes", new[] { nodes[(k + 1) % nodes.Length] });
+                Set(nodes[k], "checkpointIndex", -1);
+                Set(nodes[k], "proximityThreshold", 2f);
+                Set(nodes[k], "positionVariance", 0f);
+            }
+            return nodes[0];
         }
 
         /// <summary>Rider i's own lane: the square inset by i lanes (x and z from and to).</summary>
@@ -176,8 +201,7 @@ namespace Tests.Minigames8
                     {
                         legs[i] = 0;
                     }
-                    // Turns to the leg's direction, then lets go and coasts at the default speed
-                    // (a held stick is also the sled's throttle, which stays shut going down).
+                    // Turns to the leg's direction, then lets go and coasts at the default speed.
                     bool isTurning = Vector3.Angle(riders[i].transform.forward, LegDirections[legs[i]]) > 2f;
                     for (int d = 0; d < 4; d++)
                     {
@@ -200,6 +224,20 @@ namespace Tests.Minigames8
             Scorer scorer = Get<Scorer>(controller, "scorer");
             Assert.Equal(new[] { 0d, 3d, 9d, 15d }, Enumerable.Range(0, 4).Select(i => scorer.GetScore(i).Value));
             Assert.Equal(new[] { 4, 3, 2, 1 }, rankings);
+        }
+
+        /// <summary>
+        /// Two computer riders (easy, hard) go round their lanes at the default speed whichever
+        /// way they point, and finish first and second: the round ends with its points.
+        /// </summary>
+        [Fact]
+        public void ARoundWithTwoComputerRidersEnds()
+        {
+            Enter(PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.AI_Easy, PlayerProfile.PlayerType.AI_Hard);
+            ReadyAllPlayers(10f, 6f);
+            Scorer scorer = Get<Scorer>(controller, "scorer");
+            RunUntil(() => scorer.GetScore(1).Value > 0, 200f, "the first round's points", Drive(Lanes(0), Lanes(1), Lanes(2), Lanes(3)), 0.05f);
+            Assert.Equal(new[] { 0d, 1d, 3d, 5d }, Enumerable.Range(0, 4).Select(i => scorer.GetScore(i).Value));
         }
 
         /// <summary>

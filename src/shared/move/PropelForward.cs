@@ -8,7 +8,8 @@ namespace shared.move
     /// <summary>
     /// Pushes a Rigidbody along its own forward axis. Vertical stick input (0 to 1; backward input
     /// counts as 0), or with shouldPropelOnAButton holding A (full input), sets the speed input,
-    /// which decays toward 0 at inputDecayRate per second when there is none. Velocity along the forward axis eases toward speed input × maxSpeed; velocity
+    /// which decays toward 0 at inputDecayRate per second when there is none; a subclass that
+    /// overrides OnFixedUpdate sets the speed input its own way instead. Velocity along the forward axis eases toward speed input × maxSpeed; velocity
     /// across it (sliding, falling) is left alone.
     /// </summary>
     public class PropelForward : MovementComponentBase, INormalizedFloat
@@ -40,6 +41,7 @@ namespace shared.move
 
         private float maxNormalizedSpeed = 1f;
         private bool hasInputThisStep;
+        private float givenSpeedInput;
         private ICommand<float> inputCommand;
         private ICommand aHitCommand;
         private ICommand aReleasedCommand;
@@ -107,7 +109,7 @@ namespace shared.move
 
             if (isAButtonHeld)
             {
-                normalizedSpeedInput = 1f;
+                givenSpeedInput = 1f;
                 hasInputThisStep = true;
             }
             OnFixedUpdate();
@@ -121,15 +123,12 @@ namespace shared.move
         }
 
         /// <summary>
-        /// Runs each physics step before velocity is applied; by default lets the speed input decay
-        /// when the player gave none since the last step.
+        /// Runs each physics step before velocity is applied; by default takes the input the player
+        /// gave since the last step as the speed input, or lets it decay when there was none.
         /// </summary>
         protected virtual void OnFixedUpdate()
         {
-            if (!hasInputThisStep)
-            {
-                normalizedSpeedInput = StepTowards(normalizedSpeedInput, 0f, inputDecayRate);
-            }
+            normalizedSpeedInput = hasInputThisStep ? givenSpeedInput : StepTowards(normalizedSpeedInput, 0f, inputDecayRate);
         }
 
         /// <summary>
@@ -168,7 +167,7 @@ namespace shared.move
 
         private void OnVerticalInput(params float[] input)
         {
-            normalizedSpeedInput = Mathf.Clamp01(input[0]);
+            givenSpeedInput = Mathf.Clamp01(input[0]);
             hasInputThisStep = true;
         }
     }
