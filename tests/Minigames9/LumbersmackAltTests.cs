@@ -112,6 +112,19 @@ namespace Tests.Minigames9
         }
     
         [Fact]
+        public void AComputerPlayerSmacksNearTheTargetAndTheGameEnds()
+        {
+            CreateBoardGame(PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.AI_Medium);
+            RegisterPrefabs();
+            EnterScene(ScenePath, Build);
+
+            ReadyAllPlayers(15f, 4f);
+            RunUntilRanked(120f, PressLate(0.3f, 0f, 0.6f, 0f));
+
+            Assert.True(Score(3) > 0, "the computer player never smacked near the target");
+        }
+
+        [Fact]
         public void EqualTimesTieAndHalfASecondOffScoresNothing()
         {
             CreateBoardGame(PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human);

@@ -93,7 +93,10 @@ namespace minigame.Lumbersmack
             {
                 if (player.inputSourceType != PlayerProfile.PlayerType.Human)
                 {
-                    continue;
+                    var initialState = new AISmackAtTarget(() => isCounting ? currRoundTime - currRoundTarget : float.NaN, player.inputSourceType);
+                    var inputSourceStateMachine = new input.ai.StateMachine(initialState, player, player.inputSourceType);
+                    player.SetInputSource(inputSourceStateMachine, player.inputSourceType);
+                    minigameStateWanters.Add(inputSourceStateMachine);
                 }
             }
         }
