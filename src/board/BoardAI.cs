@@ -528,8 +528,8 @@ namespace board {
                     monsters.Add(this.pathingInProgress.draftableMonsters[this.pathingInProgress.currentDraftableMonsterIndex]);
                     Path route = GetRouteForMonster(this.myPlayer.CurrentlyOverSpace.SpaceIndex, this.pathingInProgress.numMovesThisTurn, this.pathingInProgress.numMovesLeftInGame, monsters.ToArray());
                     // Strictly greater keeps the earlier monster on a tie. GetRouteForMonster can
-                    // return null, which makes route.score throw.
-                    if (this.pathingInProgress.bestPath == null || route.score > this.pathingInProgress.bestPath.score) {
+                    // return null; such a route only supplies a pick while none is chosen yet.
+                    if (this.pathingInProgress.bestIndex == -1 || (route != null && (this.pathingInProgress.bestPath == null || route.score > this.pathingInProgress.bestPath.score))) {
                         this.pathingInProgress.bestPath = route;
                         this.pathingInProgress.bestIndex = this.pathingInProgress.currentDraftableMonsterIndex;
                     }
@@ -543,7 +543,9 @@ namespace board {
                     this.monsterDraftMoves = GetInputsToSelect(this.pathingInProgress.bestIndex, this.pathingInProgress.draftableMonsters.Count);
 
                     this.targetSpaces.Clear();
-                    System.Collections.Generic.QueueExtensions.EnqueueAll<TargetSpace>(this.targetSpaces, this.pathingInProgress.bestPath.spaces);
+                    if (this.pathingInProgress.bestPath != null) {
+                        System.Collections.Generic.QueueExtensions.EnqueueAll<TargetSpace>(this.targetSpaces, this.pathingInProgress.bestPath.spaces);
+                    }
                     this.pathingInProgress = null;
                 }
             }
