@@ -18,9 +18,10 @@ public class LocationSpaceCommand_DropOff : SpaceCommandBase {
 	/// </summary>
 	public override bool Execute() {
 		this.didAnythingHappenOnExecute = false;
+		this.previousMonsterData.Clear();
 		for (int i = 0; i < this.boardPlayer.PlayerData.Monsters.Count; i++) {
-			// The snapshots are added on every Execute and never cleared, so running this command
-			// again makes the list grow.
+			// The snapshots are cleared at the start of every Execute, so running this command
+			// again keeps one snapshot per monster.
 			this.previousMonsterData.Add(this.boardPlayer.PlayerData.Monsters[i].Clone());
 			if (Game.Instance.MonsterScorer.ScoreForLocation(this.boardPlayer.PlayerData.Monsters[i], this.myLocationData.Name)) {
 				this.didAnythingHappenOnExecute = true;
