@@ -89,11 +89,11 @@ namespace board
                 last = S;
             }
             // One space per 3 units of length, e.g. a length of 10 gives 3 spaces. A curve shorter
-            // than 3 gives 0, which makes spaceDistance infinite, so no spaces are placed.
+            // than 3 gives 0, so spaceDistance spans the whole curve and no spaces are placed.
             int spacesCount = (int) (total / 3);
             var newSpaces = new List<SpaceNormal>();
 
-            float spaceDistance = total / spacesCount;
+            float spaceDistance = total / (spacesCount + 1f);
             float distanceTraveled = 0;
             last = bezier.mySpace.transform.position;
             // Sample count scales with length, about 5 samples per unit, so the spacing error
