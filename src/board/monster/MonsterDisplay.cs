@@ -87,7 +87,7 @@ namespace board.monster
             ambiguityPrompt.SetActive(false);
             // A three-section background is used when there are more than 2 goals, otherwise a
             // two-section one.
-            var gridBGSource = ResourceLoader.Get<Texture2D>(string.Format("{0}{1}", gridBGPrefix_c, myMonster.GoalsMet.Count > 2 ? 3 : 2));
+            var gridBGSource = ResourceLoader.Get<Texture2D>(string.Format("{0}{1}", gridBGPrefix_c, myMonster.SharedData.TypesToScore.Count > 2 ? 3 : 2));
             Color32 color1, color2, color3;
             myMonster.GetColorsForGoals(out color1, out color2, out color3);
             // Matching colours are darkened by 16 per channel so neighbouring grid sections stay
