@@ -24,7 +24,7 @@ namespace extension.integrationTest
 
     public void Update()
     {
-      delay -= Time.deltaTime;
+      delay -= UnityEngine.Time.deltaTime;
       // hasRun keeps the recolor and comparison to a single pass; running it again would recolor
       // an already recolored texture.
       if (delay < 0f && !hasRun)
