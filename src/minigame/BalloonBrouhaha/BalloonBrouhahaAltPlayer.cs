@@ -333,7 +333,7 @@ namespace minigame.BalloonBrouhaha
             {
                 // Sequences longer than 6 inputs use the longer down sound to cover the slower
                 // stepwise stroke.
-                var audioInUse = currentSequence.inputs.Count > 6 ? pumpDownSfxLonger : pumpDownSfx;
+                var audioInUse = currentSequence != null && currentSequence.inputs.Count > 6 ? pumpDownSfxLonger : pumpDownSfx;
                 audioInUse.SetStopTimeNormalized(pumpTargetsNmlz.Peek());
                 audioInUse.Play();
             }
