@@ -904,7 +904,7 @@ namespace minigame.BelowTheBelt
                         FilterAxes = Vector3.right,
                     });
                 }
-                states.Add(new InputThenWaitForCondition(() => myPlayer.IsOnGround() || myPlayer, 0.1f,
+                states.Add(new InputThenWaitForCondition(() => myPlayer.IsOnGround() || myPlayer.IsInRespawnSequence, 0.1f,
                     new InputThenWaitForCondition.InputState(false, false)));
                 return states;
             });
