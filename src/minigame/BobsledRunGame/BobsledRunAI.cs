@@ -93,7 +93,7 @@ namespace minigame.BobsledRunGame {
 			if((previousPosition - correspondingPlayerObject.position).magnitude < 1.5f){
 				timeAtPreviousPosition += dt;
 				if(timeAtPreviousPosition > 2f){
-					targetSpeedNormalized = 0;
+					targetSpeedNormalized = -1f;
 					horizontalInput = -1;
 				}
 			} else {
