@@ -134,7 +134,7 @@ namespace minigame.BobsledRunGame
 
 		private void SetInputSource(player.PlayerProfile playerProfile, int nextNode)
 		{
-			BobsledRunAINode initialNode = this.currentTrack.InitialAINode(playerProfile.inputSourceType);
+			BobsledRunAINode initialNode = this.currentTrack != null ? this.currentTrack.InitialAINode(playerProfile.inputSourceType) : null;
 
 			// Walks forward nextNode links from the track's starting node for this difficulty.
 			for (int i = 0; i < nextNode; i++)
