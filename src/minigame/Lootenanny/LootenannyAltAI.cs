@@ -236,9 +236,13 @@ namespace minigame.Lootenanny
                             else
                             {
                                 //Pick a non-bun
-                                IEnumerable<LootenannyAltCard> nonBun = currentCards.Where(card => !card.IsBun && !card.Equals(currentTarget));
-                                // This pool does not exclude chosen cards, so the while condition
-                                // decides whether to keep the pick.
+                                IEnumerable<LootenannyAltCard> nonBun = currentCards.Where(card => !card.IsBun && !card.Equals(currentTarget) && !card.HasBeenChosen);
+                                // This pool holds only unchosen cards. When no non-bun is left,
+                                // an unchosen bun is picked instead.
+                                if (nonBun.Count() == 0)
+                                {
+                                    nonBun = currentCards.Where(card => card.IsBun && !card.HasBeenChosen);
+                                }
                                 currentTarget = nonBun.ElementAt(core.Random.Range(0, nonBun.Count()));
                             }
                         }
