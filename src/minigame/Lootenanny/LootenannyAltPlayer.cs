@@ -92,6 +92,7 @@ namespace minigame.Lootenanny
 		Callbacks.VInt onBurgerComplete;
 		Callbacks.VInts onScoreSequenceComplete;
 		ICommand aCommand;
+		Coroutine pressingCoroutine;
 		
 		public void Initialize(PlayerProfile playerProfile, Callbacks.VInt onBurgerComplete, Callbacks.VInts onScoreSequenceComplete)
 		{
@@ -143,6 +144,12 @@ namespace minigame.Lootenanny
 
 		public override void OnGameEnd()
 		{
+			if (pressingCoroutine != null)
+			{
+				StopCoroutine(pressingCoroutine);
+				pressingCoroutine = null;
+				handAnimator.SetState(PlayerHandAnimator.AnimationState.Idle);
+			}
 			DisableInput();
 		}
 
@@ -186,7 +193,7 @@ namespace minigame.Lootenanny
 				UpdateBurgerMeter(currentlyOverCard.IsBun);
 				if (!currentlyOverCard.IsBun)
 				{
-					StartCoroutine(DoPressingAnimation());
+					pressingCoroutine = StartCoroutine(DoPressingAnimation());
 					// Index Count-1 maps the new card to the matching output slot from the bottom,
 					// so burgerIngredientOutputs needs at least maxCardsPerBurger_c entries.
 					var output = burgerIngredientOutputs[currentCards.Count - 1];
