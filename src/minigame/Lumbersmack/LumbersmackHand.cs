@@ -53,7 +53,7 @@ public class LumbersmackHand : shared.CollisionBehaviour
     {
         var l = other.GetComponent<LumbersmackLog>();
         // Null is possible if the hand entered no log first; Equals would then throw.
-        if (l != null && currentLog.Equals(l))
+        if (l != null && currentLog != null && currentLog.Equals(l))
         {
             currentLog = null;
         }
