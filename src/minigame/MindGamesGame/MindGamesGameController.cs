@@ -136,7 +136,7 @@ namespace minigame.MindGamesGame
         protected override void DoIntro()
         {
             // Put players in the right place.
-            for (int i = 0; i <= 3; i++)
+            for (int i = 0; i < players.Count && i < playerIntroPositions.Length; i++)
             {
                 players[i].transform.position = playerIntroPositions[i].position;
                 players[i].transform.rotation = playerIntroPositions[i].rotation;
@@ -205,7 +205,7 @@ namespace minigame.MindGamesGame
 
             yield return new WaitForSeconds(1.2f);
 
-            for (int i = 2; i <= 3; i++)
+            for (int i = 2; i < players.Count; i++)
             {
                 StartCoroutine(Coroutines.LerpPosition(players[i].transform, playerPositions[i].position, true, 0.3f, false, CoroutineLerps.SmoothStep));
             }
