@@ -101,6 +101,7 @@ namespace minigame {
 			if (!hasGameEnded) {
 				OnGameForcedEnd();
 			}
+			Rewired.ReInput.ControllerPreDisconnectEvent -= PreControllerDisconnect;
 			base.OnSceneExit();
 		}
 
@@ -126,8 +127,8 @@ namespace minigame {
 				initMe.Initialize();
 			}
 
-			// Unsubscribed only in TransitionOutOfScene. A scene left any other way keeps this
-			// handler attached.
+			// Unsubscribed in TransitionOutOfScene and again in OnSceneExit, so the handler does
+			// not outlive the scene.
 			Rewired.ReInput.ControllerPreDisconnectEvent += PreControllerDisconnect;
 		}
 
@@ -534,14 +535,18 @@ namespace minigame {
 			inputConversionGuideText.text = (doDisplayingAButton ? inputConversionGuideA : string.Empty) + (doDisplayingBButton ? inputConversionGuideB : string.Empty);
 
 			myMusicPlayer = musicPlayer;
-			// musicPlayer must not be null. The caller passes instructionsPlayer, which is a
+			// musicPlayer may be null. The caller passes instructionsPlayer, which is a
 			// serialized field and may be left unset.
-			myMusicPlayer.Play();
+			if (myMusicPlayer != null) {
+				myMusicPlayer.Play();
+			}
 		}
 
 		protected override void FadeOut(float duration) {
 			base.FadeOut(duration);
-			myMusicPlayer.Stop(false, duration);
+			if (myMusicPlayer != null) {
+				myMusicPlayer.Stop(false, duration);
+			}
 		}
 	}
 	// Simple, resettable button that does not persist. Provide the minigame an on-player-ready callback to handle no more buttons.
