@@ -137,6 +137,7 @@ namespace minigame.Smartography {
             }
 
             ReportPlayer(playerIndex);
+            if (regionIndex < 0) { return; }
 
             // AI targets aimed at a claimed region are moved to a remaining one. With none left,
             // they wander to a random point within ±5.
