@@ -122,6 +122,7 @@ namespace minigame.Smartography
             canUpdate = false;
             while (selectedMapTextures.Count > 0)
                 Destroy(selectedMapTextures.Dequeue());
+            selectedCorrectObjPositions.Clear();
         }
         private void RefreshPositionSelections()
         {
