@@ -78,6 +78,7 @@ namespace minigame.ZapBalloons
                 // back on after they are hidden.
                 this.StopAllCoroutines();
                 this.Flicker(false);
+                this.hurtBox.transform.GetChild(0).gameObject.SetActive(false);
                 this.hurtBox.gameObject.SetActive(false);
                 // Resetting the flag lets the bisector be activated again in a later round.
                 this.hasActivated = false;
