@@ -133,7 +133,8 @@ namespace minigame.common
 
             damageAnimator = damageAnimatorContainer.GetComponentInChildrenOrThrow<Animator>();
             // A SkinnedMeshRenderer is preferred over any other Renderer.
-            visualObject = visualObjectContainer.GetComponentInChildren<SkinnedMeshRenderer>() ??
+            visualObject = visualObjectContainer == null ? null :
+                     visualObjectContainer.GetComponentInChildren<SkinnedMeshRenderer>() ??
                      visualObjectContainer.GetComponentInChildren<Renderer>();
 
             isGameRunning = true;
@@ -245,9 +246,12 @@ namespace minigame.common
                     animationDoneAlerter.RemoveObserver(this);
                     if (visualObject != null)
                     {
-                        // With no renderer there is no flicker, so isInvincible is never cleared
-                        // and later positive damage never applies.
                         StartCoroutine(FlickerIFrames());
+                    }
+                    else
+                    {
+                        // With no renderer there is no flicker, so invincibility ends right away.
+                        isInvincible = false;
                     }
                 }
             }
@@ -267,7 +271,7 @@ namespace minigame.common
             float t = 0;
             float tFlicker = 0;
             // Invincibility lasts about invincibilityTime, counted with time.Time.deltaTime. It
-            // ends only when this coroutine finishes.
+            // ends when this coroutine finishes.
             while (t <= invincibilityTime)
             {
                 if (tFlicker > timeBetweenFlickers_c)
@@ -293,6 +297,7 @@ namespace minigame.common
                 tFlicker += time.Time.deltaTime;
             }
             isInvincible = false;
+            CheckForExternalDeath();
         }
 
         /// <summary>
