@@ -35,6 +35,7 @@ namespace shared
                 MonoBehaviour.Destroy(pair.Value);
             }
             cachedResourcesByPath.Clear();
+            fullyLoadedDirs.Clear();
         }
 
         /// <summary>
@@ -58,7 +59,7 @@ namespace shared
                 return TryCast<T>(foundResource);
             }
 
-            foundResource = Resources.Load(resourcePath);
+            foundResource = Resources.Load(resourcePath, typeof(T));
 
             if (foundResource == null)
             {
@@ -73,8 +74,11 @@ namespace shared
             else
             {
                 // An uncached load also drops any cached entry under that path, so the next cached
-                // request reloads it.
-                cachedResourcesByPath.Remove(resourcePath);
+                // request reloads it, and a folder that held it is no longer cached whole.
+                if (cachedResourcesByPath.Remove(resourcePath))
+                {
+                    fullyLoadedDirs.Clear();
+                }
             }
 
             return TryCast<T>(foundResource);
@@ -108,14 +112,15 @@ namespace shared
             // Substring match: any cached key containing the path counts, including other folders
             // whose names contain it.
             IEnumerable<string> matchingKeys = cachedResourcesByPath.Keys.Where(key => key.Contains(resourceDirPath));
-            // If anything is already cached under the path, only cached entries are returned and
-            // Resources is not queried. A partly cached folder therefore returns partial results.
-            if (matchingKeys.Count() > 0)
+            // If the folder was already loaded whole for this type, only cached entries are
+            // returned and Resources is not queried.
+            string dirTypeKey = string.Format("{0}:{1}", resourceDirPath, typeof(T).FullName);
+            if (matchingKeys.Count() > 0 && fullyLoadedDirs.Contains(dirTypeKey))
             {
                 List<T> toReturn = new List<T>();
                 foreach (string key in matchingKeys)
                 {
-                    // The pattern filters only cached results. A fresh LoadAll ignores it.
+                    // The pattern filters on the key, as it does for a fresh LoadAll.
                     if (pattern != null && !key.Contains(pattern))
                         continue;
 
@@ -140,8 +145,9 @@ namespace shared
                     string key = string.Format("{0}/{1}", resourceDirPath, resources[i].name);
                     if (!cachedResourcesByPath.ContainsKey(key)) cachedResourcesByPath.Add(key, resources[i]);
                 }
+                fullyLoadedDirs.Add(dirTypeKey);
 
-                return resources.ToList();
+                return resources.Where(r => pattern == null || string.Format("{0}/{1}", resourceDirPath, r.name).Contains(pattern)).ToList();
             }
         }
 
@@ -228,5 +234,7 @@ namespace shared
         }
 
         static Dictionary<string, UnityEngine.Object> cachedResourcesByPath = new Dictionary<string, UnityEngine.Object>();
+
+        static HashSet<string> fullyLoadedDirs = new HashSet<string>();
     }
 }
