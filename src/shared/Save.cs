@@ -144,11 +144,11 @@ namespace shared
 
         public void ReloadFromFileExceptFlags()
         {
+            // Flags are copied first because saveData is replaced, so in-memory flags survive
+            // and file flags are discarded.
+            Dictionary<string, double> flags = new Dictionary<string, double>(saveData.Flags);
             try
             {
-                // Flags are copied first because saveData is replaced, so in-memory flags survive
-                // and file flags are discarded.
-                Dictionary<string, double> flags = new Dictionary<string, double>(saveData.Flags);
                 saveData = YamlHandler.LoadYaml<SaveData>(saveFilePath);
                 saveData.Flags.Clear();
                 foreach (KeyValuePair<string, double> flag in flags)
@@ -162,6 +162,11 @@ namespace shared
                 core.Logger.Warning("Couldn't load save data. It might be overwritten by default contents on the next save request...\nYaml error:\n"
                                + e.Message + "\n" + e.InnerException);
                 saveData = YamlHandler.LoadYamlResource<SaveData>(saveFileBase);
+                saveData.Flags.Clear();
+                foreach (KeyValuePair<string, double> flag in flags)
+                {
+                    saveData.Flags.Add(flag.Key, flag.Value);
+                }
                 saveData.DidPreviousSaveFail = true;
             }
         }
