@@ -38,6 +38,7 @@ namespace shared
 
         public void FixedUpdate()
         {
+            slowedObjects.RemoveAll(s => s.rigidbody == null);
             foreach (SlowedObject slowedObj in slowedObjects)
             {
                 // Distance now divided by distance at entry. Entering at the exact center gives
