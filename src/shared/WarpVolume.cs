@@ -11,9 +11,9 @@ namespace shared
 
         protected override void HandleCollisionEnter(GameObject other)
         {
-            // Looks up to 2 levels for a MovableTag; an object without one makes mv null and the
-            // next line throws.
+            // Looks up to 2 levels for a MovableTag; an object without one is not warped.
             var mv = other.GetComponentInParentOrSiblings<MovableTag>(2);
+            if (mv == null) return;
 
             if (!isLocalPosition)
             {
