@@ -24,9 +24,9 @@ namespace shared.doOnGameObject
         public void DoOnGameObject(GameObject go)
         {
             // Without a reference transform the rotation is reset to identity, so velocity is
-            // applied in the parent's frame.
+            // applied in world space.
             go.transform.rotation = transformForRotation != null ? transformForRotation.rotation : Quaternion.identity;
-            go.GetComponent<Rigidbody>().velocity = go.transform.localRotation * velocity;
+            go.GetComponent<Rigidbody>().velocity = go.transform.rotation * velocity;
         }
     }
 }
