@@ -59,7 +59,13 @@ namespace shared.move
 
         public override void EnableMovement()
         {
+            bool wasMovementEnabled = IsMovementEnabled;
             base.EnableMovement();
+
+            if (wasMovementEnabled)
+            {
+                return;
+            }
 
             // Enabling twice would add the commands twice; DisableMovement only removes them while
             // movement is enabled.
