@@ -37,6 +37,7 @@ namespace time
             foreach(PlayerProfile each in currentPlayers)
             {
                 PauseCommand pc = new PauseCommand(each, pauseScreenResourcePath, initializeData);
+                pc.callIfSuspended = isPauseSuspended ? FlashCantPause : (Callbacks.VInt)null;
                 each.OnPauseButtonHit.Add(pc);
                 pauseCommands.Add(pc);
             }
@@ -44,6 +45,7 @@ namespace time
             // Created now but attached to the backup profile only by CheckForNoHumans, once no
             // human players remain.
             systemPauseCommand = new PauseCommand(Game.Instance.DefaultPlayerBackup, pauseScreenResourcePath, initializeData);
+            systemPauseCommand.callIfSuspended = isPauseSuspended ? FlashCantPause : (Callbacks.VInt)null;
 
             // Runs on the slow update, so the system pause attaches or detaches up to about a
             // second after the player mix changes.
