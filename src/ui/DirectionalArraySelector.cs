@@ -79,7 +79,8 @@ namespace ui
             selectInputStack.Add(selectCommand);
             directionInputStack.Add(directionalCommand);
             hasSelectionBeenMade = false;
-            howToDisplay(contents[currentSelection]);
+            if (contents.Count > 0)
+                howToDisplay(contents[currentSelection]);
         }
 
         public void DisableInput()
