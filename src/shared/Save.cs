@@ -57,7 +57,7 @@ namespace shared
 
         string saveFilePath;
 
-        public SaveData saveData { get; private set; }
+        public SaveData saveData { get; set; }
 
         /// <summary>
         /// Order matters: ensure the directory, seed the file from the base, load it, then merge

@@ -232,14 +232,14 @@ namespace ui
 
         private void ResetSave()
         {
-            // The loaded saveData stays local and is never stored; RequestSave below acts on
-            // Game.Instance.Save, not on it.
+            // The loaded saveData replaces Game.Instance.Save's data before RequestSave stores it.
             SaveData saveData = YamlHandler.LoadYamlResource<SaveData>("Save/save");
             for (int i = 0; i < 4; i++)
             {
                 saveData.GetDefaultBoard().Players[i].Character = this.charactersByPlayerIndex[i];
                 saveData.GetDefaultBoard().Players[i].InputType = this.typesByPlayerIndex[i];
             }
+            Game.Instance.Save.saveData = saveData;
             Game.Instance.Save.RequestSave();
         }
 
