@@ -260,19 +260,21 @@ namespace ui
             }
 
             Regex findBracketedText = new Regex(@"\[\[(.+?)\]\]");
-            // Matches come from the text before these edits, so indices can be stale after an
-            // earlier match cuts or shortens it.
-            foreach (Match match in findBracketedText.Matches(outputText))
+            // Each match is searched for in the current text, starting after the previous edit.
+            int searchStart = 0;
+            for (Match match = findBracketedText.Match(outputText); match.Success; match = findBracketedText.Match(outputText, searchStart))
             {
                 if (match.Value.Equals(genderSignifierTag_c) && isMasculine.HasValue)
                 {
                     if (isMasculine.Value)
                     {
                         outputText = outputText.Substring(0, match.Index);
+                        searchStart = outputText.Length;
                     }
                     else
                     {
                         outputText = outputText.Substring(match.Index + genderSignifierTag_c.Length);
+                        searchStart = 0;
                     }
                     continue;
                 }
@@ -283,16 +285,20 @@ namespace ui
                     if (outputText.StartsWith("1 "))
                     {
                         outputText = outputText.Substring(0, match.Index);
+                        searchStart = outputText.Length;
                     }
                     else
                     {
                         outputText = outputText.Remove(match.Index, match.Length);
+                        searchStart = match.Index;
                     }
                     continue;
                 }
                 // Any other bracketed key becomes an icon quad.
                 string imgAsset = match.Groups[1].Value;
-                outputText = outputText.Replace(match.Value, string.Format("<quad color=#00000000 size={0} {1}/>", fontSize, imgAsset));
+                string quadText = string.Format("<quad color=#00000000 size={0} {1}/>", fontSize, imgAsset);
+                outputText = outputText.Replace(match.Value, quadText);
+                searchStart = match.Index + quadText.Length;
             }
             return outputText;
         }
