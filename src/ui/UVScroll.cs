@@ -63,7 +63,9 @@ namespace ui {
 
 		public void SetMaterial(Material material) {
 			if(setMaterial != null) {
-				setMaterial.Invoke(somethingWithMaterialToScroll, new object[] { material });
+				var materialCopy = Instantiate(material);
+				materialCopy.mainTextureScale = targetScale;
+				setMaterial.Invoke(somethingWithMaterialToScroll, new object[] { materialCopy });
 			}
 			else {
 				pendingMaterial = material;
