@@ -40,7 +40,7 @@ namespace ui.evenSpacer {
 			}
 			else {
 				// This uses activeSelf, so children of an inactive parent still count.
-				var allActiveChildren = gameObject.GetComponentsInChildren<T>().Where((T t) => { return t.gameObject.activeSelf; });
+				var allActiveChildren = gameObject.GetComponentsInChildren<T>().Where((T t) => { return t.gameObject.activeSelf && t.gameObject != gameObject; });
 				return allActiveChildren.Select((T t) => { return t.gameObject.GetComponentOrThrow<RectTransform>(); }).ToArray();
 			}
 		}
