@@ -145,7 +145,7 @@ namespace ui.mainMenu {
 			UpdateCheckbox();
 
 			this.parentMenu.DoOnSubmenuCancel = () => {
-				this.minigameOddsContent.anchoredPosition = new Vector2(this.minigameOddsContent.sizeDelta.x, 0);
+				this.minigameOddsContent.anchoredPosition = new Vector2(this.minigameOddsContent.anchoredPosition.x, 0);
 			};
 
 			this.submenuContainer.transform.localScale = Vector3.zero;
