@@ -64,8 +64,8 @@ namespace ui.mainMenu
                 inputSelectables[i].Initialize(StartRemapFor, null, null, null, ((InputType)i).ToString());
             }
 
-            // currentMapping must be set before UpdateInputOutput, which dereferences the mapping
-            // it is given.
+            // currentMapping must be set before UpdateInputOutput, which draws the mapping it is
+            // given.
             AssignAutomaticRemap();
             UpdateInputOutput(currentMapping);
             // Until this flag is set, CheckForConflicts reports no conflict instead of touching
@@ -540,7 +540,7 @@ namespace ui.mainMenu
             ControllerIconLookup.IconInfo leftIconInfo = new ControllerIconLookup.IconInfo();
             for (InputType type = InputType.Input_Left; type < InputType.Num_InputTypes; ++type)
             {
-                Rewired.ActionElementMap aem = mapping.GetFirstElementMapMatch(aem_ => aem_.actionDescriptiveName.Equals(GetActionNameFor(type)));
+                Rewired.ActionElementMap aem = mapping != null ? mapping.GetFirstElementMapMatch(aem_ => aem_.actionDescriptiveName.Equals(GetActionNameFor(type))) : null;
                 if (aem != null)
                 {
                     ControllerIconLookup.IconInfo iconInfo = GetIconInfo(mapping, aem);
@@ -579,8 +579,7 @@ namespace ui.mainMenu
             dirAllIcon.enabled = allInputsEqual;
             dirAllIcon.texture = leftIconInfo.SharedIcon;
 
-            // This null check comes too late to protect the method, because the loop above already
-            // dereferences mapping.
+            // The controller name is only shown when there is a mapping.
             if (mapping != null)
             {
                 controllerNameText.text = string.Format("Options_Controller: {0} {1}"
