@@ -54,5 +54,35 @@ namespace Tests.Menus
             Assert.Equal("Assets/Scenes/Board/TempMainMenu.unity", ActiveScene());
             Assert.Empty(Host.Exceptions);
         }
+
+        [Fact]
+        public void NewGameStoresAFreshBoardWithTheChosenPlayers()
+        {
+            game.Save.saveData.GetDefaultBoard().CurrentTurn = 3;
+            game.Save.RequestSave();
+            SceneManager.LoadScene("Scenes/Board/TempMainMenu");
+            TempMainMenu menu = Make<TempMainMenu>("TempMainMenu");
+            Set(menu, "continueButtonObject", new GameObject("Continue"));
+            Slider character = Make<Slider>("Character");
+            character.maxValue = 5;
+            Slider type = Make<Slider>("Type");
+            type.maxValue = 4;
+            menu.p1Character = menu.p2Character = menu.p3Character = menu.p4Character = character;
+            menu.p1Ai = menu.p2Ai = menu.p3Ai = menu.p4Ai = type;
+            Frames(1);
+
+            character.value = 4;
+            menu.OnToggle_P2Character(character);
+            type.value = 4;
+            menu.OnToggle_P3Type(type);
+            menu.OnButton_NewGame();
+
+            board.BoardData data = game.Save.saveData.GetDefaultBoard();
+            Assert.Equal(0, data.CurrentTurn);
+            Assert.Equal("Knute", data.Players[1].Character);
+            Assert.Equal(player.PlayerProfile.PlayerType.AI_Hard, data.Players[2].InputType);
+            Assert.Contains("CurrentTurn: 0", System.IO.File.ReadAllText(SaveFilePath));
+            Assert.Equal("Knute", game.CurrentPlayers[1].CharacterName);
+        }
     }
 }
