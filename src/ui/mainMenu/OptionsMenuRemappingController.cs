@@ -615,7 +615,7 @@ namespace ui.mainMenu
             dirAllIcon.color = Color.white;
             for (InputType type = InputType.Input_Left; type < InputType.Num_InputTypes; ++type)
             {
-                Rewired.ActionElementMap aem = mapping.GetFirstElementMapMatch(aem_ => aem_.actionDescriptiveName.Equals(GetActionNameFor(type)));
+                Rewired.ActionElementMap aem = mapping != null ? mapping.GetFirstElementMapMatch(aem_ => aem_.actionDescriptiveName.Equals(GetActionNameFor(type))) : null;
                 if (aem == null)
                 {
                     continue;
