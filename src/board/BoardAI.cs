@@ -152,7 +152,9 @@ namespace board {
                     Path route = GetRouteForMonster(this.myPlayer.CurrentlyOverSpace.SpaceIndex, numMovesThisTurn, numMovesLeftInGame, monsters.ToArray());
 
                     this.targetSpaces.Clear();
-                    System.Collections.Generic.QueueExtensions.EnqueueAll<TargetSpace>(this.targetSpaces, route.spaces);
+                    if (route != null) {
+                        System.Collections.Generic.QueueExtensions.EnqueueAll<TargetSpace>(this.targetSpaces, route.spaces);
+                    }
                 }
             } else {
                 int selectedMonsterIndex = core.Random.Range(0, draftableMonsters.Count);
@@ -167,7 +169,9 @@ namespace board {
                 int positionToAppendTo = (targetSpaces.Where(ts => ts.Index != -1).Count() > 0 ? targetSpaces.Where(ts => ts.Index != -1).Last().Index : this.myPlayer.CurrentlyOverSpace.SpaceIndex);
                 Path route = GetRouteForMonster(positionToAppendTo, numMovesThisTurn, numMovesLeftInGame, new MonsterInstanceData[] { draftableMonsters[selectedMonsterIndex] });
 
-                System.Collections.Generic.QueueExtensions.EnqueueAll<TargetSpace>(this.targetSpaces, route.spaces);
+                if (route != null) {
+                    System.Collections.Generic.QueueExtensions.EnqueueAll<TargetSpace>(this.targetSpaces, route.spaces);
+                }
             }
         }
 
@@ -211,7 +215,9 @@ namespace board {
                 Path route = GetRouteForMonster(this.myPlayer.CurrentlyOverSpace.SpaceIndex, this.myPlayer.MovesLeft.Value, numMovesLeftInGame, this.myPlayer.PlayerData.Monsters.ToArray());
 
                 this.targetSpaces.Clear();
-                System.Collections.Generic.QueueExtensions.EnqueueAll<TargetSpace>(this.targetSpaces, route.spaces);
+                if (route != null) {
+                    System.Collections.Generic.QueueExtensions.EnqueueAll<TargetSpace>(this.targetSpaces, route.spaces);
+                }
             }
         }
 
