@@ -46,6 +46,27 @@ namespace Tests.Minigames9
         }
 
         [Fact]
+        public void AnIngredientTakenJustBeforeTheTimerEndsTheRoundLeavesInputOffThroughTheScoring()
+        {
+            StartLootenannyAlt(PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human);
+            RunWhile(() => UnityEngine.Object.FindObjectOfType<MinigameInstructionDisplayer>() == null, 15f, "the intro's burger");
+            ReadyAllPlayers();
+            RunUntil(() => Get<bool>(controller, "isInRound"), 30f, "the round");
+            ui.TimerDisplay timer = Get<ui.TimerDisplay>(controller, "timer");
+            RunUntil(() => timer.TimeElapsed < 0.3f, 35f, "the timer's last moment");
+            LootenannyAltCard card = System.Array.Find(Get<LootenannyAltCardSpawn>(controller, "currentSpawner").GetComponentsInChildren<LootenannyAltCard>(), c => !c.IsBun);
+            players[0].transform.position = card.GetComponentInChildren<UnityEngine.Collider>().transform.position;
+            UnityEngine.Host.Frame(FrameStep);
+            Press(AKeys[0]);
+            Assert.True(card.HasBeenChosen);
+
+            // The round ends on the timer within the 0.7 s press wait; its end must not give input back.
+            RunUntil(() => !Get<bool>(controller, "isInRound"), 1f, "the round's end");
+            RunFor(1f);
+            Assert.False(players[0].IsInputEnabled);
+        }
+
+        [Fact]
         public void BeefBurgersWithCheeseAndBaconRunShortOfWaterOverFourRoundsButPlantBurgersDoNot()
         {
             StartLootenannyAlt(PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human, PlayerProfile.PlayerType.Human);
