@@ -116,7 +116,7 @@ namespace minigame.MindGamesGame
         protected override void DoIntro()
         {
             // Place players in starting positions.
-            for (int i = 0; i <= 3; i++)
+            for (int i = 0; i < players.Count && i < playerIntroPositions.Length; i++)
             {
                 players[i].transform.position = playerIntroPositions[i].position;
                 players[i].transform.rotation = playerIntroPositions[i].rotation;
