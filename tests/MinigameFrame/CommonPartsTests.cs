@@ -125,6 +125,60 @@ namespace Tests.MinigameFrame
             Assert.Equal(1, deaths);
         }
 
+        /// <summary>A HealthBox on its own body, hit through a proxy child; flickering only if given a renderer.</summary>
+        private static HealthBox HealthBody(bool withRenderer, out AnimatorAlerter alerter)
+        {
+            GameObject body = new GameObject("Player");
+            body.SetActive(false);
+            HealthBox health = body.AddComponent<HealthBox>();
+            body.AddComponent<Animator>();
+            alerter = body.AddComponent<AnimatorAlerter>();
+            Set(health, "damageAnimatorContainer", body);
+            if (withRenderer)
+            {
+                body.AddComponent<MeshRenderer>();
+                Set(health, "visualObjectContainer", body);
+            }
+            Set(health, "disableForDamageAnimation", new List<MonoBehaviour>());
+            Set(health, "invincibilityTime", 0.5f);
+            GameObject hitBox = Body("HitBox", Vector3.zero);
+            hitBox.transform.SetParent(body.transform, false);
+            Set(hitBox.AddComponent<CollisionProxy>(), "handlers", new List<MonoBehaviour> { health });
+            body.SetActive(true);
+            return health;
+        }
+
+        [Fact]
+        public void AHealthBoxWithoutAVisualTakesTheNextHitOnceTheAnimationEnds()
+        {
+            CreateGame();
+            HealthBox health = HealthBody(false, out AnimatorAlerter alerter);
+            health.Initialize(3, null, alerter, () => { });
+            Frames(1, Step);
+
+            Hit(health.gameObject, 1);
+            AnimationEvent(alerter, "Damage animation finished");
+            Hit(health.gameObject, 1);
+            Assert.Equal(1d, health.Health.Value);
+        }
+
+        [Fact]
+        public void AHealthBoxEmptiedFromOutsideWhileFlickeringDiesAfterTheFlicker()
+        {
+            CreateGame();
+            HealthBox health = HealthBody(true, out AnimatorAlerter alerter);
+            int deaths = 0;
+            health.Initialize(3, null, alerter, () => deaths++);
+            Frames(1, Step);
+
+            Hit(health.gameObject, 1);
+            AnimationEvent(alerter, "Damage animation finished");
+            health.Health.Value = 0;
+            RunFor(1f);
+            AnimationEvent(alerter, "Damage animation finished");
+            Assert.Equal(1, deaths);
+        }
+
         [Fact]
         public void FinishLinesAndWinRegionsTellWhoCrossed()
         {
