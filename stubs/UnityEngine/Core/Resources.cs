@@ -169,13 +169,14 @@ namespace UnityEngine
         }
 
         // A blank asset of the type asked for, the same one for each path; art the build does not have.
+        // Asked for as Object or Texture, it is a Texture2D, as imported art is (no asset is a bare Texture).
         static Object Placeholder(string key, Type type)
         {
             if (type == typeof(TextAsset))
             {
                 return null;
             }
-            if (type == typeof(Object))
+            if (type == typeof(Object) || type == typeof(Texture))
             {
                 type = typeof(Object).Assembly.GetType("UnityEngine.Texture2D") ?? typeof(Object);
             }
