@@ -52,6 +52,10 @@ namespace shared
 
         public override void EnableMovement()
         {
+            if (IsMovementEnabled)
+            {
+                return;
+            }
             base.EnableMovement();
             playerProfile.SendVertAndHorizInput.Add(inputCommand);
         }
