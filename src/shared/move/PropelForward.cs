@@ -70,6 +70,10 @@ namespace shared.move
 
         public override void EnableMovement()
         {
+            if (IsMovementEnabled)
+            {
+                return;
+            }
             base.EnableMovement();
             if (shouldPropelOnAButton)
             {
