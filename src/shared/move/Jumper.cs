@@ -53,6 +53,10 @@ namespace shared.move
         
         public override void EnableMovement()
         {
+            if (IsMovementEnabled)
+            {
+                return;
+            }
             base.EnableMovement();
 
             playerProfile.OnAButtonHit.Add(jumpCommand_start);
