@@ -64,6 +64,10 @@ namespace shared.move
 
         public override void EnableMovement()
         {
+            if (IsMovementEnabled)
+            {
+                return;
+            }
             base.EnableMovement();
             playerProfile.SendVertAndHorizInput.Add(inputCommand);
         }
