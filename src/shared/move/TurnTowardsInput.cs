@@ -84,6 +84,10 @@ namespace shared.move {
 
 		public override void EnableMovement ()
 		{
+			if (IsMovementEnabled)
+			{
+				return;
+			}
 			base.EnableMovement ();
 			
 			playerProfile.SendVertAndHorizInput.Add (turnCommand);
