@@ -57,6 +57,10 @@ namespace shared.move
 
 		public override void EnableMovement ()
 		{
+			if (IsMovementEnabled)
+			{
+				return;
+			}
 			base.EnableMovement ();
 			
 			playerProfile.OnAButtonHit.Add (boostPressCommand);
