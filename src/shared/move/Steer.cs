@@ -98,6 +98,10 @@ namespace shared.move {
 
 		public override void EnableMovement ()
 		{
+			if (IsMovementEnabled)
+			{
+				return;
+			}
 			base.EnableMovement ();
 			
 			playerProfile.OnHorizontalInput.Add (turnCommand);
