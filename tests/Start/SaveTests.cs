@@ -49,6 +49,19 @@ namespace Tests.Start
         }
 
         [Fact]
+        public void InMemoryFlagsSurviveAReloadFromABrokenFile()
+        {
+            Save save = StartSave();
+            save.SetFlag("NotYetSaved", 1);
+            File.WriteAllText(SaveFilePath, "Board: [unclosed\n  - : :");
+
+            save.ReloadFromFileExceptFlags();
+
+            Assert.True(save.saveData.DidPreviousSaveFail);
+            Assert.True(save.IsFlagSet("NotYetSaved"));
+        }
+
+        [Fact]
         public void ABrokenSaveFileFallsBackToTheBase()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(SaveFilePath));
