@@ -211,12 +211,18 @@ namespace ui.mainMenu
                 Rewired.Player player = Game.Instance.CurrentPlayers[remapController.playerIndex].rewiredPlayer;
                 Rewired.Controller controller = (player.controllers.joystickCount == 0) ? (Rewired.Controller)player.controllers.Keyboard : (Rewired.Controller)player.controllers.Joysticks[0];
 
+                Rewired.ControllerMap map = player.controllers.maps.GetFirstMapInCategory(controller, 0);
+                if (map == null)
+                {
+                    continue;
+                }
+
                 string controllerIdString = controller.deviceInstanceGuid.ToString();
                 if (!Game.Instance.Save.saveData.CustomControllerMaps.ContainsKey(controllerIdString))
                 {
                     Game.Instance.Save.saveData.CustomControllerMaps.Add(controllerIdString, new SavedRemapping());
                 }
-                Game.Instance.Save.saveData.CustomControllerMaps[controllerIdString].AddMap(player.controllers.maps.GetFirstMapInCategory(controller, 0));
+                Game.Instance.Save.saveData.CustomControllerMaps[controllerIdString].AddMap(map);
             }
             Game.Instance.Save.RequestSave();
         }
