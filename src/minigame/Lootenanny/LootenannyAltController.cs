@@ -303,8 +303,7 @@ namespace minigame.Lootenanny
         }
         private void AdvanceRound()
         {
-            // The check uses the literal 4, not numRounds_c.
-            if (currentRound >= 4)
+            if (currentRound >= numRounds_c)
             {
                 FinishMinigame();
             }
