@@ -159,9 +159,8 @@ namespace minigame.Lootenanny
 			if (card != null)
 			{
 				// A bun can always be hovered, so a full burger of 7 ingredients can still be
-				// finished. Other cards are ignored once 7 are held. This literal matches
-				// maxCardsPerBurger_c.
-				if (card.IsBun || currentCards.Count < 7)
+				// finished. Other cards are ignored once 7 are held.
+				if (card.IsBun || currentCards.Count < maxCardsPerBurger_c)
 				{
 					currentlyOverCard = card;
 					handAnimator.SetState(PlayerHandAnimator.AnimationState.CanPoint);
