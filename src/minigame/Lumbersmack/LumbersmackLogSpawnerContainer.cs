@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace minigame.Lumbersmack
 {
-using dogogdfo = shared.doOnGameObject;
+using doOnGameObject = shared.doOnGameObject;
 
 public class LumbersmackLogSpawnerContainer : MonoBehaviour
 {
@@ -57,15 +57,15 @@ public class LumbersmackLogSpawnerContainer : MonoBehaviour
         (
             new Queue<GameObject>(spawner.logPrefabQueue),
             spawner.spawnerObject.transform,
-            new dogogdfo.DoOnGameObjectComposer
+            new doOnGameObject.DoOnGameObjectComposer
             (
                 new IDoOnGameObject[]
                 {
-                    new dogogdfo.AddVelocityToGameObject(Vector3.left * speedInitial, spawner.spawnerObject.transform),
-                    new dogogdfo.AnonymousAcceptingGameObject((go) => {
+                    new doOnGameObject.AddVelocityToGameObject(Vector3.left * speedInitial, spawner.spawnerObject.transform),
+                    new doOnGameObject.AnonymousAcceptingGameObject((go) => {
                         go.transform.localRotation = Quaternion.AngleAxis(core.Random.Range(-180f, 180f), Vector3.up);
                     }),
-                    new dogogdfo.AnonymousAcceptingGameObject((go) => {
+                    new doOnGameObject.AnonymousAcceptingGameObject((go) => {
                         // This runs once per spawned object, including the empty ticks, so the
                         // index advances with the shared queue.
                         IncrementLogLineIndex();
