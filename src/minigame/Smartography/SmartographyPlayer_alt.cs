@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 using shared.objectWith;
 using shared;
-using g = core.Callbacks;
+using Callbacks = core.Callbacks;
 using core;
 using TMPro;
 using player;
@@ -70,7 +70,7 @@ namespace minigame.Smartography {
 
             if (didMakeChoice.Value) {
                 cursorAnimator.SetState(PlayerHandAnimator.AnimationState.CanPoint);
-                StartCoroutine(Coroutines.DoIn(0.4f, new g.Void(()=>{
+                StartCoroutine(Coroutines.DoIn(0.4f, new Callbacks.Void(()=>{
                     cursorAnimator.SetState(PlayerHandAnimator.AnimationState.Idle);
                 })));
                 didMakeChoice.Value = false;
