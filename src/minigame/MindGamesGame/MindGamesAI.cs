@@ -7,36 +7,36 @@ using UnityEngine;
 
 namespace minigame.MindGamesGame
 {
-    using FighterType = player.PlayerProfile.PlayerType;
+    using PlayerType = player.PlayerProfile.PlayerType;
 
     public class MindGamesAI : State
     {
-        private FighterType aiDifficulty;
+        private PlayerType aiDifficulty;
         private TargetChoice targetChoice;
         private bool hasBeenDisposed;
         private float timeToVisiblyWait;
         private Vector2 chosenInput;
         private List<int> roundNumbersToMixItUp = new List<int>();
 
-        public MindGamesAI(FighterType aiDifficulty)
+        public MindGamesAI(PlayerType aiDifficulty)
         {
             this.aiDifficulty = aiDifficulty;
             int targetChoiceCalc = core.Random.Range(0, 4);
             // A draw of 0 gives Lowest. Any other draw adds 1, skipping the unused value 1.
             targetChoice = targetChoiceCalc > 0 ? (TargetChoice)(targetChoiceCalc + 1) : TargetChoice.Lowest;
             // Easy AIs never aim for the largest group, and hard AIs never aim for the smallest.
-            if (aiDifficulty == FighterType.AI_Easy && targetChoice == TargetChoice.Highest)
+            if (aiDifficulty == PlayerType.AI_Easy && targetChoice == TargetChoice.Highest)
             {
                 targetChoice = TargetChoice.HighestPlusMiddle;
             }
-            else if (aiDifficulty == FighterType.AI_Hard && targetChoice == TargetChoice.Lowest)
+            else if (aiDifficulty == PlayerType.AI_Hard && targetChoice == TargetChoice.Lowest)
             {
                 targetChoice = TargetChoice.LowestPlusMiddle;
             }
             core.Game.Instance.Updater.RegisterForUpdate(OnUpdate);
             // Sets how many rounds get a surprise pick: the base draw plus 4 on hard, plus 2 on
             // medium, and minus 2 on easy. A result of zero or less means no surprises.
-            for (int i = core.Random.Range(0, 3) + (aiDifficulty == FighterType.AI_Hard ? 4 : (aiDifficulty == FighterType.AI_Medium ? 2 : -2)); i > 0; --i)
+            for (int i = core.Random.Range(0, 3) + (aiDifficulty == PlayerType.AI_Hard ? 4 : (aiDifficulty == PlayerType.AI_Medium ? 2 : -2)); i > 0; --i)
             {
                 // Duplicate round numbers can be drawn, which leaves fewer distinct surprise
                 // rounds.
@@ -79,7 +79,7 @@ namespace minigame.MindGamesGame
             horizontalInput = 0;
             chosenInput = Vector2.zero;
             // Hard AIs have the shortest maximum wait, so they commit sooner on average.
-            timeToVisiblyWait = core.Random.Range(.8f, aiDifficulty == FighterType.AI_Hard ? 1.8f : (aiDifficulty == FighterType.AI_Medium ? 2.5f : 3f));
+            timeToVisiblyWait = core.Random.Range(.8f, aiDifficulty == PlayerType.AI_Hard ? 1.8f : (aiDifficulty == PlayerType.AI_Medium ? 2.5f : 3f));
 
             // Sorts the groups from fewest to most cupcakes. Every option must be a MindGameGroup.
             List<MindGamesGroup_base> orderedOptions = new List<MindGamesGroup_base>(options.OrderBy(option => (option as MindGameGroup).NumObjects));
