@@ -4,8 +4,8 @@ using Tests.MinigameFrame;
 namespace Tests.Minigames10
 {
     /// <summary>
-    /// What the minigame scenes of issue 10 add to a minigame scene: frames of a twentieth of a
-    /// second, and the ranks Scorer gives to scores.
+    /// What the MindGames, QueasyBake and Smartography scenes add to a minigame scene: frames of a
+    /// twentieth of a second, and the ranks Scorer gives to scores.
     /// </summary>
     public abstract class MinigameScene10 : MinigameScene
     {

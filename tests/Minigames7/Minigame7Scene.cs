@@ -9,8 +9,9 @@ using Xunit;
 namespace Tests.Minigames7
 {
     /// <summary>
-    /// What the minigame scenes of issue 7 add to a minigame scene: character models with a face,
-    /// and frames run until the rankings are saved.
+    /// What the BalloonBrouhaha, BelowTheBelt, Blasteroids, SnowmanIsAnIsland and ZapBalloons
+    /// scenes add to a minigame scene: character models with a face, and frames run until the
+    /// rankings are saved.
     /// </summary>
     public abstract class Minigame7Scene : MinigameScene
     {

@@ -7,8 +7,8 @@ using Xunit;
 namespace Tests.Minigames8
 {
     /// <summary>
-    /// What the minigame scenes of issue 8 add to a minigame scene: frames (of a given length) run
-    /// until the rankings are saved.
+    /// What the BobsledRun, CountOnIt and Dreams scenes add to a minigame scene: frames (of a given
+    /// length) run until the rankings are saved.
     /// </summary>
     public abstract class Minigame8Scene : MinigameScene
     {

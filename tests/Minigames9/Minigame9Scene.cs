@@ -9,7 +9,7 @@ using Tests.MinigameFrame;
 namespace Tests.Minigames9
 {
     /// <summary>
-    /// What the scenes of issue 9's minigames add to a minigame scene: the game on the board with
+    /// What the Lootenanny and Lumbersmack scenes add to a minigame scene: the game on the board with
     /// one physics step a frame, character models, animation end events, and frames run until the
     /// rankings are saved.
     /// </summary>
