@@ -224,7 +224,7 @@ namespace minigame.QueasyBake {
             double[] countPerBand = new double[7];
             for (int ii = 0; ii < pixelScores.Length; ii++) {
                 if (maskPixels[ii].a <= 0) {
-                    pixelScores[ii] = (int)-1;
+                    pixelScores[ii] = -1;
                     continue;
                 }
                 var mySquareScore = pixelScores[ii];
