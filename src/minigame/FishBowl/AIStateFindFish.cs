@@ -109,16 +109,16 @@ namespace minigame.FishBowl
             Vector3 fishDeltaPos = targetFishPosition - correspondingPlayer.transform.position;
             float fwdDistToFish = fishDeltaPos.z;
 
-            // Despite its name, this is the travel time in seconds. For example, 10 units forward
-            // at a bowl speed of 5 gives 2 s.
-            float distTraveled = fwdDistToFish / correspondingPlayer.BowlSpeed;   // in seconds
+            // The travel time to the fish's depth. For example, 10 units forward at a bowl speed
+            // of 5 gives 2 s.
+            float travelTime = fwdDistToFish / correspondingPlayer.BowlSpeed;   // in seconds
             // The lead angle cancels the fish's sideways speed relative to the bowl speed. For
             // example, x velocity -2 at bowl speed 5 gives atan2(2, 5), about 21.8 degrees.
             float angle = Mathf.Atan2(-fishDirection, correspondingPlayer.BowlSpeed) * Mathf.Rad2Deg;
 
             // The fish's predicted position on arrival is checked; if it lies more than 16 degrees
             // off straight ahead, the target is rejected.
-            float angleToFish = Vector3.Angle(Vector3.forward, (fishDeltaPos.AddTo(fishDirection * distTraveled, 0, 0)));
+            float angleToFish = Vector3.Angle(Vector3.forward, (fishDeltaPos.AddTo(fishDirection * travelTime, 0, 0)));
             if (Mathf.Abs(angleToFish) > 16)
                 return false;
 
