@@ -269,8 +269,8 @@ namespace minigame.Lootenanny
         {
             base.OnUpdate(dt);
             float timeBeforeRoundEnd = 3;
-            // This holds true only on the frame the elapsed time crosses 3 seconds, so the AI is
-            // told once.
+            // The timer counts down, so this holds true only on the frame the time left crosses
+            // 3 seconds, and the AI is told once.
             if (timer != null && timer.TimeElapsed > timeBeforeRoundEnd && timer.TimeElapsed - dt < timeBeforeRoundEnd)
             {
                 for (int i = 0; i < players.Count; i++)
