@@ -224,6 +224,7 @@ namespace player {
 		public void Dispose() {
 			if (!isDisposed) {
 				isDisposed = true;
+				DisposeInput();
 				Game.Instance.Updater.UnregisterForUpdateNoPausePriority(ReadInput);
 				Game.Instance.Updater.UnregisterForUpdate(NoteGameTimeRan);
 			}
