@@ -67,8 +67,8 @@ namespace shared.move
                 return;
             }
 
-            // Enabling twice would add the commands twice; DisableMovement only removes them while
-            // movement is enabled.
+            // Added only when movement was off, so enabling twice keeps one copy for DisableMovement
+            // to remove.
             if (shouldUsePressA)
             {
                 playerProfile.OnAButtonHit.Add(pressCommand);
