@@ -77,8 +77,7 @@ namespace ui {
         }
 
         /// <summary>
-        /// The index refers to the current list. Removing an entry shifts later indices down by
-        /// one, so the indices passed to onSelection change as well.
+        /// The entry stays in the list, so every entry keeps the index passed to onSelection.
         /// </summary>
         public void DisableSelectable(int index) {
             if(selectables.Count <= index) {
@@ -87,7 +86,6 @@ namespace ui {
             }
 
             selectables[index].enabled = false;
-            selectables.RemoveAt(index);
         }
     }
 }

@@ -171,5 +171,24 @@ namespace Tests.Menus
             Assert.Equal("Assets/Scenes/Minigame/" + board.MinigameSelector.GetSceneName(boardData.Minigames[0]) + ".unity", ActiveScene());
             Assert.True(boardData.IsInMinigameSequence());
         }
+
+        [Fact]
+        public void AnEntryDisabledInAMenuLeavesTheOthersTheirIndices()
+        {
+            IntegerMenu entries = Make<IntegerMenu>("Entries");
+            Set(entries, "menuCursorBase", MakeCursor(entries.transform));
+            SelectableBase[] options = { MakeSelectable("A", null, Vector3.zero), MakeSelectable("B", null, Vector3.down), MakeSelectable("C", null, 2 * Vector3.down) };
+            List<int> chosen = new List<int>();
+            entries.Initialize((selection, playerIndex) => chosen.Add(selection), options, Vector2.down);
+            entries.DisableSelectable(1);
+            entries.AddCursor(game.MenuPlayer, 0);
+
+            Press(KeyCode.DownArrow);
+            Press(KeyCode.DownArrow);
+            Press(KeyCode.Z);
+            Assert.Equal(new[] { 2 }, chosen);
+            entries.DisableSelectable(2);
+            Assert.False(options[2].enabled);
+        }
     }
 }
