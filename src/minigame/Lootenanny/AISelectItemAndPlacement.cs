@@ -100,8 +100,8 @@ namespace minigame.Lootenanny
 
             base.OnUpdate(dt, out nextStates);
 
-            // True only while the elapsed time is below the threshold, for example during the
-            // first 5 seconds on Hard.
+            // The timer counts down, so this is true once less time is left than the threshold,
+            // for example during the last 5 seconds on Hard.
             isTimeAlmostUp = minigameTimer_s.TimeElapsed < payAttentionToTimeTime; // determine during runtime
 
             // Midgame states set by ConstructMidgameStates run once before any planning, so a held
